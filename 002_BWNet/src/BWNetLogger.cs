@@ -40,19 +40,19 @@ namespace BWNet
             try
             {
                 Microsoft.Win32.RegistryKey regKey;
-                regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\DorlaVex\\BroadWorks Conferencing Outlook Plugin"));
+                regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\DorlaVex\\DalsaDex Conferencing Outlook Plugin"));
                 // Falls back to the 32-bit registry view when the key is absent from the native
                 // view.
                 if (regKey == null)
-                    regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\DorlaVex\\BroadWorks Conferencing Outlook Plugin"));
-                string str = (string)(regKey.GetValue("installPath", (object)@"C:\Program Files\DorlaVex\BroadWorks Conferencing Outlook Plugin"));
+                    regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\DorlaVex\\DalsaDex Conferencing Outlook Plugin"));
+                string str = (string)(regKey.GetValue("installPath", (object)@"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin"));
                 
                 string installPath = Path.Combine(str, @"resources\conf\logger.config");
 
                 // Logs go under the per-user roaming application data folder, not the install
                 // folder, and the folder is created when missing.
                 string programdata = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                String tempFolder = Path.Combine(programdata, @"DorlaVex\BroadWorks Conferencing Outlook Plugin");
+                String tempFolder = Path.Combine(programdata, @"DorlaVex\DalsaDex Conferencing Outlook Plugin");
                 
                 String tempLogFolder = Path.Combine(tempFolder, "logs");
 

@@ -20,8 +20,8 @@ namespace BWNet
     /// </summary>
     public class OCSConnection
     {
-        public const string registryAppPath = @"SOFTWARE\DorlaVex\BroadWorks Conferencing Outlook Plugin\Application Settings";
-        public const string registryAppAlterPath = @"SOFTWARE\Wow6432Node\DorlaVex\BroadWorks Conferencing Outlook Plugin\Application Settings";
+        public const string registryAppPath = @"SOFTWARE\DorlaVex\DalsaDex Conferencing Outlook Plugin\Application Settings";
+        public const string registryAppAlterPath = @"SOFTWARE\Wow6432Node\DorlaVex\DalsaDex Conferencing Outlook Plugin\Application Settings";
 
         private SocketReader socketReader;
         private SocketWriter socketWriter;
@@ -234,10 +234,10 @@ namespace BWNet
                         if (useSecurePort)
                         {
                             Microsoft.Win32.RegistryKey regKey;
-                            regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\DorlaVex\\BroadWorks Conferencing Outlook Plugin"));
+                            regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\DorlaVex\\DalsaDex Conferencing Outlook Plugin"));
                             if (regKey == null)
-                                regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\DorlaVex\\BroadWorks Conferencing Outlook Plugin"));
-                            string str = (string)(regKey.GetValue("installPath", @"C:\Program Files\DorlaVex\BroadWorks Conferencing Outlook Plugin"));
+                                regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\DorlaVex\\DalsaDex Conferencing Outlook Plugin"));
+                            string str = (string)(regKey.GetValue("installPath", @"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin"));
 
                             // Appended without a separator, so the registry value must end in a
                             // backslash.
