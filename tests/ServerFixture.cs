@@ -19,7 +19,7 @@ namespace LorraLin.Tests
             {
                 if (m_Server == null)
                 {
-                    string installFolder = AppDomain.CurrentDomain.BaseDirectory;
+                    string installFolder = Path.GetDirectoryName(typeof(ServerFixture).Assembly.Location);
                     using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\DorlaVex\DalsaDex Conferencing Outlook Plugin"))
                     {
                         key.SetValue("installPath", installFolder.TrimEnd('/') + "/");

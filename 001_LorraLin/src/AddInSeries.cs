@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Outlook = Microsoft.Office.Interop.Outlook;
-using BroadWorksConnector;
 
 namespace LorraLin
 {

@@ -122,7 +122,7 @@ namespace LorraLin
         {
             bool exceptionExist = false;
             string file = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            file = Path.Combine(file, "DorlaVex\\BroadWorks Conferencing Outlook Plugin");
+            file = Path.Combine(file, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
             file = Path.Combine(file, "conf");
             file = Path.Combine(file, "recurrencelist.xml");
 
@@ -164,7 +164,7 @@ namespace LorraLin
         public static void addException(ref AppointmentItem appt, ref MeetMeAppointment mmItem, string oldConfId, string oldBridgeId)
         {
             string file = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            file = Path.Combine(file, "DorlaVex\\BroadWorks Conferencing Outlook Plugin");
+            file = Path.Combine(file, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
             file = Path.Combine(file, "conf");
             file = Path.Combine(file, "recurrencelist.xml");
 
@@ -292,13 +292,16 @@ namespace LorraLin
 
         private void OnPropertyChange(string name)
         {
-            MessageBox.Show("Property changed");
             lock (m_LockObject)
             {
                 if ((m_Explorer.Selection.Count == 1) && (name == "StartInStartTimeZone"))
                 {
                     m_Logger.LogEvent("CalendarFolderEventHandler::Item_BeforeItemPaste", "Item selection", "", LogType.log_debug);
                     AppointmentItem apptItem = (m_Explorer.Selection[1] as AppointmentItem);
+                    // Only a moved occurrence or exception gets a conference of its own here; a
+                    // single meeting or a series has its conference modified when it is saved.
+                    if (apptItem == null || (apptItem.RecurrenceState != OlRecurrenceState.olApptOccurrence && apptItem.RecurrenceState != OlRecurrenceState.olApptException))
+                        return;
                     
                     MeetMeAppointment mmItem = AppointmentItemPropertiesHelper.GetMeetMeApptFromOLAppt(ref apptItem);
                     mmItem.m_MeetingLocation = apptItem.Location;
@@ -771,7 +774,7 @@ namespace LorraLin
                 m_Logger.LogEvent("deleteOnConfirm", "occConfId" + occConfId + "masterConfId", masterConfId, LogType.log_debug);
 
                 string file = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                file = Path.Combine(file, "DorlaVex\\BroadWorks Conferencing Outlook Plugin");
+                file = Path.Combine(file, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
                 file = Path.Combine(file, "conf");
                 file = Path.Combine(file, "recurrencelist.xml");
 
@@ -848,7 +851,7 @@ namespace LorraLin
                 m_Logger.LogEvent("appointments_ItemRemove", "occConfId"+ occConfId + "masterConfId", masterConfId, LogType.log_debug);
 
                 string file = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-                file = Path.Combine(file, "DorlaVex\\BroadWorks Conferencing Outlook Plugin");
+                file = Path.Combine(file, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
                 file = Path.Combine(file, "conf");
                 file = Path.Combine(file, "recurrencelist.xml");
 

@@ -1459,7 +1459,7 @@ namespace LorraLin
                             // The moderator key is stored encrypted on the item. The PIN button
                             // and the launch button appear only when it decrypts to a non-empty
                             // value, and the launch button also needs its own user property set.
-                            string strMiscDataUnEncrypt = BWEncryptDecrypt.DecryptString(strMiscData, "DECRYPTION_KEY_PLACEHOLDER");
+                            string strMiscDataUnEncrypt = BWEncryptDecrypt.DecryptString(strMiscData, "ENCRYPTION_KEY_PLACEHOLDER");
                             if ((strMiscDataUnEncrypt != null) && (strMiscDataUnEncrypt.Length > 0))
                             {
                                 string strLaunchMod = AppointmentItemPropertiesHelper.GetUserPropertyValue(appointment, "MMLAUNCHMODCLIENT");

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Collections.Generic;
 using BWNet;
 using BWOci;
-using LorraLin.Resources;
 using System.Windows.Forms;
 
 namespace LorraLin

@@ -42,6 +42,71 @@ namespace LorraLin
         // Define the events
         public event EventHandler Close;
         public event EventHandler<InvalidateEventArgs> InvalidateControl;
+
+        // Whether the item was a conference when the window opened, and whether it was saved since.
+        private bool m_HadConference;
+        private bool m_Saved;
+
+        /// <summary>
+        /// Wraps an inspector window holding an appointment and hooks the item's and the window's
+        /// events.
+        /// </summary>
+        /// <param name="inspector">The inspector window.</param>
+        /// <param name="handler">The event handler that talks to the server.</param>
+        public OutlookInspector(Outlook.Inspector inspector, UserEventHandler handler)
+        {
+            m_Window = inspector;
+            m_AppointmentItem = inspector.CurrentItem as Outlook.AppointmentItem;
+            m_EventHandler = handler;
+            m_Logger = MeetMeLogger.GetInstance();
+            m_HadConference = AppointmentItemPropertiesHelper.IsMeetMeConferenceAppointment(m_AppointmentItem);
+            ResetInitialConference();
+
+            m_AppointmentItem.Write += new Outlook.ItemEvents_10_WriteEventHandler(m_AppointmentItem_Write);
+            m_AppointmentItem.Write += new Outlook.ItemEvents_10_WriteEventHandler(m_AppointmentItem_Saved);
+            m_AppointmentItem.PropertyChange += new Outlook.ItemEvents_10_PropertyChangeEventHandler(m_AppointmentItem_PropertyChange);
+            m_AppointmentItem.BeforeDelete += new Outlook.ItemEvents_10_BeforeDeleteEventHandler(OnAppointmentDelete);
+            ((Outlook.InspectorEvents_10_Event)m_Window).Close += new Outlook.InspectorEvents_10_CloseEventHandler(m_Window_Close);
+        }
+
+        /// <summary>
+        /// The initial conference (the one the item had when it was first given another) is kept
+        /// per window, so the deletes that use it never reach another meeting's conference.
+        /// </summary>
+        private void ResetInitialConference()
+        {
+            if (m_EventHandler == null)
+                return;
+            m_EventHandler.intialConfID = null;
+            m_EventHandler.intialBridgeID = null;
+        }
+
+        private void m_AppointmentItem_Saved(ref bool Cancel)
+        {
+            m_Saved = true;
+        }
+
+        /// <summary>
+        /// Unhooks the window's events, deletes the conference made in this window for an item that
+        /// was never saved, and raises Close.
+        /// </summary>
+        private void m_Window_Close()
+        {
+            m_Logger.LogEvent("OutlookInspector::Close", "Window closed", "Saved: " + m_Saved.ToString(), LogType.log_debug);
+            m_AppointmentItem.Write -= new Outlook.ItemEvents_10_WriteEventHandler(m_AppointmentItem_Write);
+            m_AppointmentItem.Write -= new Outlook.ItemEvents_10_WriteEventHandler(m_AppointmentItem_Saved);
+            m_AppointmentItem.PropertyChange -= new Outlook.ItemEvents_10_PropertyChangeEventHandler(m_AppointmentItem_PropertyChange);
+            m_AppointmentItem.BeforeDelete -= new Outlook.ItemEvents_10_BeforeDeleteEventHandler(OnAppointmentDelete);
+            ((Outlook.InspectorEvents_10_Event)m_Window).Close -= new Outlook.InspectorEvents_10_CloseEventHandler(m_Window_Close);
+
+            if (!m_Saved && !m_HadConference)
+                deleteNewConfOnNoSave();
+            ResetInitialConference();
+
+            if (Close != null)
+                Close(this, EventArgs.Empty);
+        }
+
         /// <summary>
         /// The AppointmentItem_PropertyChange event is fired on the modification of a property
         /// of a conference appointment; the properties of interest are picked out here.
@@ -116,10 +181,11 @@ namespace LorraLin
 
         }
        /// <summary>
-       /// Handles deletion of a conference meeting. A whole series or a single meeting has its
-       /// conference deleted on the server; an occurrence or exception is only recorded in
-       /// m_DeletedNonSeriesAppointment. Every exception is swallowed and the Cancel flag is never
-       /// set, so the delete always goes ahead.
+       /// Handles deletion of a conference meeting. Nothing is deleted on the server here: the
+       /// calendar folder handler deletes the conference of a saved meeting or series (through
+       /// Connect.OnAppointmentItemDeleted) and Close the one of a new meeting never saved; an
+       /// occurrence or exception is only recorded in m_DeletedNonSeriesAppointment. Every
+       /// exception is swallowed and the Cancel flag is never set, so the delete always goes ahead.
        /// </summary>
        public void  OnAppointmentDelete(object Item, ref bool Cancel)
         {
@@ -157,6 +223,10 @@ namespace LorraLin
                 }
 
                 m_Logger.LogEvent("OutlookInspector::OnAppointmentItemDelete", "Call OnAppointmentItemDeleted", "", LogType.log_debug);
+                // The same BeforeDelete reaches the calendar folder handler, which deletes the
+                // conference; a delete here too sent it twice (an error box when Connect's came
+                // second) and deleted the initial conference, which may belong to another meeting.
+                return;
 
                 string sConferenceType = AppointmentItemPropertiesHelper.GetUserPropertyValue(appointment, "MMCONFTYPE");
 
@@ -336,7 +406,7 @@ namespace LorraLin
                         xmlFilePath = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
                         // The file lives under the user's roaming AppData; its path must match the
                         // one used by the code that writes the series records.
-                        xmlFilePath = Path.Combine(xmlFilePath, "DorlaVex\\BroadWorks Conferencing Outlook Plugin");
+                        xmlFilePath = Path.Combine(xmlFilePath, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
                         xmlFilePath = Path.Combine(xmlFilePath, "conf");
                         xmlFilePath = Path.Combine(xmlFilePath, "recurrencelist.xml");
                         m_Logger.LogEvent("OutlookInspector::deleteNewConfOnNoSave", " file", xmlFilePath, LogType.log_error);

@@ -188,7 +188,7 @@ namespace LorraLin
                 if (appt != null)
                 {
                     string uprop = AppointmentItemPropertiesHelper.GetUserPropertyValue(appt, "MMCONFMODKEY");
-                    string modpin = BWEncryptDecrypt.DecryptString(uprop, "<decryption-key>");
+                    string modpin = BWEncryptDecrypt.DecryptString(uprop, "ENCRYPTION_KEY_PLACEHOLDER");
                     if (modpin != null && modpin.Length > 0)
                     {
                         // The last argument is false here and true after a conference is created
@@ -439,7 +439,7 @@ namespace LorraLin
 
                     //Add join for the moderator
                     string uprop = AppointmentItemPropertiesHelper.GetUserPropertyValue(appt, "MMCONFMODKEY");
-                    string modpin = BWEncryptDecrypt.DecryptString(uprop, "<decryption-key>");
+                    string modpin = BWEncryptDecrypt.DecryptString(uprop, "ENCRYPTION_KEY_PLACEHOLDER");
                     if (modpin != null && modpin.Length >0)
                     {
                         AddJoinPopup(m_ConferenceCommandBar, modpin, true);

@@ -6,7 +6,6 @@ using Microsoft.Office.Interop.Outlook;
 using Office = Microsoft.Office.Core;
 using System.Reflection;
 using System.Security.Permissions;
-using LorraLin.UtilityClasses;
 using Microsoft.Win32;
 using Microsoft.Office.Interop.Word;
 using Core = Microsoft.Office.Interop;
@@ -102,7 +101,7 @@ namespace LorraLin
                     string invitationString1 = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMINVITATION");
                     oldLocation = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "APPOINTMENTLOCATION");
                     oldModKey = (AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMCONFMODKEY"));
-                    string encryptedModPin = BWEncryptDecrypt.EncryptString(oldModKey, "<ENCRYPTION_KEY>");
+                    string encryptedModPin = BWEncryptDecrypt.EncryptString(oldModKey, "ENCRYPTION_KEY_PLACEHOLDER");
                     oldConfID = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMCONFID");
                     oldBridgePhone = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGEPHONE");
                     oldCountryCode = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGECOUNTRYCODE");
@@ -952,7 +951,7 @@ namespace LorraLin
                     Boolean matchfound;
                     string listFilePath = "";
                     listFilePath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-                    listFilePath = Path.Combine(listFilePath, @"DorlaVex\BroadWorks Conferencing Outlook Plugin"); 
+                    listFilePath = Path.Combine(listFilePath, @"DorlaVex\DalsaDex Conferencing Outlook Plugin"); 
                     listFilePath = Path.Combine(listFilePath, "conf");
                     listFilePath = Path.Combine(listFilePath, "recurrencelist.xml");
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using System.Diagnostics;
-using OutlookAddIn2;
 using System.Resources;
 using System.Net.NetworkInformation;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -128,7 +127,7 @@ namespace LorraLin
                     conf_SecurityPin = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMSECPIN");
                     conf_location = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "APPOINTMENTLOCATION");
                     string conf_modkey = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMCONFMODKEY");
-                    string conf_modkey_encrpt = BWEncryptDecrypt.EncryptString(conf_modkey, "<encryption-key>");
+                    string conf_modkey_encrpt = BWEncryptDecrypt.EncryptString(conf_modkey, "ENCRYPTION_KEY_PLACEHOLDER");
                     new_conf_confid = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMCONFID");
                     new_conf_phone = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGEPHONE");
                     new_country_code = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGECOUNTRYCODE");
@@ -927,7 +926,7 @@ namespace LorraLin
                         Boolean exceptionExist = false;
                         String exceptionsXMLFile = "";
                         exceptionsXMLFile = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-                        exceptionsXMLFile = System.IO.Path.Combine(exceptionsXMLFile, "DorlaVex\\BroadWorks Conferencing Outlook Plugin");
+                        exceptionsXMLFile = System.IO.Path.Combine(exceptionsXMLFile, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
 
                         exceptionsXMLFile = System.IO.Path.Combine(exceptionsXMLFile, "conf");
                         exceptionsXMLFile = System.IO.Path.Combine(exceptionsXMLFile, "recurrencelist.xml");

@@ -58,7 +58,7 @@ namespace LorraLin
             try
             {
                 string encryptedPin = AppointmentItemPropertiesHelper.GetUserPropertyValue(AppointmentItem, "MMCONFMODKEY");
-                string pin = BWEncryptDecrypt.DecryptString(encryptedPin, "<ENCRYPTION_KEY>");
+                string pin = BWEncryptDecrypt.DecryptString(encryptedPin, "ENCRYPTION_KEY_PLACEHOLDER");
                 return pin;
             }
             catch (System.ArgumentNullException)
@@ -84,7 +84,7 @@ namespace LorraLin
             m_Logger.LogEvent("UserEventHandler::OnConferenceModified", "Enter", "Outlook Version " + m_iMajorVersion.ToString(), LogType.log_debug);
 
             string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            path = System.IO.Path.Combine(path, "DorlaVex\\BroadWorks Conferencing Outlook Plugin");
+            path = System.IO.Path.Combine(path, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
             path = System.IO.Path.Combine(path, "conf");
             path = System.IO.Path.Combine(path, "recurrencelist.xml");
             // A null item means there is nothing to sync. Resetting m_Modified keeps the inspector
@@ -529,7 +529,7 @@ namespace LorraLin
             //search through the xml for masterconf id, get its details - search in exception list and delete the specific conference id using the conference delete command
             bool retVal = false;
             string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            path = System.IO.Path.Combine(path, "DorlaVex\\BroadWorks Conferencing Outlook Plugin");
+            path = System.IO.Path.Combine(path, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
             path = System.IO.Path.Combine(path, "conf");
             path = System.IO.Path.Combine(path, "recurrencelist.xml");
             OCICommandHandler com = OCICommandHandler.GetInstance();
@@ -596,7 +596,7 @@ namespace LorraLin
             //search through the xml for masterconf id, get its details - search in exception list and delete the specific conference id using the conference delete command
             bool retVal = false;
             string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            path = System.IO.Path.Combine(path, "DorlaVex\\BroadWorks Conferencing Outlook Plugin");
+            path = System.IO.Path.Combine(path, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
             path = System.IO.Path.Combine(path, "conf");
             path = System.IO.Path.Combine(path, "recurrencelist.xml");
            OCICommandHandler com = OCICommandHandler.GetInstance();
@@ -659,7 +659,7 @@ namespace LorraLin
             //search through the xml for masterconf id, get its details - search in exception list and delete the specific conference id using the conference delete command
             bool retVal = false;
             string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            path = System.IO.Path.Combine(path, "DorlaVex\\BroadWorks Conferencing Outlook Plugin");
+            path = System.IO.Path.Combine(path, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
             path = System.IO.Path.Combine(path, "conf");
             path = System.IO.Path.Combine(path, "recurrencelist.xml");
            OCICommandHandler com = OCICommandHandler.GetInstance();
@@ -720,7 +720,7 @@ namespace LorraLin
             //for the passed conf and bridge id pair, check if there are any entries in the exceptionList, if there are 0 exceptions, return false else return true
             bool retVal = false;
             string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            path = System.IO.Path.Combine(path, "DorlaVex\\BroadWorks Conferencing Outlook Plugin");
+            path = System.IO.Path.Combine(path, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
             path = System.IO.Path.Combine(path, "conf");
             path = System.IO.Path.Combine(path, "recurrencelist.xml");
             if (System.IO.File.Exists(path))
