@@ -60,25 +60,12 @@ namespace LorraLin
             m_EventHandler = handler;
             m_Logger = MeetMeLogger.GetInstance();
             m_HadConference = AppointmentItemPropertiesHelper.IsMeetMeConferenceAppointment(m_AppointmentItem);
-            ResetInitialConference();
 
             m_AppointmentItem.Write += new Outlook.ItemEvents_10_WriteEventHandler(m_AppointmentItem_Write);
             m_AppointmentItem.Write += new Outlook.ItemEvents_10_WriteEventHandler(m_AppointmentItem_Saved);
             m_AppointmentItem.PropertyChange += new Outlook.ItemEvents_10_PropertyChangeEventHandler(m_AppointmentItem_PropertyChange);
             m_AppointmentItem.BeforeDelete += new Outlook.ItemEvents_10_BeforeDeleteEventHandler(OnAppointmentDelete);
             ((Outlook.InspectorEvents_10_Event)m_Window).Close += new Outlook.InspectorEvents_10_CloseEventHandler(m_Window_Close);
-        }
-
-        /// <summary>
-        /// The initial conference (the one the item had when it was first given another) is kept
-        /// per window, so the deletes that use it never reach another meeting's conference.
-        /// </summary>
-        private void ResetInitialConference()
-        {
-            if (m_EventHandler == null)
-                return;
-            m_EventHandler.intialConfID = null;
-            m_EventHandler.intialBridgeID = null;
         }
 
         private void m_AppointmentItem_Saved(ref bool Cancel)
@@ -101,7 +88,6 @@ namespace LorraLin
 
             if (!m_Saved && !m_HadConference)
                 deleteNewConfOnNoSave();
-            ResetInitialConference();
 
             if (Close != null)
                 Close(this, EventArgs.Empty);
@@ -181,11 +167,10 @@ namespace LorraLin
 
         }
        /// <summary>
-       /// Handles deletion of a conference meeting. Nothing is deleted on the server here: the
-       /// calendar folder handler deletes the conference of a saved meeting or series (through
-       /// Connect.OnAppointmentItemDeleted) and Close the one of a new meeting never saved; an
-       /// occurrence or exception is only recorded in m_DeletedNonSeriesAppointment. Every
-       /// exception is swallowed and the Cancel flag is never set, so the delete always goes ahead.
+       /// Handles deletion of a conference meeting. A whole series or a single meeting has its
+       /// conference deleted on the server; an occurrence or exception is only recorded in
+       /// m_DeletedNonSeriesAppointment. Every exception is swallowed and the Cancel flag is never
+       /// set, so the delete always goes ahead.
        /// </summary>
        public void  OnAppointmentDelete(object Item, ref bool Cancel)
         {
@@ -223,10 +208,6 @@ namespace LorraLin
                 }
 
                 m_Logger.LogEvent("OutlookInspector::OnAppointmentItemDelete", "Call OnAppointmentItemDeleted", "", LogType.log_debug);
-                // The same BeforeDelete reaches the calendar folder handler, which deletes the
-                // conference; a delete here too sent it twice (an error box when Connect's came
-                // second) and deleted the initial conference, which may belong to another meeting.
-                return;
 
                 string sConferenceType = AppointmentItemPropertiesHelper.GetUserPropertyValue(appointment, "MMCONFTYPE");
 
@@ -330,10 +311,11 @@ namespace LorraLin
                     MeetMeAppointment newMeetMeAppt = AppointmentItemPropertiesHelper.GetMeetMeApptFromOLAppt(ref item);
                     string conferenceType = newMeetMeAppt.m_CommonConferenceDetails.m_Type;
                     // deleteOldConf picks which saved type is checked: the old one when the
-                    // previous conference is deleted, the new one otherwise. Reservationless
-                    // conferences are never deleted here.
+                    // previous conference is deleted, the new one and the item's own otherwise
+                    // (a new item has no saved type). Reservationless conferences are never
+                    // deleted here.
                     if ((deleteOldConf && m_EventHandler.oldSavedConfType.ToLower() == "reservationless")
-                        || (!deleteOldConf && m_EventHandler.newSavedConfType.ToLower() == "reservationless"))
+                        || (!deleteOldConf && (m_EventHandler.newSavedConfType.ToLower() == "reservationless" || conferenceType.ToLower() == "reservationless")))
                         return;
                     // call ocicommand and delete.
                     OCICommandHandler handler = OCICommandHandler.GetInstance();
