@@ -92,6 +92,12 @@ namespace LorraLin.Tests
             Connect.OnBeginShutdown(ref custom);
             Connect.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
             OCICommandHandler.GetInstance().Uninitialize();
+            // Outlook's process ends here; this session's keep-alive must not log in again later.
+            if (EventHandler != null)
+            {
+                typeof(UserEventHandler).GetField("m_AutoLoginActive", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(EventHandler, false);
+                ((System.Timers.Timer)typeof(UserEventHandler).GetField("m_KeepAliveTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(EventHandler)).Stop();
+            }
         }
     }
 

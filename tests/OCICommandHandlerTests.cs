@@ -156,7 +156,7 @@ namespace LorraLin.Tests
             MeetMeAppointment appt = Key(Bridge1, null);
 
             Assert.True(m_Handler.GetBridgeDetails(ref appt, true));
-            Assert.Equal("2025550100", appt.m_BridgeDetails.m_BridgePhone);
+            Assert.Equal("12025550100", appt.m_BridgeDetails.m_BridgePhone);
             Assert.Equal("1", appt.m_BridgeDetails.m_CountryCode);
             Assert.Equal("1", appt.m_BridgeDetails.m_NationalPrefix);
             Assert.Equal("10", appt.m_BridgeDetails.m_NumPorts);

@@ -18,9 +18,10 @@ namespace LorraLin
         private bool FindAndReplace(Microsoft.Office.Interop.Word.Document doc, object findText, object replaceWithText)
         {
             object missing = Missing.Value;
+            object replaceAll = WdReplace.wdReplaceAll;
             Microsoft.Office.Interop.Word.Range range = doc.Content.Duplicate;
             range.Find.Execute(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
-                ref replaceWithText, ref missing, ref missing, ref missing, ref missing, ref missing);
+                ref replaceWithText, ref replaceAll, ref missing, ref missing, ref missing, ref missing);
             return range.Find.Found;
         }
 

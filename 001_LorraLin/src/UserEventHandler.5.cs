@@ -34,7 +34,7 @@ namespace LorraLin
             // The modify-in-place path needs both conditions. A plain appointment, or an
             // occurrence without a stored exception, always takes the create-new-bridge path
             // below.
-            if (exceptionExists && appt.RecurrenceState == OlRecurrenceState.olApptOccurrence)
+            if (exceptionExists && (appt.RecurrenceState == OlRecurrenceState.olApptOccurrence || appt.RecurrenceState == OlRecurrenceState.olApptException))
             {
                 m_Logger.LogEvent("UserEventHandler::modifyConferenceOnOpen", "Exception exist", "", LogType.log_debug);
 
@@ -401,7 +401,7 @@ namespace LorraLin
                 }
                 else
                 {
-                    int customEstimatedParticipantsValue = newconfForm.GetCustomParticipantsCount(294);
+                    int customEstimatedParticipantsValue = newconfForm.GetCustomParticipantsCount(Int32.Parse(bridgeList[0].m_NumPorts));
 
                     // means that there is a customized Estimated Participant value
                     if (customEstimatedParticipantsValue > 0)

@@ -179,7 +179,7 @@ namespace LorraLin
                     else
                     {
                         // Otherwise the first nationalPrefix.Length characters are cut off
-                        // whatever they are, so code "44", prefix "0" and "2071234567" give
+                        // whatever they are, so code "44", prefix "0" and "02071234567" give
                         // "+44-2071234567".
                         formattedBridgeNumber = "+" + countryCode + "-" + phoneNumber.Substring(nationalPrefix.Length);
                     }

@@ -25,6 +25,11 @@ namespace OciServer
         private int m_NextConferenceId;
 
         /// <summary>
+        /// How many requests of each name were answered (e.g. "SystemDomainGetListRequest").
+        /// </summary>
+        public readonly System.Collections.Concurrent.ConcurrentDictionary<string, int> Handled = new System.Collections.Concurrent.ConcurrentDictionary<string, int>();
+
+        /// <summary>
         /// The conference with this key, or null.
         /// </summary>
         public Conference FindConference(string bridgeId, string conferenceId)
@@ -164,6 +169,7 @@ namespace OciServer
         private OCICommand Handle(Session session, string sessionId, OCICommand command)
         {
             string name = command.GetType().Name;
+            Handled.AddOrUpdate(name, 1, (key, count) => count + 1);
             if (string.IsNullOrEmpty(sessionId))
             {
                 return Error("Invalid session id");
