@@ -671,7 +671,7 @@ wait <seconds> | help | quit";
 
         private static void DescribeControls(Control parent, string indent, StringBuilder text)
         {
-            List<Control> children = parent.Controls.Cast<Control>().Where(c => c.Visible).OrderBy(c => c.Top).ThenBy(c => c.Left).ToList();
+            List<Control> children = parent.Controls.Cast<Control>().Where(Seen).OrderBy(c => c.Top).ThenBy(c => c.Left).ToList();
             List<Control> labels = children.Where(IsInput).Select(LabelOf).ToList();
             foreach (Control c in children.Where(c => !labels.Contains(c)))
             {
@@ -692,6 +692,12 @@ wait <seconds> | help | quit";
                     text.Append(Environment.NewLine + indent + line);
                 DescribeControls(c, line.Length > 0 ? indent + "  " : indent, text);
             }
+        }
+
+        // Visible and inside its parent's client area (a dialog that shrinks hides what lies below its edge).
+        private static bool Seen(Control c)
+        {
+            return c.Visible && (c.Parent == null || c.Parent.ClientRectangle.IntersectsWith(c.Bounds));
         }
 
         private static string Value(Control c)
@@ -732,7 +738,7 @@ wait <seconds> | help | quit";
         private void Press(string text)
         {
             Form form = TopWindow();
-            Control control = AllControls(form).FirstOrDefault(c => c.Visible && c.Enabled && (c is ButtonBase || c is LinkLabel) && Same(c.Text, text));
+            Control control = AllControls(form).FirstOrDefault(c => Seen(c) && c.Enabled && (c is ButtonBase || c is LinkLabel) && Same(c.Text, text));
             if (control == null)
                 throw new ArgumentException("no button \"" + text + "\" in \"" + form.Text + "\"");
             if (control is CheckBox)
@@ -750,7 +756,7 @@ wait <seconds> | help | quit";
         private void TypeInto(string arg)
         {
             Form form = TopWindow();
-            List<Control> controls = AllControls(form).Where(c => c.Visible).ToList();
+            List<Control> controls = AllControls(form).Where(Seen).ToList();
             string[] words = arg.Split(' ');
             for (int n = words.Length; n >= 1; n--)
             {
