@@ -72,7 +72,7 @@ namespace LorraLin.Tests
                 "Application.ERROR_SERVER_NOT_REACHABLE", "Application.SERVER_ERROR_ACTIVE_CONFERENCES", "Application.INVALID_CONNECTION_SETTINGS",
                 "Application.INVALID_USER_CREDENTIALS", "Application.MODERATOR_PIN", "Application.ERROR_TIME_OUT", "Application.ERROR_CONN_RESET",
                 "Application.ERROR_CONNECT_TO_SERVER", "Application.JOIN", "AboutDialog.VERSION" };
-            Assert.Empty(direct.Where(k => !english.ContainsKey(k)));
+            Assert.All(direct, k => Assert.True(english.ContainsKey(k), k));
 
             string[] files = new[] { "fr_FR", "de_DE", "it_IT", "es_ES", "es", "zh_CN" }.Select(l => Path.Combine(locale, "language_" + l + ".properties"))
                 .Concat(new[] { Path.Combine(InstallFolder, "resources", "conf", "customlanguage.properties") }).ToArray();

@@ -25,7 +25,7 @@ namespace LorraLin.Tests
                 Assert.False(OCICommandHandler.GetInstance().IsLoggedIn());
 
                 session.App.CreateAppointment().Display();
-                Assert.Equal(1, ((IList)ConnectTests.Field(session.Connect, "m_Windows")).Count);
+                Assert.Single((IList)ConnectTests.Field(session.Connect, "m_Windows"));
             }
         }
 
