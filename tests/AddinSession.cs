@@ -29,9 +29,19 @@ namespace LorraLin.Tests
         /// </summary>
         public AddinSession(IDictionary<string, string> settings = null, string version = "16.0.0.0", int language = 1033)
         {
+            OCICommandHandler.GetInstance().Uninitialize();
+            WriteSettings(settings);
+            App = new OutlookApplication(version, language, "Alice", "alice@example.com");
+            Array custom = new object[0];
+            Connect.OnConnection(App, ext_ConnectMode.ext_cm_Startup, new AddInInstance(), ref custom);
+            Connect.OnStartupComplete(ref custom);
+        }
+
+        /// <summary>A fresh per-user folder, with these settings when not null.</summary>
+        public static void WriteSettings(IDictionary<string, string> settings)
+        {
             // The install step (installPath in the registry) comes with the server fixture.
             OciServer.Server server = ServerFixture.Server;
-            OCICommandHandler.GetInstance().Uninitialize();
             if (Directory.Exists(UserFolder))
             {
                 Directory.Delete(UserFolder, true);
@@ -48,10 +58,6 @@ namespace LorraLin.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(UserSettingsFile));
                 File.WriteAllLines(UserSettingsFile, props.Select(p => p.Key + "=" + p.Value));
             }
-            App = new OutlookApplication(version, language, "Alice", "alice@example.com");
-            Array custom = new object[0];
-            Connect.OnConnection(App, ext_ConnectMode.ext_cm_Startup, new AddInInstance(), ref custom);
-            Connect.OnStartupComplete(ref custom);
         }
 
         /// <summary>Settings of alice, who has configured the add-in for the server stand-in.</summary>

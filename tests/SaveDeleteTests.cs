@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Microsoft.Office.Interop.Outlook;
 using OutlookStandIn;
@@ -210,6 +212,51 @@ namespace LorraLin.Tests
 
                 Assert.Null(ServerFixture.Server.FindConference(made.BridgeId, made.ConferenceId));
                 Assert.Empty(session.App.Calendar.FolderItems.Cast<object>());
+            }
+        }
+
+        // Dragged in the calendar view, no window open: the host program stands in for Outlook, whose
+        // product version CalendarFolderEventHandler reads (the test runner's is no Outlook's).
+        [Fact]
+        public void MovingInTheCalendarViewModifiesTheConferenceOrGivesTheOccurrenceItsOwn()
+        {
+            Dictionary<string, string> settings = AddinSession.Alice();
+            settings["using.msoffice.word"] = "false";
+            AddinSession.WriteSettings(settings);
+            string create = "menu\nmenu ConferencesMenu\nclick CreateConferenceButton\npress OK\npress OK\nclose save\n";
+            string output = RunHost("new\nset subject Moved review\nset start 2030-04-02 10:00\n" + create + "move to 2030-04-02 15:00\npress OK\n"
+                + "new\nset subject Moved stand-up\nset start 2030-04-02 09:00\nrecur daily 1 5\n" + create + "move 2030-04-04 to 2030-04-04 13:00\npress OK\n");
+
+            List<OciServer.Conference> review = ServerFixture.Server.GetConferences().Where(c => c.Title == "Moved review").ToList();
+            Assert.True(review.Count == 1, output);
+            Assert.Equal(new DateTime(2030, 4, 2, 15, 0, 0).ToUniversalTime(), ((MeetMeConferencingConferenceScheduleScheduleOneTime)review[0].Schedule.Item).startTime.ToUniversalTime());
+
+            OciServer.Conference exception = ServerFixture.Server.GetConferences().SingleOrDefault(c => c.Title == "Moved stand-up" && c.Type == "One Time");
+            Assert.True(exception != null, output);
+            Assert.Equal(new DateTime(2030, 4, 4, 13, 0, 0).ToUniversalTime(), ((MeetMeConferencingConferenceScheduleScheduleOneTime)exception.Schedule.Item).startTime.ToUniversalTime());
+            OciServer.Conference series = ServerFixture.Server.GetConferences().Single(c => c.Title == "Moved stand-up" && c.Type == "Recurring Daily");
+            Tuple<string, string, string[]> record = Records().Single();
+            Assert.Equal(series.ConferenceId, record.Item1);
+            Assert.Equal(new[] { exception.ConferenceId }, record.Item3);
+        }
+
+        /// <summary>The Outlook stand-in's host with the add-in loaded, given typed commands; returns what it printed.</summary>
+        private static string RunHost(string commands)
+        {
+            string host = Path.Combine(Path.GetDirectoryName(typeof(SaveDeleteTests).Assembly.Location), "OutlookHost.exe");
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + host + "\"") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
+            using (Process process = Process.Start(start))
+            {
+                process.StandardInput.Write(commands + "quit\n");
+                process.StandardInput.Close();
+                Task<string> output = process.StandardOutput.ReadToEndAsync();
+                bool ended = process.WaitForExit(60000);
+                if (!ended)
+                {
+                    process.Kill();
+                }
+                Assert.True(ended, output.Result);
+                return output.Result;
             }
         }
 

@@ -69,6 +69,7 @@ occurrence <date>            open the occurrence of the current series on that d
 set subject|location|start|end|duration|body|allday <value>   edit the current item (body: \n for new lines)
 recur daily|weekly|monthly|monthnth|yearly|yearnth [<interval>] [<count>|noend|until <date>]
       [days mon,wed] [day <n>] [nth <n>] [month <n>]   set the recurrence;  recur none
+move [<date>] to <start>     drag the current item (or the current series' occurrence on that day) in the calendar view
 save | close [save|discard] | delete | paste   (paste: copy the current item into the calendar)
 list | show                  calendar items | the current item, its body and user properties
 ribbon | menu [<id>] | click <id>   the ribbon of the active window, a menu's content, a button
@@ -176,7 +177,7 @@ wait <seconds> | help | quit";
         private void Execute(string command, string arg)
         {
             // As in Outlook, a modal window takes all input until it is answered.
-            if (Windows().Any(f => f.Modal && f.DialogResult == DialogResult.None) && !new[] { "dialog", "press", "type", "help", "quit" }.Contains(command))
+            if (Windows().Any(Waiting) && !new[] { "dialog", "press", "type", "help", "quit" }.Contains(command))
             {
                 Print("a dialog is open: answer it first (dialog, press, type)");
                 return;
@@ -188,6 +189,7 @@ wait <seconds> | help | quit";
                 case "occurrence": OpenOccurrence(arg); break;
                 case "set": Set(arg); break;
                 case "recur": Recur(arg); break;
+                case "move": Move(arg); break;
                 case "save":
                     Item().Save();
                     Print(Item().Saved ? "saved" : "the save was cancelled");
@@ -281,13 +283,30 @@ wait <seconds> | help | quit";
 
         private void OpenOccurrence(string arg)
         {
+            OpenWindow(Occurrence(arg));
+        }
+
+        // The current series' occurrence on that day (or at that time).
+        private Appointment Occurrence(string arg)
+        {
             Appointment series = Item().Parent as Appointment ?? Item();
             if (series.RecurrenceState != OlRecurrenceState.olApptMaster)
                 throw new InvalidOperationException("the current item is not a series");
             DateTime start = Date(arg);
             if (!arg.Contains(":"))
                 start = start.Date + series.Start.TimeOfDay;
-            OpenWindow((Appointment)series.GetRecurrencePattern().GetOccurrence(start));
+            return (Appointment)series.GetRecurrencePattern().GetOccurrence(start);
+        }
+
+        // move [<date>] to <start>: the user drags the item in the calendar view, no window open.
+        private void Move(string arg)
+        {
+            int to = (" " + arg).IndexOf(" to ");
+            if (to < 0)
+                throw new ArgumentException("move [<date>] to <start>");
+            Appointment item = to == 0 ? Item() : Occurrence(arg.Substring(0, to - 1).Trim());
+            m_App.MainExplorer.Drag(item, Date(arg.Substring(to + 3).Trim()));
+            Print("moved: " + Summary(item));
         }
 
         private void Set(string arg)
@@ -645,14 +664,32 @@ wait <seconds> | help | quit";
             List<Form> windows = Windows();
             m_Shown.RemoveWhere(f => !windows.Contains(f));
             foreach (Form form in windows.Where(f => m_Shown.Add(f)))
+            {
                 Print(Describe(form));
-            return windows.Any(f => f.Modal && f.DialogResult == DialogResult.None);
+                // A form shown again (a dialog that refused its entry) is announced again.
+                form.VisibleChanged -= Reshown;
+                form.VisibleChanged += Reshown;
+            }
+            return windows.Any(Waiting);
+        }
+
+        private void Reshown(object sender, EventArgs e)
+        {
+            if (((Form)sender).Visible)
+                m_Shown.Remove((Form)sender);
+        }
+
+        // A modal window waits for the user until it closes. Mono's ShowDialog keeps the
+        // DialogResult of the form's last showing, so its modal loop's own flag tells.
+        private static bool Waiting(Form form)
+        {
+            return form.Modal && !(bool)typeof(Form).GetField("closing", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
         private static Form TopWindow()
         {
             List<Form> windows = Windows();
-            Form form = windows.LastOrDefault(f => f.Modal && f.DialogResult == DialogResult.None) ?? windows.LastOrDefault();
+            Form form = windows.LastOrDefault(Waiting) ?? windows.LastOrDefault();
             if (form == null)
                 throw new InvalidOperationException("no window is open");
             return form;

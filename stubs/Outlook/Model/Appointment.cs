@@ -294,6 +294,11 @@ namespace OutlookStandIn
         private void Changed(params string[] names)
         {
             m_Dirty = true;
+            RaisePropertyChange(names);
+        }
+
+        internal void RaisePropertyChange(params string[] names)
+        {
             if (PropertyChange == null)
                 return;
             foreach (string name in names)

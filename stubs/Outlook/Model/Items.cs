@@ -231,6 +231,21 @@ namespace OutlookStandIn
             m_Selection = new ItemSelection(items);
         }
 
+        /// <summary>
+        /// The user drags the item in the calendar view to a new start (its duration kept), with no
+        /// window open: it is selected, it moves, and it is saved. Outlook keeps an occurrence's
+        /// changes in its series, so the series raises PropertyChange for the move too.
+        /// </summary>
+        public void Drag(Appointment item, DateTime start)
+        {
+            Select(item);
+            item.Start = start;
+            Appointment series = item.Parent as Appointment;
+            if (series != null)
+                series.RaisePropertyChange("Start", "StartInStartTimeZone", "End");
+            item.Save();
+        }
+
         /// <summary>The user switches the view to another folder; returns false when an add-in cancels.</summary>
         public bool SwitchFolder(MAPIFolder folder)
         {
