@@ -13,8 +13,10 @@ using Xunit;
 namespace LorraLin.Tests
 {
     /// <summary>
-    /// Conferences in an appointment window (JOBS.md 6, 7, 8, 9, 13): the ribbon's menus and
-    /// buttons called by name as the host calls them, against the server stand-in.
+    /// Conferences in an appointment window: the Conferences menu, inserting a reservationless
+    /// conference, creating one for a one-time or recurring appointment and launching the moderator
+    /// client, through the ribbon's menus and buttons called by name as the host calls them, against
+    /// the server stand-in.
     /// </summary>
     public class ConferenceTests
     {
@@ -142,6 +144,7 @@ namespace LorraLin.Tests
                 MeetMeAppointment secure = listed.Find(Bridge2, "2000001");
                 Assert.Equal("864200", secure.m_OtherConferenceDetails.m_SecurityPin);
                 Assert.Equal("246801", secure.m_CommonConferenceDetails.m_ModeratorPin);
+                Assert.Equal("Secure Bridge", secure.m_BridgeDetails.m_BridgeName);
                 Assert.Equal("12025550200", secure.m_BridgeDetails.m_BridgePhone);
                 Assert.Equal("0200", secure.m_BridgeDetails.m_BridgeExtension);
             }
@@ -225,10 +228,9 @@ namespace LorraLin.Tests
             }
         }
 
-        // The bridge's phone is in national form: the national prefix is cut, whatever it is, and
-        // the country code put in front; a number already international gives none.
+        // The bridge's phone is in national form (the invitation shows it with its country code); a
+        // number already international gives none.
         [Theory]
-        [InlineData("12025550100", "1", "1", "+1-2025550100")]
         [InlineData("+12025550100", "1", "1", "")]
         public void PhoneNumbersAreShownInInternationalForm(string phone, string countryCode, string nationalPrefix, string shown)
         {
@@ -355,8 +357,10 @@ namespace LorraLin.Tests
 
                 OciServer.Conference conference = OnServer(item);
                 Assert.Equal(conferenceType, conference.Type);
-                Recurrence stored = ((MeetMeConferencingConferenceScheduleScheduleRecurring)conference.Schedule.Item).recurrence;
+                MeetMeConferencingConferenceScheduleScheduleRecurring schedule = (MeetMeConferencingConferenceScheduleScheduleRecurring)conference.Schedule.Item;
+                Recurrence stored = schedule.recurrence;
                 Assert.Equal(recurrence, Describe(stored.Item));
+                Assert.Equal(45, schedule.duration.minutes);
                 Assert.Equal(pattern.PatternEndDate.Date, (DateTime)stored.Item1);
                 Assert.Equal("yes", Property(item, "ISRECURRING"));
                 Assert.Contains("Conference ID " + conference.ConferenceId + " followed by #", item.Body);

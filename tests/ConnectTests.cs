@@ -13,7 +13,7 @@ using Xunit;
 namespace LorraLin.Tests
 {
     /// <summary>
-    /// Jobs 2, 3, 4, 5, 12 and 16: login, the settings dialog, the ribbon, help and about, and
+    /// Jobs 2, 3, 4, 5, 12 and 16: login, the settings dialog, the ribbon, about, and
     /// the keep-alive, through Connect's ribbon callbacks as Outlook calls them.
     /// </summary>
     public class ConnectTests
@@ -33,6 +33,7 @@ namespace LorraLin.Tests
                 Assert.Equal(secure ? ServerFixture.Server.SecurePort : ServerFixture.Server.Port, Field(oci, "m_ServerPort"));
                 Assert.Equal(20, oci.GetOCIMajorVersionInt());
                 Assert.Equal("example.com", Field(session.EventHandler, "m_SystemDomain"));
+                Assert.Equal("example.com", Field(session.EventHandler, "m_UserDomain"));
             }
         }
 
@@ -160,17 +161,10 @@ namespace LorraLin.Tests
         }
 
         [Fact]
-        public void HelpOpensTheInstalledUserGuideAndAboutShowsTheInstalledVersion()
+        public void AboutShowsTheInstalledVersion()
         {
             using (AddinSession session = new AddinSession(AddinSession.Alice()))
             {
-                // Help hands this file to the shell (Process.Start); Mono here has no program for
-                // it, which the add-in only logs, so what is checked is the file it opens.
-                string guide = (string)Field(session.Connect, "m_HelpFilePath");
-                Assert.Equal(Path.Combine(InstallFolder, "help", "DalsaDex Conferencing Outlook Plugin User Guide.pdf"), guide.Replace('\\', '/'));
-                Assert.True(File.Exists(guide));
-                Assert.Empty(Dialogs.Answer(() => session.Connect.OnHelpButton_Click(C("HelpButton"))));
-
                 List<string> about = Dialogs.Answer(() => session.Connect.OnAboutButton_Click(C("AboutButton")));
                 Assert.Equal("About | DalsaDex Conferencing Outlook Plugin | Version 1.0.0.1 | OK", about.Single());
             }

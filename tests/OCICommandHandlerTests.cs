@@ -75,40 +75,6 @@ namespace LorraLin.Tests
         }
 
         [Fact]
-        public void InitializeConnects()
-        {
-            m_Handler.Uninitialize();
-
-            Assert.True(m_Handler.Initialize("127.0.0.1", ServerFixture.Server.Port, m_EventHandler, false));
-            Assert.True(m_Handler.IsConnected());
-            Assert.False(m_Handler.IsLoggedIn());
-        }
-
-        [Fact]
-        public void LoginGetsDomainsAndServerVersion()
-        {
-            ServerFixture.Server.Version = "20.0";
-            m_Handler.Uninitialize();
-            Assert.True(m_Handler.Initialize("127.0.0.1", ServerFixture.Server.Port, m_EventHandler, false));
-            string userDomain = "";
-            string systemDomain = "";
-
-            Assert.True(m_Handler.Login("alice", "alice123", ref userDomain, ref systemDomain));
-            Assert.Equal("example.com", userDomain);
-            Assert.Equal("example.com", systemDomain);
-            Assert.Equal("20", m_Handler.GetOCIMajorVersion());
-            Assert.True(m_Handler.IsLoggedIn());
-        }
-
-        [Fact]
-        public void WrongPasswordGivesTheServersError()
-        {
-            Assert.False(Login("wrong"));
-            Assert.Equal("[Error 4962] Invalid password", m_Handler.GetLastError());
-            Assert.False(m_Handler.IsLoggedIn());
-        }
-
-        [Fact]
         public void GetUserBridgeListListsTheUsersBridges()
         {
             Assert.True(Login());
@@ -123,33 +89,6 @@ namespace LorraLin.Tests
         }
 
         [Fact]
-        public void GetReservationlessActiveConferencesKeepsActiveReservationlessOnly()
-        {
-            Assert.True(Login());
-            ReservationlessConferences conferences;
-
-            Assert.True(m_Handler.GetReservationlessActiveConferences(out conferences, true));
-            // 1000002 is inactive, 1000003 is bob's, the others added by tests are scheduled.
-            Assert.Equal(2, conferences.GetCount());
-            Assert.Equal("Alice's Meeting Room", conferences.Find(Bridge1, "1000001").m_CommonConferenceDetails.m_ConferenceTitle);
-            Assert.Equal("Secure Bridge", conferences.Find(Bridge2, "2000001").m_BridgeDetails.m_BridgeName);
-        }
-
-        [Fact]
-        public void GetReservationlessConferenceDetailsReadsPinsAndAccountCode()
-        {
-            Assert.True(Login());
-            MeetMeAppointment appt = Key(Bridge2, "2000001");
-
-            Assert.True(m_Handler.GetReservationlessConferenceDetails(ref appt, true));
-            Assert.Equal("246801", appt.m_CommonConferenceDetails.m_ModeratorPin);
-            Assert.Equal("4711", appt.m_CommonConferenceDetails.m_AccountCode);
-            Assert.Equal("Alice's Secure Room", appt.m_CommonConferenceDetails.m_ConferenceTitle);
-            Assert.True(appt.m_OtherConferenceDetails.m_SecurityPinRequired);
-            Assert.Equal("864200", appt.m_OtherConferenceDetails.m_SecurityPin);
-        }
-
-        [Fact]
         public void GetBridgeDetailsReadsTheBridgeProfile()
         {
             Assert.True(Login());
@@ -161,75 +100,6 @@ namespace LorraLin.Tests
             Assert.Equal("1", appt.m_BridgeDetails.m_NationalPrefix);
             Assert.Equal("10", appt.m_BridgeDetails.m_NumPorts);
             Assert.Equal(4, appt.m_BridgeDetails.m_SecurityPinLength);
-        }
-
-        [Fact]
-        public void AddConferenceOneTimeCreatesItOnTheServer()
-        {
-            Assert.True(Login());
-            MeetMeAppointment appt = NewConference(Bridge1, "Quarterly review", 60, false);
-
-            OciServer.Conference conference = AddOneTime(appt);
-            Assert.Equal("One Time", conference.Type);
-            Assert.Equal("Quarterly review", conference.Title);
-            Assert.Equal(UserId, conference.Owner);
-            Assert.Equal(5, conference.EstimatedParticipants);
-            Assert.Equal(conference.ModeratorPin, appt.m_CommonConferenceDetails.m_ModeratorPin);
-            MeetMeConferencingConferenceScheduleScheduleOneTime schedule = Assert.IsType<MeetMeConferencingConferenceScheduleScheduleOneTime>(conference.Schedule.Item);
-            Assert.Equal(appt.m_OtherConferenceDetails.m_ConferenceDateTime, schedule.startTime.ToUniversalTime());
-        }
-
-        [Fact]
-        public void AddConferenceRecurringSendsTheWeeklyPattern()
-        {
-            Assert.True(Login());
-            MeetMeAppointment appt = NewConference(Bridge1, "Stand-up", 30, false);
-            appt.m_CommonConferenceDetails.m_Type = "Recurring Weekly";
-            DateTime endDate = new DateTime(2030, 12, 31);
-
-            // Monday and Wednesday (olMonday = 2, olWednesday = 8), every week, until the end date.
-            Assert.True(m_Handler.AddConference(ref appt, BWConferenceRecurrenceType.recurWeekly, 1, endDate, 2 | 8, -1, -1, -1, false), m_Handler.GetLastError());
-            OciServer.Conference conference = OnServer(appt);
-            Assert.Equal("Recurring Weekly", conference.Type);
-            MeetMeConferencingConferenceScheduleScheduleRecurring schedule = Assert.IsType<MeetMeConferencingConferenceScheduleScheduleRecurring>(conference.Schedule.Item);
-            RecurrenceRecurWeekly weekly = Assert.IsType<RecurrenceRecurWeekly>(schedule.recurrence.Item);
-            Assert.Equal(1, weekly.recurInterval);
-            Assert.True(weekly.monday && weekly.wednesday);
-            Assert.False(weekly.sunday || weekly.tuesday || weekly.thursday || weekly.friday || weekly.saturday);
-            Assert.Equal(endDate, ((DateTime)schedule.recurrence.Item1).Date);
-            Assert.Equal(30, schedule.duration.minutes);
-        }
-
-        [Fact]
-        public void ModifyConferenceChangesTitleScheduleAndSecurityPin()
-        {
-            Assert.True(Login());
-            MeetMeAppointment appt = NewConference(Bridge1, "Planning", 60, false);
-            OciServer.Conference conference = AddOneTime(appt);
-
-            appt.m_CommonConferenceDetails.m_ConferenceTitle = "Planning (moved)";
-            appt.m_OtherConferenceDetails.m_ConferenceDateTime = new DateTime(2030, 5, 7, 14, 0, 0, DateTimeKind.Utc);
-            appt.m_OtherConferenceDetails.m_Duration = 90;
-            appt.m_OtherConferenceDetails.m_SecurityPinRequired = true;
-            Assert.True(m_Handler.ModifyConference(ref appt, UserId, BWConferenceRecurrenceType.recurNone, 0, DateTime.MinValue, -1, -1, -1, -1, false, false), m_Handler.GetLastError());
-
-            Assert.Equal("Planning (moved)", conference.Title);
-            MeetMeConferencingConferenceScheduleScheduleOneTime schedule = Assert.IsType<MeetMeConferencingConferenceScheduleScheduleOneTime>(conference.Schedule.Item);
-            Assert.Equal(appt.m_OtherConferenceDetails.m_ConferenceDateTime, schedule.startTime.ToUniversalTime());
-            Assert.Equal(1, schedule.duration.hours);
-            Assert.Equal(30, schedule.duration.minutes);
-            Assert.True(conference.RequireSecurityPin);
-        }
-
-        [Fact]
-        public void DeleteConferenceRemovesItFromTheServer()
-        {
-            Assert.True(Login());
-            MeetMeAppointment appt = NewConference(Bridge1, "To be cancelled", 30, false);
-            AddOneTime(appt);
-
-            Assert.True(m_Handler.DeleteConference(Bridge1, appt.m_CommonConferenceDetails.m_ConferenceId));
-            Assert.Null(ServerFixture.Server.FindConference(Bridge1, appt.m_CommonConferenceDetails.m_ConferenceId));
         }
 
         [Fact]
