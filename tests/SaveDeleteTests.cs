@@ -227,14 +227,15 @@ namespace LorraLin.Tests
             string output = RunHost("new\nset subject Moved review\nset start 2030-04-02 10:00\n" + create + "move to 2030-04-02 15:00\npress OK\n"
                 + "new\nset subject Moved stand-up\nset start 2030-04-02 09:00\nrecur daily 1 5\n" + create + "move 2030-04-04 to 2030-04-04 13:00\npress OK\n");
 
-            List<OciServer.Conference> review = ServerFixture.Server.GetConferences().Where(c => c.Title == "Moved review").ToList();
+            List<OciServer.Conference> conferences = ServerFixture.Server.GetConferences();
+            List<OciServer.Conference> review = conferences.Where(c => c.Title == "Moved review").ToList();
             Assert.True(review.Count == 1, output);
             Assert.Equal(new DateTime(2030, 4, 2, 15, 0, 0).ToUniversalTime(), ((MeetMeConferencingConferenceScheduleScheduleOneTime)review[0].Schedule.Item).startTime.ToUniversalTime());
 
-            OciServer.Conference exception = ServerFixture.Server.GetConferences().SingleOrDefault(c => c.Title == "Moved stand-up" && c.Type == "One Time");
+            OciServer.Conference exception = conferences.SingleOrDefault(c => c.Title == "Moved stand-up" && c.Type == "One Time");
             Assert.True(exception != null, output);
             Assert.Equal(new DateTime(2030, 4, 4, 13, 0, 0).ToUniversalTime(), ((MeetMeConferencingConferenceScheduleScheduleOneTime)exception.Schedule.Item).startTime.ToUniversalTime());
-            OciServer.Conference series = ServerFixture.Server.GetConferences().Single(c => c.Title == "Moved stand-up" && c.Type == "Recurring Daily");
+            OciServer.Conference series = conferences.Single(c => c.Title == "Moved stand-up" && c.Type == "Recurring Daily");
             Tuple<string, string, string[]> record = Records().Single();
             Assert.Equal(series.ConferenceId, record.Item1);
             Assert.Equal(new[] { exception.ConferenceId }, record.Item3);

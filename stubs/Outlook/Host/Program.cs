@@ -186,7 +186,7 @@ wait <seconds> | help | quit";
             {
                 case "new": OpenWindow(m_App.CreateAppointment()); break;
                 case "open": Open(arg); break;
-                case "occurrence": OpenOccurrence(arg); break;
+                case "occurrence": OpenWindow(Occurrence(arg)); break;
                 case "set": Set(arg); break;
                 case "recur": Recur(arg); break;
                 case "move": Move(arg); break;
@@ -281,11 +281,6 @@ wait <seconds> | help | quit";
             OpenWindow(items[n - 1]);
         }
 
-        private void OpenOccurrence(string arg)
-        {
-            OpenWindow(Occurrence(arg));
-        }
-
         // The current series' occurrence on that day (or at that time).
         private Appointment Occurrence(string arg)
         {
@@ -301,11 +296,11 @@ wait <seconds> | help | quit";
         // move [<date>] to <start>: the user drags the item in the calendar view, no window open.
         private void Move(string arg)
         {
-            int to = (" " + arg).IndexOf(" to ");
-            if (to < 0)
+            string[] parts = (" " + arg).Split(new[] { " to " }, 2, StringSplitOptions.None);
+            if (parts.Length < 2)
                 throw new ArgumentException("move [<date>] to <start>");
-            Appointment item = to == 0 ? Item() : Occurrence(arg.Substring(0, to - 1).Trim());
-            m_App.MainExplorer.Drag(item, Date(arg.Substring(to + 3).Trim()));
+            Appointment item = parts[0].Trim().Length == 0 ? Item() : Occurrence(parts[0].Trim());
+            m_App.MainExplorer.Drag(item, Date(parts[1].Trim()));
             Print("moved: " + Summary(item));
         }
 
