@@ -421,6 +421,8 @@ namespace LorraLin.Tests
                 LorraLin.WebBrowser window = System.Windows.Forms.Application.OpenForms.OfType<LorraLin.WebBrowser>().Single();
                 window.Close();
                 Assert.Equal(tokens + 1, Tokens());
+                // The request allows no SSL 3.0, for any later request of the process either.
+                Assert.Equal((System.Net.SecurityProtocolType)0, System.Net.ServicePointManager.SecurityProtocol & System.Net.SecurityProtocolType.Ssl3);
             }
         }
     }

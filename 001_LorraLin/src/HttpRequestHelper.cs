@@ -57,7 +57,7 @@ namespace LorraLin
                 System.Net.ServicePointManager.ServerCertificateValidationCallback +=
                  (se, cert, chain, sslerror) =>
                  {return sslerror == SslPolicyErrors.None;};
-                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
+                System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                 HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(RequestUri); 
                 
                 SetCredentials(userId, password, ref webRequest, ref RequestUri);
@@ -83,12 +83,14 @@ namespace LorraLin
                     log.LogEvent("HttpRequestHelper::GetWebUrl", "Got 302 Moved Temporarily: Now new url is:", url, LogType.log_debug);
                     redirectUri = new Uri(url);
                     log.LogEvent("HttpRequestHelper::GetWebUrl", "Created updated Uri in case of 302 ", url, LogType.log_debug);
+                    httpResponse.Close();
                     return GetWebUrl(redirectUri, userId, password,bridgeId, conferneceId, ref webUrl);
                 }
 
                 if ((int)status < 200 || (int)status > 299)
                 {
                     log.LogEvent("HttpRequestHelper::GetWebUrl", "HttpResponse is an error", "Status Code: " + status.ToString(), LogType.log_error);
+                    httpResponse.Close();
                     return status;
                 }
 
@@ -117,6 +119,10 @@ namespace LorraLin
             }
             catch (WebException we)
             {
+                if (we.Response != null)
+                {
+                    we.Response.Close();
+                }
                 if (we.Status == WebExceptionStatus.Timeout)
                 {
                     log.LogEvent("HttpRequestHelper::GetWebUrl", "Exception occured. Return request timed out", "Request timed out", LogType.log_error);

@@ -298,9 +298,9 @@ namespace LorraLin
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                m_Logger.LogEvent("Toolbar2003::m_LanchModClientButton_Click", "Exception", ex.Message, LogType.log_error);
             }
         }
 

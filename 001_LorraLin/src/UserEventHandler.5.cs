@@ -240,7 +240,7 @@ namespace LorraLin
         /// <summary>
         /// Asks the server for a moderator launch URL for this bridge and conference, then opens it
         /// in the add-in's single browser window. It returns silently when no client URL is
-        /// configured, and all exceptions are swallowed.
+        /// configured, and all exceptions are logged and swallowed.
         /// </summary>
         public void OnLaunchModeratorClient(ref MeetMeAppointment MMAppt)
         {
@@ -315,9 +315,9 @@ namespace LorraLin
                 webB.webBrowser1.Navigate(launchURL);
                 webB.Focus();
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-
+                m_Logger.LogEvent("UserEventHandler::OnLaunchModeratorClient", "Exception", ex.Message, LogType.log_error);
             }
         }
 
