@@ -50,9 +50,10 @@ namespace LorraLin
                             }
                             
                             // Strips one matching pair of outer quotes: "\"abc\"" and "'abc'" both
-                            // become "abc". Mixed quotes such as "\"abc'" are kept as written.
-                            if ((value.StartsWith("\"") && value.EndsWith("\"")) ||
-                                (value.StartsWith("'") && value.EndsWith("'")))
+                            // become "abc". Mixed quotes such as "\"abc'", and a lone quote, are
+                            // kept as written.
+                            if (value.Length > 1 && ((value.StartsWith("\"") && value.EndsWith("\"")) ||
+                                (value.StartsWith("'") && value.EndsWith("'"))))
                             {
                                 value = value.Substring(1, value.Length - 2);
                             }
@@ -116,12 +117,14 @@ namespace LorraLin
                     try
                     {
                         m_MeetMeLogger.LogEvent("ApplicationConfigHelper::CreatePropertiesFile", "Creating file", fileName, LogType.log_debug);
-                        FileStream fs = File.Create(fileName);
-                        UTF8Encoding encoding = new UTF8Encoding();
-                        Byte[] bytes = encoding.GetBytes(strPropertiesString);
-                        fs.Write(bytes, 0, bytes.Length);
-                        fs.Flush();
-                        fs.Close();
+                        using (FileStream fs = File.Create(fileName))
+                        {
+                            UTF8Encoding encoding = new UTF8Encoding();
+                            Byte[] bytes = encoding.GetBytes(strPropertiesString);
+                            fs.Write(bytes, 0, bytes.Length);
+                            fs.Flush();
+                            fs.Close();
+                        }
                         m_MeetMeLogger.LogEvent("ApplicationConfigHelper::CreatePropertiesFile", "Leave", "", LogType.log_debug);
                         return true;
                     }
@@ -198,12 +201,14 @@ namespace LorraLin
                     
                     System.Threading.Thread.Sleep(50);
                     
-                    FileStream fs = File.Create(fileName);
-                    UTF8Encoding encoding = new UTF8Encoding();
-                    Byte[] bytes = encoding.GetBytes(strPropertiesString);
-                    fs.Write(bytes, 0, bytes.Length);
-                    fs.Flush();
-                    fs.Close();
+                    using (FileStream fs = File.Create(fileName))
+                    {
+                        UTF8Encoding encoding = new UTF8Encoding();
+                        Byte[] bytes = encoding.GetBytes(strPropertiesString);
+                        fs.Write(bytes, 0, bytes.Length);
+                        fs.Flush();
+                        fs.Close();
+                    }
                     m_MeetMeLogger.LogEvent("ApplicationConfigHelper::WriteToPropertiesFile", "Leave", "", LogType.log_debug);
                     return true;
                 }

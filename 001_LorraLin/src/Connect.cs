@@ -243,8 +243,7 @@ namespace LorraLin
                 // get the log level from the user preferences and initialize the logger
                 LogType level = LogType.log_debug;
                 // The level string is matched exactly and case-sensitively; an unrecognised value
-                // keeps debug. The computed level is only written to the log text; Initialize
-                // below receives log_debug.
+                // keeps debug. Initialize below sets the logger to the computed level.
                 if ((m_Properties != null) && (m_Properties.ContainsKey("logger.level")))
                 {
                     string levelStr = m_Properties["logger.level"];
@@ -268,7 +267,7 @@ namespace LorraLin
                 }
 
                 m_Logger.LogEvent("Connect::CopyUserConfig", "Set the log level to: " + level.ToString(), "", LogType.log_debug);
-                m_Logger.Initialize(m_LoggerConfigFile, logsdata, LogType.log_debug);
+                m_Logger.Initialize(m_LoggerConfigFile, logsdata, level);
 
                 m_Logger.LogEvent("Connect::CopyUserConfig", "Log Level set to " + level.ToString(), Environment.NewLine, LogType.log_information);
 
@@ -637,6 +636,7 @@ namespace LorraLin
 
 
                     //Chinese
+                    case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDSimplifiedChinese:
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDChineseHongKongSAR:
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDChineseSingapore:
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDChineseMacaoSAR:
@@ -1851,6 +1851,10 @@ namespace LorraLin
                             string sCaption = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", "DalsaDex Conferencing Outlook Plugin");
                             MessageBox.Show("MS Word is not installed in your machine.", sCaption, MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
+                        else
+                        {
+                            WordReg.Close();
+                        }
 
                         m_UserEventHandler.InsertConferenceInvitationText(ref MeetMeApptCopy, strModeratorClientUrl, false, false);
                     }
@@ -1960,11 +1964,13 @@ namespace LorraLin
 
                     try
                     {
-                        // Image.FromFile keeps the file locked while the Image is alive. A missing
-                        // or bad file leaves the icon null and is only logged.
-                        Image im = System.Drawing.Image.FromFile(conferencesImageFile);
-
-                        idispImage = ConvertImage.Convert(im);
+                        // Image.FromFile keeps the file locked while the Image is alive, so it is
+                        // disposed once converted. A missing or bad file leaves the icon null and
+                        // is only logged.
+                        using (Image im = System.Drawing.Image.FromFile(conferencesImageFile))
+                        {
+                            idispImage = ConvertImage.Convert(im);
+                        }
                     }
                     catch (Exception excption)
                     {
@@ -1986,9 +1992,10 @@ namespace LorraLin
 
                     try
                     {
-                        Image im = System.Drawing.Image.FromFile(settingsImageFile);
-
-                        idispImage = ConvertImage.Convert(im);
+                        using (Image im = System.Drawing.Image.FromFile(settingsImageFile))
+                        {
+                            idispImage = ConvertImage.Convert(im);
+                        }
                     }
                     catch (Exception excption)
                     {
@@ -2009,9 +2016,10 @@ namespace LorraLin
 
                     try
                     {
-                        Image im = System.Drawing.Image.FromFile(conferenceImageFile);
-
-                        idispImage = ConvertImage.Convert(im);
+                        using (Image im = System.Drawing.Image.FromFile(conferenceImageFile))
+                        {
+                            idispImage = ConvertImage.Convert(im);
+                        }
                     }
                     catch (Exception excption)
                     {
@@ -2033,9 +2041,10 @@ namespace LorraLin
 
                     try
                     {
-                        Image im = System.Drawing.Image.FromFile(helpImageFile);
-
-                        idispImage = ConvertImage.Convert(im);
+                        using (Image im = System.Drawing.Image.FromFile(helpImageFile))
+                        {
+                            idispImage = ConvertImage.Convert(im);
+                        }
                     }
                     catch (Exception excption)
                     {
@@ -2058,9 +2067,10 @@ namespace LorraLin
                     m_Logger.LogEvent("Connect::MeetMe_GetImage", "About Button", aboutImageFile, LogType.log_debug);
                     try
                     {
-                        Image im = System.Drawing.Image.FromFile(aboutImageFile);
-
-                        idispImage = ConvertImage.Convert(im);
+                        using (Image im = System.Drawing.Image.FromFile(aboutImageFile))
+                        {
+                            idispImage = ConvertImage.Convert(im);
+                        }
                     }
                     catch (Exception excption)
                     {
@@ -2082,9 +2092,10 @@ namespace LorraLin
                     m_Logger.LogEvent("Connect::MeetMe_GetImage", "Moderator Pin", modPinImageFile, LogType.log_debug);
                     try
                     {
-                        Image im = System.Drawing.Image.FromFile(modPinImageFile);
-
-                        idispImage = ConvertImage.Convert(im);
+                        using (Image im = System.Drawing.Image.FromFile(modPinImageFile))
+                        {
+                            idispImage = ConvertImage.Convert(im);
+                        }
                     }
                     catch (Exception excption)
                     {
@@ -2106,9 +2117,10 @@ namespace LorraLin
                     m_Logger.LogEvent("Connect::MeetMe_GetImage", "Launch Moderator Client Button", modImageFile, LogType.log_debug);
                     try
                     {
-                        Image im = System.Drawing.Image.FromFile(modImageFile);
-
-                        idispImage = ConvertImage.Convert(im);
+                        using (Image im = System.Drawing.Image.FromFile(modImageFile))
+                        {
+                            idispImage = ConvertImage.Convert(im);
+                        }
                     }
                     catch (Exception excption)
                     {
@@ -2150,8 +2162,9 @@ namespace LorraLin
 
                 InitializeAddin(iVersion);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                m_Logger.LogEvent("Connect::OnConnection", "Exception", e.Message, LogType.log_error);
             }
 
         }

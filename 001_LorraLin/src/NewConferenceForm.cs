@@ -113,16 +113,15 @@ namespace LorraLin
                 {
                     BridgeNameCombo.Items.Add(s.m_BridgeName);
                 }
+                m_BridgeList = value;
 
                 if (value.Count > 0)
                 {
                     // Clear leaves SelectedIndex at -1, so setting it to 0 raises
-                    // SelectedIndexChanged. That happens before m_BridgeList is assigned below, so
-                    // the handler still sees the previous list (null on first use) and returns
-                    // without prefilling the participant count.
+                    // SelectedIndexChanged. m_BridgeList already holds the new list, so the
+                    // handler finds the first bridge and prefills its participant count.
                     BridgeNameCombo.SelectedIndex = 0;
                 }
-                m_BridgeList = value;
                 BridgeNameCombo.Update();
             }
         }
@@ -676,9 +675,10 @@ namespace LorraLin
             string numPorts =m_BridgeList.Where(s => s.m_BridgeName.ToLower() == this.BridgeNameCombo.Text.ToLower()).
                 Select(s => s.m_NumPorts).FirstOrDefault();
 
-            // "unlimited" is also compared case-insensitively here. Any other port value must
-            // parse as an integer.
-            int participants = (numPorts.ToLower() == "unlimited") ? GetCustomParticipantsCount(UNLIMITED_PORT_COUNT) : GetCustomParticipantsCount(Int32.Parse(numPorts));
+            // "unlimited" is also compared case-insensitively here. A port value that does not
+            // parse as an integer counts as unlimited, as in MaxParticipantsInSelectedBridge.
+            int ports;
+            int participants = (numPorts.ToLower() == "unlimited" || !Int32.TryParse(numPorts, out ports)) ? GetCustomParticipantsCount(UNLIMITED_PORT_COUNT) : GetCustomParticipantsCount(ports);
             // Only a positive count overwrites the box, so -1 (hidden, zero or no value) keeps
             // what the user typed.
             if (participants > 0)

@@ -260,9 +260,6 @@ namespace LorraLin
         /// <summary>
         /// The nested object initializers set fields on the sub-objects the constructor just made,
         /// so those sub-objects are new. The Outlook item itself is shared with the clone.
-        /// m_IsActive, m_allowUniqueIdentifier and m_AccountCode's sibling m_ConferenceDateTime
-        /// aside, fields not named here keep their defaults: m_IsActive goes back to true and
-        /// m_allowUniqueIdentifier to false.
         /// </summary>
         public MeetMeAppointment Clone()
         {
@@ -276,7 +273,8 @@ namespace LorraLin
                                     m_CountryCode = m_BridgeDetails.m_CountryCode,
                                     m_NationalPrefix = m_BridgeDetails.m_NationalPrefix,
                                     m_SecurityPinLength = m_BridgeDetails.m_SecurityPinLength,
-                                    m_NumPorts = m_BridgeDetails.m_NumPorts
+                                    m_NumPorts = m_BridgeDetails.m_NumPorts,
+                                    m_IsActive = m_BridgeDetails.m_IsActive
                     },
 
                  m_CommonConferenceDetails =
@@ -305,7 +303,8 @@ namespace LorraLin
                                     m_MuteOnEntry = m_OtherConferenceDetails.m_MuteOnEntry,
                                     m_NotificationType = m_OtherConferenceDetails.m_NotificationType,
                                     m_SecurityPin = m_OtherConferenceDetails.m_SecurityPin,
-                                    m_SecurityPinRequired = m_OtherConferenceDetails.m_SecurityPinRequired
+                                    m_SecurityPinRequired = m_OtherConferenceDetails.m_SecurityPinRequired,
+                                    m_allowUniqueIdentifier = m_OtherConferenceDetails.m_allowUniqueIdentifier
                                     },
                 m_MeetingLocation = m_MeetingLocation,
                 m_MeetingSubject = m_MeetingSubject

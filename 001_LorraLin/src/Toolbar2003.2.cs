@@ -168,8 +168,11 @@ namespace LorraLin
             // button stays without a picture.
             try
             {
-                System.Drawing.Image img = System.Drawing.Image.FromFile(Path.Combine(m_ImagesFolder, strImageFName));
-                IPictureDisp imgPic = ConvertImage.Convert(img);
+                IPictureDisp imgPic;
+                using (System.Drawing.Image img = System.Drawing.Image.FromFile(Path.Combine(m_ImagesFolder, strImageFName)))
+                {
+                    imgPic = ConvertImage.Convert(img);
+                }
                 if (imgPic != null)
                 {
                     btn.Picture = imgPic;

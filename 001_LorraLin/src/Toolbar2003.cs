@@ -114,8 +114,10 @@ namespace LorraLin
             try
             {
                 m_Logger.LogEvent("Toolbar2003::AddToolbarButtons", "Converting image", strImageFName, LogType.log_debug);
-                System.Drawing.Image img = System.Drawing.Image.FromFile(strImage);
-                imgPic = ConvertImage.Convert(img);
+                using (System.Drawing.Image img = System.Drawing.Image.FromFile(strImage))
+                {
+                    imgPic = ConvertImage.Convert(img);
+                }
             }
             catch (System.Exception ex)
             {
@@ -256,10 +258,8 @@ namespace LorraLin
                 InitializeOCIHandlerAndLogin(false);
             }
 
-            // The indexer throws KeyNotFoundException when the key is absent; the null or empty
-            // check only covers a key that is present with no value. AddToolbarButtons catches and
-            // logs that exception.
-            string strConferencesMenu = m_LanguageProperties["Application.CONFERENCES"];
+            // A missing key, or a key that is present with no value, gives "Conferences".
+            string strConferencesMenu = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.CONFERENCES", "Conferences");
             if (strConferencesMenu == null || strConferencesMenu.Length == 0)
             {
                 strConferencesMenu = "Conferences";
@@ -367,6 +367,10 @@ namespace LorraLin
                             String strCaption = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", MeetMeLocalizationHelper.APPLICATION_NAME);
                             MessageBox.Show("MS Word is not installed in your machine.", strCaption, MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
+                        else
+                        {
+                            key.Close();
+                        }
 
                         m_UserEventHandler.InsertConferenceInvitationText(ref conferenceInfo, strModClientUrl, false, false);
                     }
@@ -451,9 +455,9 @@ namespace LorraLin
                 }
 
             }
-            catch (ArgumentException)
+            catch (ArgumentException ex)
             {
-                m_Logger.LogEvent("Connect::OnNewConference_Clicked", "ex.Message", "If this is due to connection then try login again", LogType.log_debug);
+                m_Logger.LogEvent("Connect::OnNewConference_Clicked", ex.Message, "If this is due to connection then try login again", LogType.log_debug);
 
             }
             catch (System.Exception ex)

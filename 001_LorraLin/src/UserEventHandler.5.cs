@@ -401,7 +401,9 @@ namespace LorraLin
                 }
                 else
                 {
-                    int customEstimatedParticipantsValue = newconfForm.GetCustomParticipantsCount(Int32.Parse(bridgeList[0].m_NumPorts));
+                    // A port count that is not a number counts as unlimited, as in the form.
+                    int ports;
+                    int customEstimatedParticipantsValue = newconfForm.GetCustomParticipantsCount(Int32.TryParse(bridgeList[0].m_NumPorts, out ports) ? ports : 294);
 
                     // means that there is a customized Estimated Participant value
                     if (customEstimatedParticipantsValue > 0)

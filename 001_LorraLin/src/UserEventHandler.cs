@@ -226,9 +226,9 @@ namespace LorraLin
                     ApplicationConfigHelper.WriteToPropertiesFile(UserConfigFile, "connection.secure.host.port", formUserSettings.Port);
                     alteration = true;
                 }
-                // ToString() on a bool never returns null, so this branch always runs. As a
-                // result, useEncryptedConnection is rewritten and alteration is set on every OK.
-                if (formUserSettings.useSecureConnect.ToString() != null)
+                // Compared with the stored text regardless of case, since the file may hold
+                // "true" and the form gives "True".
+                if (String.Compare(useSecureConnect, formUserSettings.useSecureConnect.ToString(), true) != 0)
                 {
                     m_Logger.LogEvent("UserEventHandler::OnUserSettingsClicked", "use secure settings modified", formUserSettings.useSecureConnect.ToString(), LogType.log_debug);
                     ApplicationConfigHelper.WriteToPropertiesFile(UserConfigFile, "useEncryptedConnection", formUserSettings.useSecureConnect.ToString());
@@ -511,6 +511,10 @@ namespace LorraLin
                     {
                         System.Windows.Forms.MessageBox.Show("MS Word is not installed in your machine.", ApplicationName,
                         MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    }
+                    else
+                    {
+                        officeWord.Close();
                     }
                     InsertConferenceInvitationText(ref confApp, ModClientURL, isException, false);
                 }

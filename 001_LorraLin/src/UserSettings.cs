@@ -259,6 +259,7 @@ namespace LorraLin
 
             Graphics graphics = this.CreateGraphics();
             float nDPIY = graphics.DpiY;
+            graphics.Dispose();
             float fScaleY = nDPIY * 100 / BaseDPIY;
             // Multiplies before dividing to limit truncation. At 120 DPI fScaleY is 125, so 20
             // becomes 20*125/100 = 25 and 10 becomes 12.

@@ -18,6 +18,7 @@ namespace Microsoft.Office.Core
         msoLanguageIDSpanish = 1034,
         msoLanguageIDFrench = 1036,
         msoLanguageIDItalian = 1040,
+        msoLanguageIDSimplifiedChinese = 2052,
         msoLanguageIDChineseHongKongSAR = 3076,
         msoLanguageIDSpanishModernSort = 3082,
         msoLanguageIDChineseSingapore = 4100,
