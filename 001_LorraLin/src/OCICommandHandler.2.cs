@@ -2633,6 +2633,8 @@ namespace LorraLin
                 }
 
 
+                m_ReservationlessConferenceResponse.m_CommonConferenceDetails.m_AccountCode = response.accountCode ?? "";
+
                 // Used for improved diagnostics When there is a situation where we are not getting the server assigned moderator
                 // pin from the server
                 m_ReservationlessConferenceResponse.m_CommonConferenceDetails.m_ConferenceTitle = response.title;
@@ -2685,6 +2687,8 @@ namespace LorraLin
                 }
 
 
+                m_ReservationlessConferenceResponse.m_CommonConferenceDetails.m_AccountCode = response.accountCode ?? "";
+
                 // Used for improved diagnostics When there is a situation where we are not getting the server assigned moderator
                 // pin from the server
                 m_ReservationlessConferenceResponse.m_CommonConferenceDetails.m_ConferenceTitle = response.title;
@@ -2726,6 +2730,7 @@ namespace LorraLin
                 }
                 // The legacy response carries no PIN length, so -1 is stored for the length.
                 m_ReservationlessConferenceResponse.m_BridgeDetails.m_SecurityPinLength = -1;
+                m_ReservationlessConferenceResponse.m_CommonConferenceDetails.m_AccountCode = response.accountCode ?? "";
 
                 // Used for improved diagnostics When there is a situation where we are not getting the server assigned moderator
                 // pin from the server
