@@ -37,7 +37,7 @@ namespace LorraLin.Tests
             Connect.OnStartupComplete(ref custom);
         }
 
-        /// <summary>A fresh per-user folder, with these settings when not null.</summary>
+        /// <summary>A fresh per-user folder, with these settings when not null (a null value leaves its key out).</summary>
         public static void WriteSettings(IDictionary<string, string> settings)
         {
             // The install step (installPath in the registry) comes with the server fixture.
@@ -54,6 +54,10 @@ namespace LorraLin.Tests
                 foreach (KeyValuePair<string, string> p in settings)
                 {
                     props[p.Key] = p.Key == "user.password" ? BWEncryptDecrypt.EncryptString(p.Value, "ENCRYPTION_KEY_PLACEHOLDER") : p.Value;
+                    if (p.Value == null)
+                    {
+                        props.Remove(p.Key);
+                    }
                 }
                 Directory.CreateDirectory(Path.GetDirectoryName(UserSettingsFile));
                 File.WriteAllLines(UserSettingsFile, props.Select(p => p.Key + "=" + p.Value));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Microsoft.Office.Interop.Outlook;
@@ -123,6 +124,22 @@ namespace LorraLin.Tests
             return conference;
         }
 
+        /// <summary>Menu Settings...: the moderator client URL typed in, OK pressed.</summary>
+        private static void SetModeratorClientUrl(AddinSession session, AppointmentInspector insp, string url)
+        {
+            Dialogs.Answer(() => session.Connect.OnSettingsButton_Click(new RibbonControl("SettingsButton", null, insp)), form =>
+            {
+                Dialogs.Find<TextBox>(form).Single(t => t.Name == "ModtextBox").Text = url;
+                Dialogs.Press(form, "OK");
+            });
+        }
+
+        private static string CallMeNowLink(string conferenceId, string bridgeId)
+        {
+            return "http://127.0.0.1:" + ServerFixture.Server.HttpPort + "/callmenow/index.jsp?join=" + bridgeId + "*alice*"
+                + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(conferenceId)) + "&country=US&language=en";
+        }
+
         [Fact]
         public void ConferencesMenuListsActiveReservationlessConferencesThenCreate()
         {
@@ -206,9 +223,11 @@ namespace LorraLin.Tests
 
         // The link is the moderator-client URL (properties-escaped colons and the scheme mended),
         // /callmenow/index.jsp, and join=bridge*user*Base64(conference id) with country and
-        // language; disabled, or with no URL, there is no call-me-now block.
+        // language; disabled, or with no URL, there is no call-me-now block, nor in the stored
+        // invitation. Without the disable key it is enabled.
         [Theory]
         [InlineData("127.0.0.1\\:{0}", "false", true)]
+        [InlineData("127.0.0.1:{0}", null, true)]
         [InlineData("http://127.0.0.1:{0}", "true", false)]
         [InlineData("", "false", false)]
         public void TheInvitationCarriesTheCallMeNowLink(string url, string disabled, bool shown)
@@ -225,13 +244,39 @@ namespace LorraLin.Tests
                 Assert.Equal(shown, item.Body.Contains("Call Me Now:"));
                 Assert.Equal(shown, item.Body.Contains(link));
                 Assert.Equal(shown, item.Body.Contains("Request a callback using the following link"));
+                Assert.Equal(shown, Property(item, "MMINVITATION").Contains("Call Me Now: " + link));
+                Assert.DoesNotContain("Call Me Now: <", Property(item, "MMINVITATION"));
             }
         }
 
-        // The bridge's phone is in national form (the invitation shows it with its country code); a
-        // number already international gives none.
+        // The appointment got its conference while no moderator client URL was set; with one set
+        // later, picking a conference adds the call-me-now block with its link (after the security
+        // PIN line when that is added too).
         [Theory]
-        [InlineData("+12025550100", "1", "1", "")]
+        [InlineData("1000001", Bridge1, null)]
+        [InlineData("2000001", Bridge2, "When prompted for the Security PIN, enter 864200 followed by #")]
+        public void ALinkSetLaterJoinsTheInvitationWhenAConferenceIsPicked(string conferenceId, string bridgeId, string pinLine)
+        {
+            using (AddinSession session = new AddinSession(Settings("moderator.client.url", "", "using.msoffice.word", "false")))
+            {
+                Appointment item = NewItem(session, "Weekly sync");
+                AppointmentInspector insp = Open(session, item);
+                Insert(session, insp, "1000001");
+                Assert.DoesNotContain("Call Me Now:", item.Body);
+
+                SetModeratorClientUrl(session, insp, "http://127.0.0.1:" + ServerFixture.Server.HttpPort);
+                Insert(session, insp, conferenceId);
+
+                Assert.Contains("Conference ID " + conferenceId + " followed by #" + (pinLine == null ? "" : "\n\t" + pinLine) + "\n\tRequest a callback using the following link\n\tCall Me Now: " + CallMeNowLink(conferenceId, bridgeId) + "\n", item.Body);
+            }
+        }
+
+        // The bridge's phone is in national form (the invitation shows it with its country code,
+        // its national prefix cut off when it has one); a number already international is kept.
+        [Theory]
+        [InlineData("+12025550100", "1", "1", "+12025550100")]
+        [InlineData("12025550100", "1", "1", "+1-2025550100")]
+        [InlineData("2071234567", "44", "0", "+44-2071234567")]
         public void PhoneNumbersAreShownInInternationalForm(string phone, string countryCode, string nationalPrefix, string shown)
         {
             UserEventHandler handler = new UserEventHandler(new Dictionary<string, string>(), new Dictionary<string, string>(), 16, "US", "en");
@@ -284,6 +329,32 @@ namespace LorraLin.Tests
                 Assert.Equal("12", Property(item, "MMESTIMATEDPARTICIPANTS"));
                 Assert.Equal(conference.ModeratorPin, BWEncryptDecrypt.DecryptString(Property(item, "MMCONFMODKEY"), "ENCRYPTION_KEY_PLACEHOLDER"));
                 Assert.Equal("no", Property(item, "ISRECURRING"));
+            }
+        }
+
+        // Create... again, on a bridge that requires a security PIN, once a moderator client URL is
+        // set: the new conference replaces the first one in the body and on the server, and the
+        // call-me-now block with its link follows the PIN line.
+        [Theory]
+        [InlineData("true")]
+        [InlineData("false")]
+        public void CreatingAnotherConferenceReplacesTheFirst(string useWord)
+        {
+            using (AddinSession session = new AddinSession(Settings("moderator.client.url", "", "using.msoffice.word", useWord)))
+            {
+                Appointment item = NewItem(session, "Budget");
+                AppointmentInspector insp = Open(session, item);
+                Create(session, insp, form => Dialogs.Find<ComboBox>(form).Single().SelectedIndex = 0);
+                OciServer.Conference first = OnServer(item);
+
+                SetModeratorClientUrl(session, insp, "http://127.0.0.1:" + ServerFixture.Server.HttpPort);
+                Create(session, insp, form => Dialogs.Find<ComboBox>(form).Single().SelectedIndex = 1);
+
+                OciServer.Conference second = OnServer(item);
+                Assert.Null(ServerFixture.Server.FindConference(Bridge1, first.ConferenceId));
+                // Word's editor puts the link on its own line.
+                Assert.Matches("Conference ID " + second.ConferenceId + " followed by #\n\tWhen prompted for the Security PIN, enter " + second.SecurityPin
+                    + " followed by #\n?\n\tRequest a callback using the following link\n\tCall Me Now:\\s" + Regex.Escape(CallMeNowLink(second.ConferenceId, Bridge2)), item.Body);
             }
         }
 

@@ -499,8 +499,7 @@ namespace LorraLin
                                 }
                             }
                         }
-                        // This mirrors the block above but anchors on oldSecurityPinTag, which at
-                        // this point holds the PIN just written.
+                        // This mirrors the block above but anchors on the PIN line just written.
                         if (!hostUrlFound && oldurl != null && oldurl != "" && enableCMN != "true")
                         {
                             if(securityPinInserted)
@@ -514,7 +513,7 @@ namespace LorraLin
                                 object documentUrl = oldurl;
                                 foreach (Microsoft.Office.Interop.Word.Paragraph itemParagraph in bodyParagraphs)
                                 {
-                                    if (FindAndExecute(itemParagraph.Range, oldSecurityPinTag))
+                                    if (FindAndExecute(itemParagraph.Range, m_SecurityPinTag.Replace("<SECURITY_PIN>", securityPin)))
                                     {
                                         itemParagraph.Range.InsertAfter(textforCMN);
                                         break;
@@ -921,9 +920,9 @@ namespace LorraLin
                                 }
                             }
                         }
-                        // The PIN line goes after the new dial line. The block is appended here
-                        // without checking whether a PIN line is already present.
-                        if (MMAppt.m_OtherConferenceDetails.m_SecurityPinRequired)
+                        // The PIN line goes after the new dial line, unless the body already has
+                        // it.
+                        if (MMAppt.m_OtherConferenceDetails.m_SecurityPinRequired && !MMAppt.AppointmentItem.Body.Contains(m_SecurityPinTag.Replace("<SECURITY_PIN>", MMAppt.m_OtherConferenceDetails.m_SecurityPin)))
                         {
                             string strSecurityPin = "\t" + m_SecurityPinTag + Environment.NewLine;
                             strSecurityPin = strSecurityPin.Replace("<SECURITY_PIN>", MMAppt.m_OtherConferenceDetails.m_SecurityPin);

@@ -495,7 +495,7 @@ namespace LorraLin
                         if (!oldCallMeNowLink && stringDefault!=null && stringDefault != "" && disable_callmenow_link_flag != "true" && replaceJoinOption == false)
                             {
                                 //Insert the new string before the dial in numbers.
-                                string newStringInsert = "\n\t" + callMeNowOption + "\n\t" + callMeNowLinkTag + "\n";
+                                string newStringInsert = "\n\t" + callMeNowOption + "\n\t" + callMeNowLinkTag + " " + stringDefault + "\n";
                                 System.Object unused = System.Type.Missing;
                                 string newBody = "";
                                 string oldBody = MMAppt.AppointmentItem.Body;
@@ -515,14 +515,15 @@ namespace LorraLin
                             if (replaceJoinOption == true)
                                 {
                                     //Insert the new string before the dial in numbers.
-                                    string newStringInsert = "\n\t" + callMeNowOption + "\n\t" + callMeNowLinkTag + "\n";
+                                    string newStringInsert = "\n\t" + callMeNowOption + "\n\t" + callMeNowLinkTag + " " + stringDefault + "\n";
                                     System.Object unused = System.Type.Missing;
                                     string newBody = "";
                                     string oldBody = MMAppt.AppointmentItem.Body;
 
                                     if (!oldBody.Contains(CONFERENCE_CALL_ME_NOW_LINK_TAG))
                                     {
-                                        newBody = oldBody.Replace(oldSecurityPinTag, oldSecurityPinTag + newStringInsert);
+                                        string securityPinLine = m_SecurityPinTag.Replace("<SECURITY_PIN>", securityPin);
+                                        newBody = oldBody.Replace(securityPinLine, securityPinLine + newStringInsert);
                                         MMAppt.AppointmentItem.Body = newBody;
                                     }
 

@@ -565,7 +565,10 @@ namespace LorraLin
                 m_CallMeNowLinkTag += " <CALL_ME_NOW_LINK>";
                 m_CallMeNowTag = m_CallMeNowOptionTag + "\t" + m_CallMeNowLinkTag;
             }
-            m_CallMeNowTag = m_CallMeNowOptionTag + "\t" + m_CallMeNowLinkTag;
+            else
+            {
+                m_CallMeNowTag = "";
+            }
         }
 
         /// <summary>
@@ -647,8 +650,9 @@ namespace LorraLin
             if (m_Properties.ContainsKey("disable.callmenow.link"))
             {
                 callMeNowDisabled = m_Properties["disable.callmenow.link"];
-                // The call-me-now text is added only when the disable key exists, is not "true",
-                // and a link is set.
+            }
+                // The call-me-now text is added unless the disable key is "true", when a link is
+                // set.
                 if (callMeNowDisabled != "true" && m_CallMeNowLink != null && m_CallMeNowLink.Length > 0)
                 {
                     foreach (Paragraph paragraph in paragraphs)
@@ -692,7 +696,6 @@ namespace LorraLin
                         }
                     }
                 }
-            }
 
             // The PIN is inserted directly after the dial line. It therefore appears above any
             // call-me-now text added earlier.

@@ -121,19 +121,22 @@ namespace LorraLin
                 // of the invitation text.
                 MMAppt.m_ConferenceUserDetails.m_CallMeNowLink = callMelinkString;
 
-                // Only the exact lower-case string "true" hides the link; then the
-                // "<CALL_ME_NOW_LINK>" placeholder stays in the text.
+                // Only the exact lower-case string "true" hides the link; then the call-me-now
+                // tag line is removed from the text.
                 if (disableLink != "true")
                 {
                     Invitation = Invitation.Replace("<CALL_ME_NOW_LINK>", callMelinkString);
+                }
+                else
+                {
+                    Invitation = Invitation.Replace("\t" + m_CallMeNowTag + Environment.NewLine, "");
                 }
 
             }
             else
             {
-                // Relies on the tag having been appended followed by "\r\n", which matches
-                // Environment.NewLine on Windows; otherwise nothing is removed.
-                Invitation = Invitation.Replace(m_CallMeNowTag+"\r\n", ""); // Remove the call me now tag from the invitation
+                // Removes the tag line exactly as it was appended above.
+                Invitation = Invitation.Replace("\t" + m_CallMeNowTag + Environment.NewLine, ""); // Remove the call me now tag from the invitation
             }
             // The stored invitation begins with a blank line ahead of the invitation tag.
             m_Invitation = Environment.NewLine + Invitation;
@@ -144,7 +147,7 @@ namespace LorraLin
 
         private String GetFormattedPhoneNumber(String phoneNumber, String countryCode, String nationalPrefix)
         {
-            String formattedBridgeNumber = "";
+            String formattedBridgeNumber = phoneNumber;
 
             // A missing country code or national prefix is taken from the OCI handler's
             // appointment, each checked on its own.
@@ -166,8 +169,8 @@ namespace LorraLin
 
             if (phoneNumber != null)
             {
-                // Numbers already starting with "+", an empty number or an empty country code give
-                // "" rather than the raw number.
+                // Numbers already starting with "+", an empty number or an empty country code are
+                // kept as they are.
                 if (phoneNumber.Length > 0 && !phoneNumber.StartsWith("+") && countryCode.Length > 0)
                 {
                     // With no national prefix the number is kept whole, so country code "1" and
@@ -178,10 +181,9 @@ namespace LorraLin
                     }
                     else
                     {
-                        // Otherwise the first nationalPrefix.Length characters are cut off
-                        // whatever they are, so code "44", prefix "0" and "02071234567" give
-                        // "+44-2071234567".
-                        formattedBridgeNumber = "+" + countryCode + "-" + phoneNumber.Substring(nationalPrefix.Length);
+                        // Otherwise a leading national prefix is cut off, so code "44", prefix
+                        // "0" and "02071234567" give "+44-2071234567"; "2071234567" stays whole.
+                        formattedBridgeNumber = "+" + countryCode + "-" + (phoneNumber.StartsWith(nationalPrefix) ? phoneNumber.Substring(nationalPrefix.Length) : phoneNumber);
                     }
                 }     
             }
@@ -548,6 +550,7 @@ namespace LorraLin
                 if (fileReader != null)
                 {
                     fileContent = fileReader.ReadToEnd();
+                    fileReader.Close();
                 }
                 else
                 {
