@@ -28,6 +28,8 @@ namespace LorraLin.Tests
         private readonly OCISerializer m_Serializer = new OCISerializer("MeetMe");
         private readonly string m_SessionId = "MeetMe-test-" + DateTime.Now.Ticks;
         private OCSConnection m_Connection;
+        // When set, the reader thread waits in the subscriber until it is signalled.
+        private ManualResetEvent m_Hold;
 
         public BWNetTests()
         {
@@ -58,17 +60,27 @@ namespace LorraLin.Tests
                 m_Received.Add(command);
             }
             m_Arrived.Set();
+            if (m_Hold != null)
+            {
+                m_Hold.WaitOne();
+            }
         }
 
-        private OCICommand Send(OCICommand command)
+        private string Serialize(OCICommand command)
         {
             OCIMessage message = new OCIMessage();
             message.ItemElementName = ItemChoiceType.SessionId;
             message.Item = m_SessionId;
             message.command = new OCICommand[] { command };
             command.echo = command.GetType().Name;
+            return m_Serializer.SerializeToString(message);
+        }
+
+        private OCICommand Send(OCICommand command)
+        {
+            string message = Serialize(command);
             m_Arrived.Reset();
-            Assert.True(m_Connection.SendMessage(m_Serializer.SerializeToString(message)));
+            Assert.True(m_Connection.SendMessage(message));
             Assert.True(m_Arrived.WaitOne(10000), "no response");
             lock (m_Received)
             {
@@ -107,6 +119,17 @@ namespace LorraLin.Tests
         }
 
         [Fact]
+        public void UnreachableServerFailsTheConnect()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            m_Connection = new OCSConnection();
+            Assert.False(m_Connection.Connect("127.0.0.1", port, false));
+        }
+
+        [Fact]
         public void WrongPasswordReachesTheErrorSubscriber()
         {
             m_Connection = new OCSConnection();
@@ -116,13 +139,63 @@ namespace LorraLin.Tests
             Assert.Contains("password", error.summaryEnglish, StringComparison.OrdinalIgnoreCase);
         }
 
+        [Theory]
+        [InlineData("127.0.0.1")]
+        [InlineData("localhost")]
+        public void LoginOverTls(string host)
+        {
+            m_Connection = new OCSConnection();
+            Assert.True(m_Connection.Connect(host, ServerFixture.Server.SecurePort, true));
+
+            Assert.IsType<LoginResponse14sp4>(Login("alice123"));
+        }
+
         [Fact]
-        public void LoginOverTls()
+        public void WritesFromSeveralThreadsOverTlsAllArrive()
         {
             m_Connection = new OCSConnection();
             Assert.True(m_Connection.Connect("127.0.0.1", ServerFixture.Server.SecurePort, true));
+            string request = Serialize(new AuthenticationRequest { userId = "alice" });
+            int sent = 0;
+            List<Thread> threads = new List<Thread>();
+            for (int t = 0; t < 4; t++)
+            {
+                threads.Add(new Thread(() =>
+                {
+                    for (int i = 0; i < 50; i++)
+                    {
+                        if (m_Connection.SendMessage(request))
+                        {
+                            Interlocked.Increment(ref sent);
+                        }
+                    }
+                }));
+            }
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            for (int i = 0; i < 50 && m_Received.Count < 200; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Equal(200, sent);
+            Assert.Equal(200, m_Received.Count);
+        }
 
-            Assert.IsType<LoginResponse14sp4>(Login("alice123"));
+        [Fact]
+        public void WriteOnALostTlsConnectionFails()
+        {
+            m_Connection = new OCSConnection();
+            Assert.True(m_Connection.Connect("127.0.0.1", ServerFixture.Server.SecurePort, true));
+            // The reader thread stays in the subscriber, so only the writes meet the loss.
+            m_Hold = new ManualResetEvent(false);
+            Send(new AuthenticationRequest { userId = "alice" });
+
+            ServerFixture.Server.DropConnections();
+            Thread.Sleep(200);
+            string request = Serialize(new AuthenticationRequest { userId = "alice" });
+            bool sent = m_Connection.SendMessage(request) && m_Connection.SendMessage(request);
+            m_Hold.Set();
+            Assert.False(sent);
         }
 
         [Fact]
@@ -168,6 +241,20 @@ namespace LorraLin.Tests
                 Assert.Equal("12345", ((AuthenticationResponse)m_Received[0]).nonce);
             }
             listener.Stop();
+        }
+
+        [Fact]
+        public void SubscriptionsClearedAreNotCalledAfterANewSubscription()
+        {
+            OciMessageDelegateTable table = new OciMessageDelegateTable();
+            int cleared = 0, current = 0;
+            table.ErrorResponseSubscription(c => cleared++);
+            table.ClearAllSubscriptions();
+            table.ErrorResponseSubscription(c => current++);
+
+            table.ProcessMessage(new ErrorResponse());
+            Assert.Equal(0, cleared);
+            Assert.Equal(1, current);
         }
     }
 }

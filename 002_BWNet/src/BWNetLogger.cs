@@ -13,7 +13,7 @@ namespace BWNet
         /// LOG_FILE_LOCATION are placeholders replaced by Initialize; the appender rolls by size,
         /// keeping up to 3 backups of 10MB each.
         /// </summary>
-        private static String sLogerConfig = @"<?xml version=""1.0"" encoding=""utf-8"" ?><configuration> <configSections> <section name=""log4net"" type=""log4net.Config.Log4NetConfigurationSectionHandler,Log4net""/></configSections>  <log4net> <root> <level value=""LOG_LEVEL"" /> <appender-ref ref=""LogFileAppender"" /> </root><appender name=""LogFileAppender"" type=""log4net.Appender.RollingFileAppender"" ><param name=""File"" value=""LOG_FILE_LOCATION"" /> <param name=""AppendToFile"" value=""true"" /> <rollingStyle value=""Size"" /><maxSizeRollBackups value=""3"" />  <maximumFileSize value=""10MB"" />  <staticLogFileName value=""true"" /> <layout type=""log4net.Layout.PatternLayout""><param name=""ConversionPattern"" value=""%-5p%d{yyyy-MM-dd hh:mm:ss} %m%n"" /> </layout> </appender> </log4net> </configuration>";
+        private static String sLogerConfig = @"<?xml version=""1.0"" encoding=""utf-8"" ?><configuration> <configSections> <section name=""log4net"" type=""log4net.Config.Log4NetConfigurationSectionHandler,Log4net""/></configSections>  <log4net> <root> <level value=""LOG_LEVEL"" /> <appender-ref ref=""LogFileAppender"" /> </root><appender name=""LogFileAppender"" type=""log4net.Appender.RollingFileAppender"" ><param name=""File"" value=""LOG_FILE_LOCATION"" /> <param name=""AppendToFile"" value=""true"" /> <rollingStyle value=""Size"" /><maxSizeRollBackups value=""3"" />  <maximumFileSize value=""10MB"" />  <staticLogFileName value=""true"" /> <layout type=""log4net.Layout.PatternLayout""><param name=""ConversionPattern"" value=""%-5p%d{yyyy-MM-dd HH:mm:ss} %m%n"" /> </layout> </appender> </log4net> </configuration>";
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger("LorraLin");
         private static BWNetLogger m_This = null;
         private static bool m_bInitialized = false;
@@ -45,7 +45,9 @@ namespace BWNet
                 // view.
                 if (regKey == null)
                     regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\DorlaVex\\DalsaDex Conferencing Outlook Plugin"));
-                string str = (string)(regKey.GetValue("installPath", (object)@"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin"));
+                string str = (string)(regKey != null ? regKey.GetValue("installPath", (object)@"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin") : @"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin");
+                if (regKey != null)
+                    regKey.Close();
                 
                 string installPath = Path.Combine(str, @"resources\conf\logger.config");
 
@@ -86,6 +88,8 @@ namespace BWNet
                     logerConfigLine = strmRdr.ReadToEnd();
                 else
                     logerConfigLine = sLogerConfig;
+                if (strmRdr != null)
+                    strmRdr.Close();
 
                 switch (logType)
                 {

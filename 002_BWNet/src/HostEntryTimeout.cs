@@ -38,6 +38,7 @@ namespace BWNet
                 {
                     m_Logger.LogEvent("OCSConnection::GetHostEntry()", "", "", LogType.log_information);
                     _getHostEntryFinished.Reset();
+                    HostEntry = null;
                     Dns.BeginGetHostEntry(this._hostName, GetHostEntryCallback, null);
                     m_Logger.LogEvent("OCSConnection::GetHostEntry()", "begin", "", LogType.log_information);
                     _getHostEntryFinished.WaitOne(TimeSpan.FromSeconds(10));
@@ -68,11 +69,10 @@ namespace BWNet
             {
                 m_Logger.LogEvent("OCSConnection::GetHostEntryCallback pending", ex.Message, "",
                                   LogType.log_information);
-                // For these two error texts, a synchronous lookup is tried as a fallback. The
-                // event is set on every path, so the waiter is always released.
-                if ((ex.Message
-                     == "The requested name is valid, but no data of the requested type was found")
-                    || (ex.Message == "No such host is known"))
+                // For these two errors (no data, no such host), a synchronous lookup is tried as a
+                // fallback. The event is set on every path, so the waiter is always released.
+                if ((ex.SocketErrorCode == SocketError.NoData)
+                    || (ex.SocketErrorCode == SocketError.HostNotFound))
                 {
                     try
                     {
@@ -81,7 +81,7 @@ namespace BWNet
                     }
                     catch (SocketException e)
                     {
-                        m_Logger.LogEvent("OCSConnection::GetHostEntryCallback exception", ex.Message, "",
+                        m_Logger.LogEvent("OCSConnection::GetHostEntryCallback exception", e.Message, "",
                                           LogType.log_information);
                     }
                 }

@@ -144,7 +144,8 @@ namespace BWNet
         /// <summary>
         /// Tries the resolved addresses in order, allowing 10 seconds for each connect. With a
         /// secure port, it then performs a TLS 1.2 handshake through OpenSSL on the raw socket
-        /// handle. Returns true also when a SocketException escapes this block.
+        /// handle. Returns false when no address accepts the connection or a SocketException
+        /// escapes this block.
         /// </summary>
         public bool Connect(string hostAddress, int ocsPort, bool useSecurePort)
         {
@@ -208,10 +209,9 @@ namespace BWNet
                                     Console.WriteLine("After cleanup");
                                     m_Logger.LogEvent("OCSConnection::Connect", "Exception", "",
                                                       LogType.log_information);
-                                    // This generic exception is not a SocketException, so the
-                                    // address loop does not catch it and moves to no further
-                                    // address; the outer handler does not catch it either.
-                                    throw new Exception("Failed to connect.");
+                                    // A SocketException, so the address loop catches it and moves
+                                    // to the next address.
+                                    throw new SocketException((int)SocketError.NotConnected);
                                 }
                                 tcpClient.NoDelay = true;
                                 tcpClient.SendTimeout = 10000;
@@ -219,7 +219,7 @@ namespace BWNet
                             }
                             catch (System.Net.Sockets.SocketException ex)
                             {
-                                if (i >= ocsAddresses.Length)
+                                if (i >= ocsAddresses.Length - 1)
                                     return false;
                             }
 
@@ -237,7 +237,7 @@ namespace BWNet
                             regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\DorlaVex\\DalsaDex Conferencing Outlook Plugin"));
                             if (regKey == null)
                                 regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\DorlaVex\\DalsaDex Conferencing Outlook Plugin"));
-                            string str = (string)(regKey.GetValue("installPath", @"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin"));
+                            string str = (string)(regKey != null ? regKey.GetValue("installPath", @"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin") : @"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin");
 
                             // Appended without a separator, so the registry value must end in a
                             // backslash.
@@ -263,6 +263,12 @@ namespace BWNet
                                 OpenSSL.Core.Native.SSL_CTX_set_verify(ctx, SSL_VERIFY_PEER, null);
                                 OpenSSL.Core.Native.SSL_CTX_set_cipher_list(ctx, GetCipherSuiteValues());
                                 sslSocket = OpenSSL.Core.Native.SSL_new(ctx);
+                                // The server's certificate must name the host connected to (a DNS
+                                // name or an IP address); otherwise peer verification fails.
+                                if (OpenSSL.Core.Native.SSL_set1_host(sslSocket, hostAddress) != 1)
+                                {
+                                    return false;
+                                }
 
                                 Socket socket = tcpClient.Client;
                                 // SSL_set_fd below replaces these BIOs with new ones on the same
@@ -381,6 +387,7 @@ namespace BWNet
                 }
                 catch (SocketException ex)
                 {
+                    return false;
                 }
 
                 return true;

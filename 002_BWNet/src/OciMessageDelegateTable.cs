@@ -153,10 +153,28 @@ namespace BWNet
         /// </summary>
         public void ClearAllSubscriptions()
         {
-            // Only the table is cleared; the per-type delegate fields keep their handlers. The
-            // next subscription to a type stores the field again, so handlers from before the
-            // clear come back along with the new one.
+            // The per-type delegate fields are cleared with the table, so handlers from before the
+            // clear do not come back with the next subscription to a type.
             msgDelegateTable.Clear();
+            onConnectionError = null;
+            onErrorResponse = null;
+            onUserMeetMeConferencingGetBridgeListResponse = null;
+            onUserMeetMeConferencingGetConferenceListResponse = null;
+            onSystemSoftwareVersionGetResponse = null;
+            onGroupMeetMeConferencingGetInstanceResponse17sp4 = null;
+            onUserMeetMeConferencingGetConferenceResponse19 = null;
+            onUserMeetMeConferencingAddConferenceResponse19 = null;
+            onLoginResponse14sp4 = null;
+            onOCIDataResponse = null;
+            onSuccessResponse = null;
+            onUserMeetMeConferencingGetConferenceResponse = null;
+            onUserMeetMeConferencingAddConferenceResponse = null;
+            onOCIResponse = null;
+            onSystemDomainGetListResponse = null;
+            onUserGetResponse15sp2 = null;
+            onAuthenticationResponse = null;
+            onGroupMeetMeConferencingGetInstanceResponse19 = null;
+            onUserMeetMeConferencingGetConferenceResponse20 = null;
         }
 
         /// <summary>

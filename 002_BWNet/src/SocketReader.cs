@@ -95,6 +95,15 @@ namespace BWNet
                             decrypted_data_stream.Write(readBuffer, 0, len);
                             decrypted_data_stream.Seek(originalPos, SeekOrigin.Begin);
                         }
+                        else
+                        {
+                            // SSL_ERROR_WANT_READ (2) and SSL_ERROR_WANT_WRITE (3) retry the read;
+                            // any other error, or the peer's close, ends the loop.
+                            int error = OpenSSL.Core.Native.SSL_get_error(sslPtr, len);
+                            if (error == 2 || error == 3)
+                                continue;
+                            break;
+                        }
 
                         // ISO-8859-1 maps each byte to one char, so no byte is lost when decoding.
                         System.Text.Encoding enc = System.Text.Encoding.GetEncoding("ISO-8859-1");
@@ -168,6 +177,7 @@ namespace BWNet
                 catch (Exception e)
                 {
                     bRun = false;
+                    m_Logger.LogEvent("Socket Reading exception", e.Message, "Error", LogType.log_information);
                 }
             }
 

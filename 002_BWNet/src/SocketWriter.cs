@@ -10,6 +10,7 @@ namespace BWNet
         private StreamWriter streamWriter;
         private IntPtr sslPtr;
         private bool isSSL = false;
+        private Object m_SslLock = new Object();
 
 
         public SocketWriter(IntPtr sslPointer)
@@ -26,8 +27,8 @@ namespace BWNet
 
         /// <summary>
         /// Appends a newline, which the plain reader uses as the message boundary. Plain writes are
-        /// serialized on the writer. For TLS, the result of SSL_write is not checked, so true is
-        /// returned even if it fails.
+        /// serialized on the writer, TLS writes on m_SslLock. For TLS, false is returned when
+        /// SSL_write fails.
         /// </summary>
         public bool Write(string xmlString)
         {
@@ -43,7 +44,13 @@ namespace BWNet
                 if (isSSL)
                 {
                     byte[] bytes = System.Text.Encoding.UTF8.GetBytes(xmlString);
-                    OpenSSL.Core.Native.SSL_write(sslPtr, bytes, bytes.Length);
+                    lock (m_SslLock)
+                    {
+                        if (OpenSSL.Core.Native.SSL_write(sslPtr, bytes, bytes.Length) <= 0)
+                        {
+                            return false;
+                        }
+                    }
                 }
                 else
                 {

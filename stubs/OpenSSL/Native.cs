@@ -82,6 +82,9 @@ namespace OpenSSL.Core
         [DllImport(SSLDLL, CallingConvention = CallingConvention.Cdecl)]
         public static extern IntPtr SSL_new(IntPtr ctx);
 
+        [DllImport(SSLDLL, CallingConvention = CallingConvention.Cdecl)]
+        public static extern int SSL_set1_host(IntPtr ssl, string hostname);
+
         [DllImport(DLLNAME, CallingConvention = CallingConvention.Cdecl)]
         public static extern IntPtr BIO_new_socket(int sock, int close_flag);
 
