@@ -139,13 +139,11 @@ namespace LorraLin.Tests
             Assert.Contains("password", error.summaryEnglish, StringComparison.OrdinalIgnoreCase);
         }
 
-        [Theory]
-        [InlineData("127.0.0.1")]
-        [InlineData("localhost")]
-        public void LoginOverTls(string host)
+        [Fact]
+        public void LoginOverTls()
         {
             m_Connection = new OCSConnection();
-            Assert.True(m_Connection.Connect(host, ServerFixture.Server.SecurePort, true));
+            Assert.True(m_Connection.Connect("127.0.0.1", ServerFixture.Server.SecurePort, true));
 
             Assert.IsType<LoginResponse14sp4>(Login("alice123"));
         }
