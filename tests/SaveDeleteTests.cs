@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Microsoft.Office.Interop.Outlook;
@@ -37,12 +39,12 @@ namespace LorraLin.Tests
                 f => { if (f is NewConferenceForm) Dialogs.Press(f, "OK"); else f.Close(); });
         }
 
-        /// <summary>A daily series of five, tomorrow at 10:00, with its conference, saved and closed.</summary>
-        private static Appointment CreateSeries(AddinSession session)
+        /// <summary>A daily series of five, tomorrow at 10:00 (or from start), with its conference, saved and closed.</summary>
+        private static Appointment CreateSeries(AddinSession session, DateTime? start = null)
         {
             Appointment series = session.App.CreateAppointment();
             series.Subject = "Daily stand-up";
-            series.Start = DateTime.Today.AddDays(1).AddHours(10);
+            series.Start = start ?? DateTime.Today.AddDays(1).AddHours(10);
             RecurrencePattern pattern = series.GetRecurrencePattern();
             pattern.RecurrenceType = OlRecurrenceType.olRecursDaily;
             pattern.Occurrences = 5;
@@ -108,11 +110,36 @@ namespace LorraLin.Tests
         }
 
         [Fact]
-        public void ChangingAnOccurrenceMakesAnExceptionConferenceRecordedWithItsSeries()
+        public void ASeriesMadeASingleAppointmentStaysSingleAndItsConferenceOneTime()
         {
             using (AddinSession session = Start())
             {
                 Appointment series = CreateSeries(session);
+
+                series.Display();
+                series.ClearRecurrencePattern();
+                List<string> seen = Dialogs.Answer(() => series.Inspector.Close(OlInspectorClose.olSave));
+
+                Assert.Contains(seen, s => s.Contains("Your conference has been modified"));
+                Assert.False(series.IsRecurring);
+                Assert.Equal("One Time", ServerConference(series).Type);
+                Assert.Equal("no", Prop(series, "ISRECURRING"));
+            }
+        }
+
+        // Also when the recurrence file is empty: the exception starts its series' record.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ChangingAnOccurrenceMakesAnExceptionConferenceRecordedWithItsSeries(bool emptyFile)
+        {
+            using (AddinSession session = Start())
+            {
+                Appointment series = CreateSeries(session);
+                if (emptyFile)
+                {
+                    File.WriteAllText(RecurrenceFile, "");
+                }
                 List<string> seen;
                 Appointment exception = MoveOccurrence(series, 2, 2, out seen);
 
@@ -125,6 +152,32 @@ namespace LorraLin.Tests
                 Tuple<string, string, string[]> record = Records().Single();
                 Assert.Equal(Prop(series, "MMCONFID"), record.Item1);
                 Assert.Equal(new[] { Prop(exception, "MMCONFID") }, record.Item3);
+            }
+        }
+
+        // Dates written short (en-US 3/4/2030): an occurrence moved by an hour still gets its own
+        // conference.
+        [Fact]
+        public void MovingAnOccurrenceByAnHourIsSeenWhateverTheDateFormat()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                using (AddinSession session = Start())
+                {
+                    Appointment series = CreateSeries(session, new DateTime(2030, 3, 2, 9, 0, 0));
+                    List<string> seen;
+                    Appointment exception = MoveOccurrence(series, 2, -1, out seen);
+
+                    Assert.Contains(seen, s => s.Contains("The requested conference has been created."));
+                    Assert.NotEqual(Prop(series, "MMCONFID"), Prop(exception, "MMCONFID"));
+                    Assert.Equal(new[] { Prop(exception, "MMCONFID") }, Records().Single().Item3);
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
 

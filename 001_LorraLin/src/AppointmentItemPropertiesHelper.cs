@@ -394,12 +394,12 @@ namespace LorraLin
             PropertyValue = GetUserPropertyValue(AppointmentItem, CONF_TIMESTAMP_KEY);
             if (AppointmentItem.IsRecurring && (AppointmentItem.RecurrenceState != Microsoft.Office.Interop.Outlook.OlRecurrenceState.olApptMaster))
             {
-                // For an occurrence or exception of a recurring series, the first 10 characters of
-                // both timestamps are dropped and only the rest is compared. String.Remove throws
-                // ArgumentOutOfRangeException if a string is shorter than 10 characters, and
-                // nothing here catches it, so the stored timestamp must be at least that long.
-                txt = txt.Remove(0, 10);
-                PropertyValue = PropertyValue.Remove(0, 10);
+                // For an occurrence or exception of a recurring series, only the times of day of
+                // both timestamps are compared, whatever the length of the date text. The stored
+                // timestamp is read back with Convert.ToDateTime, which throws FormatException on
+                // text that is not a date, and nothing here catches it.
+                txt = AppointmentItem.Start.ToUniversalTime().TimeOfDay.ToString();
+                PropertyValue = Convert.ToDateTime(PropertyValue).TimeOfDay.ToString();
 
             }
 
@@ -473,6 +473,13 @@ namespace LorraLin
             {
                 Logger.LogEventMT("AppointmentItemPropertiesHelper::IsAppointmentConferenceModified", "Appointment was not recurring and modifications have not chaged recurring pattern. So there is no modification. return false", "", LogType.log_debug);
                 return false;
+            }
+
+            // A series made a single appointment again is a change. Its pattern is not read, since
+            // asking a single appointment for its pattern makes it recurring.
+            if (!AppointmentItem.IsRecurring)
+            {
+                return true;
             }
 
             Microsoft.Office.Interop.Outlook.RecurrencePattern pattern = AppointmentItem.GetRecurrencePattern();

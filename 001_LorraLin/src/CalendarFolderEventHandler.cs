@@ -174,16 +174,16 @@ namespace LorraLin
             if (System.IO.File.Exists(file))
             {
                 FileInfo finfo = new FileInfo(file);
-                // An empty file is replaced by a list with one series whose master ids are the new
-                // conference's own ids, not the old ones.
+                // An empty file is replaced by a list with one series keyed by the old master ids,
+                // holding the new conference as its exception.
                 if (finfo.Length == 0)
                 {
                     List<SeriesList> MasterDetailsList = new List<SeriesList>
                     {
                         new SeriesList
                         {
-                            masterConferenceId = mmItem.m_CommonConferenceDetails.m_ConferenceId,
-                            masterBridgeId = mmItem.m_BridgeDetails.m_BridgeId,
+                            masterConferenceId = oldConfId,
+                            masterBridgeId = oldBridgeId,
                             occurrenceCount = rPattern.Occurrences,
                             ExceptionLists = new List<ExceptionList>()
                             {
@@ -240,14 +240,14 @@ namespace LorraLin
                     }
                     else
                     {
-                        // When the file holds an empty list, the new entry is keyed by the new
-                        // conference ids, as in the empty-file case.
+                        // When the file holds an empty list, the new entry is keyed by the old
+                        // master ids, as in the empty-file case.
                         List<SeriesList> listtoWriteOnto = new List<SeriesList>
                          {
                              new SeriesList
                              {
-                                 masterConferenceId = mmItem.m_CommonConferenceDetails.m_ConferenceId,
-                                 masterBridgeId = mmItem.m_BridgeDetails.m_BridgeId,
+                                 masterConferenceId = oldConfId,
+                                 masterBridgeId = oldBridgeId,
                                  occurrenceCount = rPattern.Occurrences,
                                  ExceptionLists = new List<ExceptionList>()
                              {
@@ -551,10 +551,11 @@ namespace LorraLin
                 // appointment.
                 UserEventHandler.m_appointmentDelete = false;
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-                // "Item as AppointmentItem" failed because this item could not be cast as such.
-                // E.g: This is an email item being modified.
+                // A failed modification is logged, and the item is monitored again.
+                m_Logger.LogEvent("CalendarFolderEventHandler::OnFolderItemChange", "Exception", ex.Message, LogType.log_error);
+                MonitorAppointmentItem(appointmentItem, true);
                 return;
             }
         }
@@ -595,8 +596,9 @@ namespace LorraLin
             }
             catch(System.Exception ex)
             {
-                // "Item as AppointmentItem" failed because this item could not be cast as such.
-                // E.g: This is an email item being modified.
+                // A failed modification is logged, and the item is monitored all the same.
+                m_Logger.LogEvent("CalendarFolderEventHandler::OnFolderItemAdd", "Exception", ex.Message, LogType.log_error);
+                MonitorAppointmentItem(appointmentItem, true);
                 return;
             }
         }

@@ -1359,6 +1359,10 @@ namespace LorraLin
                         if (OCICommandHandler.confIdLast != sConfId)
                         {
                             OCICommandHandler.confIdLast = sConfId;
+                            OCICommandHandler.confDateTimeLast = scurr_ConfdateTime;
+                            OCICommandHandler.confHrsDurationLast = nDurationHrs.ToString();
+                            OCICommandHandler.confMinDurationLast = nDurationMins.ToString();
+                            OCICommandHandler.confTitleLast = oMeetMeRequest.title;
                             MessageBox.Show(strServerErrorMsg, strErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
                         else if (OCICommandHandler.confDateTimeLast != scurr_ConfdateTime || 

@@ -213,7 +213,7 @@ namespace LorraLin
 
                 // A reservationless conference returns here, so only other conference types reach
                 // the server delete below. GetUserPropertyValue must not return null, or CompareTo
-                // throws and the outer catch quietly ends the handler.
+                // throws and the outer catch logs it and ends the handler.
                 if (sConferenceType.CompareTo("Reservationless") == 0)
                 {
 
@@ -280,6 +280,7 @@ namespace LorraLin
             }
             catch (System.Exception ex)
             {
+                m_Logger.LogEvent("OutlookInspector::OnAppointmentItemDelete", "Exception", ex.Message, LogType.log_error);
                 return;
             }
         }
@@ -462,6 +463,7 @@ namespace LorraLin
                 }
                 catch (System.Exception ex)
                 {
+                    m_Logger.LogEvent("OutlookInspector::deleteNewConfOnNoSave", "Exception", ex.Message, LogType.log_error);
                     return;
                 }
                 }

@@ -44,8 +44,9 @@ namespace LorraLin
         private bool ReplaceRange(Microsoft.Office.Interop.Word.Range range, object findText, object replaceWithText)
         {
             object missing = Missing.Value;
+            object replaceAll = WdReplace.wdReplaceAll;
             bool found = range.Find.Execute(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
-                ref replaceWithText, ref missing, ref missing, ref missing, ref missing, ref missing);
+                ref replaceWithText, ref replaceAll, ref missing, ref missing, ref missing, ref missing);
             return found;
         }
 
@@ -368,13 +369,13 @@ namespace LorraLin
                                         AppointmentItem.Duration = Convert.ToInt16(propertyDict[key]);
                                     break;
                                 // Recurrence pattern keys are recognised but not restored. Only
-                                // the end date is written back, through End.
+                                // the end date is written back, to the recurrence pattern.
                                 case "RECURPATTERNTYPE":
                                     break;
                                 case "RECURPATTERNINTERVAL":
                                     break;
                                 case "RECURPATTERNENDDATE":
-                                    AppointmentItem.End = Convert.ToDateTime(propertyDict[key]);
+                                    AppointmentItem.GetRecurrencePattern().PatternEndDate = Convert.ToDateTime(propertyDict[key]);
                                     break;
                                 case "RECURPATTERNDOWMASK":
                                     break;
@@ -515,6 +516,7 @@ namespace LorraLin
             }
             catch (System.Exception ex)
             {
+                m_Logger.LogEvent("UserEventHandler::deleteOneDayEvent", "Exception", ex.Message, LogType.log_error);
                 return;
             }
 

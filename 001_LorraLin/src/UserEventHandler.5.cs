@@ -69,9 +69,9 @@ namespace LorraLin
                     if (!appt.AllDayEvent)
                     {
                         // Roll the appointment back from the saved property snapshot. Recurrence
-                        // keys have no setter here and are skipped. Convert.ToDateTime throws on
-                        // unparsable text, and Convert.ToInt16 throws for durations above 32767
-                        // minutes.
+                        // keys other than the end date have no setter here and are skipped.
+                        // Convert.ToDateTime throws on unparsable text, and Convert.ToInt16 throws
+                        // for durations above 32767 minutes.
                         IDictionary<string, string> a = AppointmentItemPropertiesHelper.returnProperty();
 
                         foreach (string key in a.Keys)
@@ -85,7 +85,7 @@ namespace LorraLin
                                     appt.Location = a[key];
                                     break;
                                 case "MMCONFTIMESTAMP":
-                                    appt.Start = Convert.ToDateTime(a[key]);
+                                    appt.Start = Convert.ToDateTime(a[key]).ToLocalTime();
                                     break;
                                 case "MMDURATION":
                                     appt.Duration = Convert.ToInt16(a[key]);
@@ -95,10 +95,9 @@ namespace LorraLin
                                 case "RECURPATTERNINTERVAL":
                                     break;
                                 case "RECURPATTERNENDDATE":
-                                    // The stored recurrence end date is written to End, so End is
-                                    // assigned after Start only if the dictionary yields the keys
-                                    // in that order.
-                                    appt.End = Convert.ToDateTime(a[key]);
+                                    // The stored value is the series' end date, so it goes back to
+                                    // the recurrence pattern.
+                                    appt.GetRecurrencePattern().PatternEndDate = Convert.ToDateTime(a[key]);
                                     break;
                                 case "RECURPATTERNDOWMASK":
                                     break;
@@ -204,7 +203,7 @@ namespace LorraLin
                                         appt.Location = a[key];
                                         break;
                                     case "MMCONFTIMESTAMP":
-                                        appt.Start = Convert.ToDateTime(a[key]);
+                                        appt.Start = Convert.ToDateTime(a[key]).ToLocalTime();
                                         break;
                                     case "MMDURATION":
                                         appt.Duration = Convert.ToInt16(a[key]);
@@ -214,7 +213,7 @@ namespace LorraLin
                                     case "RECURPATTERNINTERVAL":
                                         break;
                                     case "RECURPATTERNENDDATE":
-                                        appt.End = Convert.ToDateTime(a[key]);
+                                        appt.GetRecurrencePattern().PatternEndDate = Convert.ToDateTime(a[key]);
                                         break;
                                     case "RECURPATTERNDOWMASK":
                                         break;
@@ -374,8 +373,8 @@ namespace LorraLin
         }
 
         /// <summary>
-        /// Fills and shows the new-conference dialog. It returns false only if the first showing is
-        /// cancelled.
+        /// Fills and shows the new-conference dialog. It returns false if the dialog is cancelled,
+        /// also after it was shown again for a refused entry.
         /// </summary>
         private bool CreateNewConferenceForm(ref NewConferenceForm confForm, ref AppointmentItem AppointmentItem, ref List<BridgeDetails> bridgeList)
         {
@@ -414,8 +413,8 @@ namespace LorraLin
             }
 
 
-            // Retry re-shows the dialog for the advanced screen. Any result other than Cancel or
-            // Retry is treated as OK, including a Cancel that happens after a Retry.
+            // Retry re-shows the dialog for the advanced screen. A Cancel, on the first showing or
+            // after a Retry, returns false.
             DialogResult result = confForm.ShowDialog();
             //the user clicked on the cancel button
             if (result == DialogResult.Cancel)
@@ -427,6 +426,11 @@ namespace LorraLin
             while (result == DialogResult.Retry)
             {
                 result = confForm.ShowDialog();
+            }
+            if (result == DialogResult.Cancel)
+            {
+                m_Logger.LogEvent("UserEventHandler::CreateNewConferenceForm", "User cancelled", "", LogType.log_information);
+                return false;
             }
             m_Logger.LogEvent("UserEventHandler::CreateNewConferenceForm", "User clicked OK", "", LogType.log_information);
 
