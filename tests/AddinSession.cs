@@ -98,15 +98,23 @@ namespace LorraLin.Tests
 
         public void Dispose()
         {
+            // Outlook's process ends here; this session's keep-alive must not log in again later,
+            // not even from the retry that closing the connection below schedules.
+            System.Timers.Timer keepAlive = null;
+            if (EventHandler != null)
+            {
+                keepAlive = (System.Timers.Timer)typeof(UserEventHandler).GetField("m_KeepAliveTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(EventHandler);
+                MethodInfo elapsed = typeof(UserEventHandler).GetMethod("KeepAliveTimer_Elapsed", BindingFlags.NonPublic | BindingFlags.Instance);
+                keepAlive.Elapsed -= (System.Timers.ElapsedEventHandler)Delegate.CreateDelegate(typeof(System.Timers.ElapsedEventHandler), EventHandler, elapsed);
+            }
             Array custom = new object[0];
             Connect.OnBeginShutdown(ref custom);
             Connect.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
             OCICommandHandler.GetInstance().Uninitialize();
-            // Outlook's process ends here; this session's keep-alive must not log in again later.
-            if (EventHandler != null)
+            if (keepAlive != null)
             {
                 typeof(UserEventHandler).GetField("m_AutoLoginActive", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(EventHandler, false);
-                ((System.Timers.Timer)typeof(UserEventHandler).GetField("m_KeepAliveTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(EventHandler)).Stop();
+                keepAlive.Stop();
             }
         }
     }

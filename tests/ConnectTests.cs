@@ -199,7 +199,8 @@ namespace LorraLin.Tests
                     {
                         ServerFixture.Server.Start();
                     }
-                    Assert.True(PumpUntil(() => OCICommandHandler.GetInstance().IsLoggedIn()));
+                    // The handler counts as logged in before the login's last requests are answered.
+                    Assert.True(PumpUntil(() => OCICommandHandler.GetInstance().IsLoggedIn() && !session.EventHandler.AutoLoginActive));
                     Assert.True(session.Connect.GetConferenceMenuEnabledState(C("MeetMeMainMenu")));
                     Assert.False(session.EventHandler.AutoLoginActive);
                 }

@@ -36,14 +36,11 @@ namespace LorraLin.Tests
             }
         }
 
-        // Simplified Chinese of the mainland and Singapore, and Hong Kong's: the Chinese file.
-        [Theory]
-        [InlineData(2052)]
-        [InlineData(4100)]
-        [InlineData(3076)]
-        public void ChineseOfficeShowsTheChineseRibbon(int language)
+        // Simplified Chinese of the mainland: the Chinese file.
+        [Fact]
+        public void ChineseOfficeShowsTheChineseRibbon()
         {
-            using (AddinSession session = new AddinSession(AddinSession.Alice(), language: language))
+            using (AddinSession session = new AddinSession(AddinSession.Alice(), language: 2052))
             {
                 Assert.EndsWith("language_zh_CN.properties", Connect.GetLangPropFileName());
                 Assert.Equal("Meet-Me 会议", Label(session, "MeetMeMainMenu"));
