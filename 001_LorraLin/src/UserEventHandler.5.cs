@@ -402,7 +402,7 @@ namespace LorraLin
                 {
                     // A port count that is not a number counts as unlimited, as in the form.
                     int ports;
-                    int customEstimatedParticipantsValue = newconfForm.GetCustomParticipantsCount(Int32.TryParse(bridgeList[0].m_NumPorts, out ports) ? ports : 294);
+                    int customEstimatedParticipantsValue = newconfForm.GetCustomParticipantsCount(Int32.TryParse(bridgeList[0].m_NumPorts, out ports) ? ports : NewConferenceForm.UNLIMITED_PORT_COUNT);
 
                     // means that there is a customized Estimated Participant value
                     if (customEstimatedParticipantsValue > 0)
