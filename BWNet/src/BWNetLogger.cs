@@ -13,7 +13,7 @@ namespace BWNet
         /// LOG_FILE_LOCATION are placeholders replaced by Initialize; the appender rolls by size,
         /// keeping up to 3 backups of 10MB each.
         /// </summary>
-        private static String sLogerConfig = @"<?xml version=""1.0"" encoding=""utf-8"" ?><configuration> <configSections> <section name=""log4net"" type=""log4net.Config.Log4NetConfigurationSectionHandler,Log4net""/></configSections>  <log4net> <root> <level value=""LOG_LEVEL"" /> <appender-ref ref=""LogFileAppender"" /> </root><appender name=""LogFileAppender"" type=""log4net.Appender.RollingFileAppender"" ><param name=""File"" value=""LOG_FILE_LOCATION"" /> <param name=""AppendToFile"" value=""true"" /> <rollingStyle value=""Size"" /><maxSizeRollBackups value=""3"" />  <maximumFileSize value=""10MB"" />  <staticLogFileName value=""true"" /> <layout type=""log4net.Layout.PatternLayout""><param name=""ConversionPattern"" value=""%-5p%d{yyyy-MM-dd HH:mm:ss} %m%n"" /> </layout> </appender> </log4net> </configuration>";
+        private static String sLoggerConfig = @"<?xml version=""1.0"" encoding=""utf-8"" ?><configuration> <configSections> <section name=""log4net"" type=""log4net.Config.Log4NetConfigurationSectionHandler,Log4net""/></configSections>  <log4net> <root> <level value=""LOG_LEVEL"" /> <appender-ref ref=""LogFileAppender"" /> </root><appender name=""LogFileAppender"" type=""log4net.Appender.RollingFileAppender"" ><param name=""File"" value=""LOG_FILE_LOCATION"" /> <param name=""AppendToFile"" value=""true"" /> <rollingStyle value=""Size"" /><maxSizeRollBackups value=""3"" />  <maximumFileSize value=""10MB"" />  <staticLogFileName value=""true"" /> <layout type=""log4net.Layout.PatternLayout""><param name=""ConversionPattern"" value=""%-5p%d{yyyy-MM-dd HH:mm:ss} %m%n"" /> </layout> </appender> </log4net> </configuration>";
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger("LorraLin");
         private static BWNetLogger m_This = null;
         private static bool m_bInitialized = false;
@@ -45,11 +45,11 @@ namespace BWNet
                 // view.
                 if (regKey == null)
                     regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\DorlaVex\\DalsaDex Conferencing Outlook Plugin"));
-                string str = (string)(regKey != null ? regKey.GetValue("installPath", (object)@"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin") : @"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin");
+                string installPath = (string)(regKey != null ? regKey.GetValue("installPath", @"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin") : @"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin");
                 if (regKey != null)
                     regKey.Close();
                 
-                string installPath = Path.Combine(str, @"resources\conf\logger.config");
+                string logConfigFile = Path.Combine(installPath, @"resources\conf\logger.config");
 
                 // Logs go under the per-user roaming application data folder, not the install
                 // folder, and the folder is created when missing.
@@ -61,7 +61,7 @@ namespace BWNet
                 if (!Directory.Exists(tempLogFolder))
                     Directory.CreateDirectory(tempLogFolder);
 
-                BWNetLogger.Initialize(installPath, tempLogFolder, LogType.log_debug);
+                BWNetLogger.Initialize(logConfigFile, tempLogFolder, LogType.log_debug);
             }
             catch (Exception e) { }
             return m_This;
@@ -83,40 +83,38 @@ namespace BWNet
 
             try
             {
-                String logerConfigLine = "";
+                String loggerConfigLine = "";
                 if (strmRdr != null)
-                    logerConfigLine = strmRdr.ReadToEnd();
+                    loggerConfigLine = strmRdr.ReadToEnd();
                 else
-                    logerConfigLine = sLogerConfig;
+                    loggerConfigLine = sLoggerConfig;
                 if (strmRdr != null)
                     strmRdr.Close();
 
                 switch (logType)
                 {
                     case LogType.log_error:
-                        logerConfigLine = logerConfigLine.Replace("LOG_LEVEL", "ERROR");
+                        loggerConfigLine = loggerConfigLine.Replace("LOG_LEVEL", "ERROR");
                         break;
                     case LogType.log_warning:
-                        logerConfigLine = logerConfigLine.Replace("LOG_LEVEL", "WARN");
+                        loggerConfigLine = loggerConfigLine.Replace("LOG_LEVEL", "WARN");
                         break;
                     case LogType.log_information:
-                        logerConfigLine = logerConfigLine.Replace("LOG_LEVEL", "INFO");
+                        loggerConfigLine = loggerConfigLine.Replace("LOG_LEVEL", "INFO");
                         break;
                     case LogType.log_debug:
-                        logerConfigLine = logerConfigLine.Replace("LOG_LEVEL", "DEBUG");
+                        loggerConfigLine = loggerConfigLine.Replace("LOG_LEVEL", "DEBUG");
                         break;
 
                     // Any unlisted LogType maps to INFO.
                     default:
-                        logerConfigLine = logerConfigLine.Replace("LOG_LEVEL", "INFO");
+                        loggerConfigLine = loggerConfigLine.Replace("LOG_LEVEL", "INFO");
                         break;
                 }
                 String logFile = Path.Combine(logFolder, "meetme.log");
-                logerConfigLine = logerConfigLine.Replace("LOG_FILE_LOCATION", logFile);
+                loggerConfigLine = loggerConfigLine.Replace("LOG_FILE_LOCATION", logFile);
 
-                Stream logStrm = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(logerConfigLine));
-
-                FileInfo configFile = new FileInfo(logConfigFile);
+                Stream logStrm = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(loggerConfigLine));
 
                 // Configures log4net from the in-memory, substituted text, so the placeholders
                 // never reach log4net unreplaced.

@@ -62,7 +62,7 @@ namespace BWNet
         /// Connect completion; the event is set on every outcome, so Connect checks
         /// tcpClient.Connected to learn the result.
         /// </summary>
-        public void callback(IAsyncResult ar)
+        public void ConnectCallback(IAsyncResult ar)
         {
             try
             {
@@ -82,7 +82,7 @@ namespace BWNet
         /// isSslPortOpen is set only after a successful handshake, and the event is always
         /// released.
         /// </summary>
-        public void sslcallback(IAsyncResult ar)
+        public void SslAuthenticateCallback(IAsyncResult ar)
         {
             SslStream stream = null;
             try
@@ -164,11 +164,11 @@ namespace BWNet
                     host = hostAddress;
                     port = ocsPort;
 
-                    HostEntryTimeout getHostAddress = new HostEntryTimeout(host);
+                    HostEntryTimeout hostLookup = new HostEntryTimeout(host);
 
-                    if (getHostAddress.GetHostEntry() == true)
+                    if (hostLookup.GetHostEntry() == true)
                     {
-                        IPHost = getHostAddress.HostEntry;
+                        IPHost = hostLookup.HostEntry;
                         // The AddressList property holds a list of IP addresses that the host of the hostname can
                         // attach to. 
                         ocsAddresses = IPHost.AddressList;
@@ -195,7 +195,7 @@ namespace BWNet
                                 _autoReset.Reset();
 
                                 tcpClient.BeginConnect(ocsAddresses[i], port,
-                                          new AsyncCallback(callback), tcpClient);
+                                          new AsyncCallback(ConnectCallback), tcpClient);
                                 m_Logger.LogEvent("OCSConnection::Connection pending", "", "", LogType.log_information);
                                 _autoReset.WaitOne(TimeSpan.FromSeconds(10));
 
@@ -237,12 +237,11 @@ namespace BWNet
                             regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\DorlaVex\\DalsaDex Conferencing Outlook Plugin"));
                             if (regKey == null)
                                 regKey = (Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\DorlaVex\\DalsaDex Conferencing Outlook Plugin"));
-                            string str = (string)(regKey != null ? regKey.GetValue("installPath", @"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin") : @"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin");
+                            string installPath = (string)(regKey != null ? regKey.GetValue("installPath", @"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin") : @"C:\Program Files\DorlaVex\DalsaDex Conferencing Outlook Plugin");
 
                             // Appended without a separator, so the registry value must end in a
                             // backslash.
-                            str += @"bin\";
-                            String CAFolder = str;
+                            String CAFolder = installPath + @"bin\";
 
                             try
                             {
@@ -307,7 +306,7 @@ namespace BWNet
                                     {
                                         using (SslStream sslStream = new SslStream(stream))
                                         {
-                                            sslStream.BeginAuthenticateAsClient(hostAddress, sslcallback, sslStream);
+                                            sslStream.BeginAuthenticateAsClient(hostAddress, SslAuthenticateCallback, sslStream);
                                             _autoSslReset.WaitOne(TimeSpan.FromSeconds(2));
                                         }
                                     }
@@ -415,7 +414,7 @@ namespace BWNet
 
                     IsConnected = false;
 
-                    OciMessageRouter.ReleaseMessgageRouterInstance();
+                    OciMessageRouter.ReleaseMessageRouterInstance();
 
                     if (socketReader != null)
                     {
@@ -525,7 +524,7 @@ namespace BWNet
 
         private Boolean InitializeMessageRouter(SocketReader sockReader)
         {
-            ociMessageRouter = OciMessageRouter.GetMessgageRouterInstance(sockReader);
+            ociMessageRouter = OciMessageRouter.GetMessageRouterInstance(sockReader);
 
             return true;
         }

@@ -351,8 +351,8 @@ namespace BWNet
             // and can thus hold any method of the family (basically a pointer to a method),
             // so you don't have to specialize...
             onUserGetResponse15sp2 += responseMessage;
-            // Handlers are only ever added and never removed except by ClearAllSubscriptions, and
-            // that method leaves these fields untouched.
+            // Handlers are only ever added and never removed except by ClearAllSubscriptions, which
+            // clears this field with the table.
             msgDelegateTable["UserGetResponse15sp2"] = onUserGetResponse15sp2;
         }
 

@@ -26,10 +26,10 @@ namespace BWNet
         }
 
         /// <summary>
-        /// The reader is captured only on first creation. After ReleaseMessgageRouterInstance, a
+        /// The reader is captured only on first creation. After ReleaseMessageRouterInstance, a
         /// new call builds a router bound to the new reader.
         /// </summary>
-        public static OciMessageRouter GetMessgageRouterInstance(SocketReader socketReader)
+        public static OciMessageRouter GetMessageRouterInstance(SocketReader socketReader)
         {
             if (null == ociMessageRouter)
             {
@@ -41,7 +41,7 @@ namespace BWNet
             return ociMessageRouter;
         }
 
-        public static void ReleaseMessgageRouterInstance()
+        public static void ReleaseMessageRouterInstance()
         {
             if (ociMessageRouter != null)
             {

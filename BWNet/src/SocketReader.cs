@@ -109,9 +109,7 @@ namespace BWNet
                         System.Text.Encoding enc = System.Text.Encoding.GetEncoding("ISO-8859-1");
                         using (StreamReader sr = new StreamReader(decrypted_data_stream, enc, false, 4096))
                         {
-                            xmlMessage = sr.ReadToEnd();
-                            string sSource = xmlMessage.Trim();
-                            xmlMessage = sSource.Substring(0, sSource.Length);
+                            xmlMessage = sr.ReadToEnd().Trim();
                         }
                     }
                     else
@@ -129,24 +127,24 @@ namespace BWNet
                 }
                 catch (IOException ioe)
                 {
-                    // Socket errors by native code: 10060 and 10035 retry the read, 10004 stops
-                    // the loop, and any other code ends it. If Stop already cleared bRun, the loop
-                    // exits at once.
+                    // Socket errors by native code: a time-out and a would-block retry the read, an
+                    // interrupted call stops the loop, and any other code ends it. If Stop already
+                    // cleared bRun, the loop exits at once.
                     if (null != ioe.InnerException as SocketException)
                     {
                         // outlook exit, then terminate thread immediatedly
                         if (bRun == false)
                             break;
 
-                        if (((SocketException)ioe.InnerException).NativeErrorCode == 10060)
+                        if (((SocketException)ioe.InnerException).NativeErrorCode == (int)SocketError.TimedOut)
                         {
                             continue;
                         }
-                        else if (((SocketException)ioe.InnerException).NativeErrorCode == 10035)
+                        else if (((SocketException)ioe.InnerException).NativeErrorCode == (int)SocketError.WouldBlock)
                         {
                             continue;
                         }
-                        else if (((SocketException)ioe.InnerException).NativeErrorCode == 10004)
+                        else if (((SocketException)ioe.InnerException).NativeErrorCode == (int)SocketError.Interrupted)
                         {
                             bRun = false;
                             break;
