@@ -10,7 +10,7 @@ set -e
 root="$(cd "$(dirname "$0")" && pwd)"
 host="$root/stubs/Outlook/Host/bin/Debug/net48/OutlookHost.exe"
 server="$root/stubs/OciServer/bin/Debug/net48/OciServer.exe"
-if [ ! -f "$host" ] || [ ! -f "$server" ] || [ -n "$(find "$root/001_LorraLin" "$root/BWNet" "$root/stubs" -newer "$host" \( -name '*.cs' -o -name '*.xml' -o -name '*.properties' \) -not -path '*/obj/*' -not -path '*/bin/*' | head -1)" ]; then
+if [ ! -f "$host" ] || [ ! -f "$server" ] || [ -n "$(find "$root/LorraLin" "$root/BWNet" "$root/stubs" -newer "$host" \( -name '*.cs' -o -name '*.xml' -o -name '*.properties' \) -not -path '*/obj/*' -not -path '*/bin/*' | head -1)" ]; then
     dotnet build "$root/stubs/OciServer/OciServer.csproj" -v q -nologo >&2
     dotnet build "$root/stubs/Outlook/Host/OutlookHost.csproj" -v q -nologo >&2
 fi
