@@ -96,7 +96,7 @@ namespace LorraLin.Tests
                 Assert.DoesNotContain(texts, p => p.Value.Contains('\uFFFD'));
                 Assert.Equal(new string[0], english.Keys.Where(k => Tokens(english[k]) != Tokens(texts[k])).Select(k => Path.GetFileName(file) + ": " + k));
 
-                // The add-in finds these words in meeting bodies (UserEventHandler.3.cs), whatever the language.
+                // The add-in finds these words in meeting bodies (UserEventHandler.InvitationTextNoWord.cs), whatever the language.
                 Assert.Contains(MeetMeLocalizationHelper.CONFERENCE_CALL_ME_NOW_LINK_TAG, texts["Conference.CALL_ME_NOW_LINK_TAG"]);
                 Assert.Contains("Security PIN", texts["Conference.SECURITY_PIN_TAG"]);
             }
