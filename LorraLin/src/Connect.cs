@@ -967,10 +967,10 @@ namespace LorraLin
                     AddressEntry meetingOrganizer = GetMeetingOrganizer(appointmentItem);                   
                     if (meetingOrganizer != null)
                     {
-                        string strMeetingOgranizerEMail = meetingOrganizer.Address;
-                        if (!string.Equals(strMeetingOgranizerEMail, m_CurrentProfileEmail))
+                        string strMeetingOrganizerEMail = meetingOrganizer.Address;
+                        if (!string.Equals(strMeetingOrganizerEMail, m_CurrentProfileEmail))
                         {
-                            m_Logger.LogEvent("Connect::Inspectors_NewInspector", "This meeting is not organized by the current profile", "Organizer: " + organizer + "; CurrentProfileName: " + m_CurrentProfileName + "; CurrentProfileEmail: " + m_CurrentProfileEmail + "; OrganizerEmail: " + strMeetingOgranizerEMail, LogType.log_debug);
+                            m_Logger.LogEvent("Connect::Inspectors_NewInspector", "This meeting is not organized by the current profile", "Organizer: " + organizer + "; CurrentProfileName: " + m_CurrentProfileName + "; CurrentProfileEmail: " + m_CurrentProfileEmail + "; OrganizerEmail: " + strMeetingOrganizerEMail, LogType.log_debug);
                             return;
                         }
                     }
@@ -1530,7 +1530,7 @@ namespace LorraLin
                 return strConferencesMenu;
             }
 
-            string strMenuBegining = "<menu xmlns=\"http://schemas.microsoft.com/office/2006/01/customui\">";
+            string strMenuBeginning = "<menu xmlns=\"http://schemas.microsoft.com/office/2006/01/customui\">";
 
             string buttonItem = "<button tag=\"BTN_TAG\" id=\"BTN_ID\" label=\"BTN_LABEL\" onAction=\"OnReservationlessConference_Clicked\" />";
 
@@ -1559,32 +1559,32 @@ namespace LorraLin
                 return ("");
             }
 
-            System.Text.StringBuilder xmlMenu = new System.Text.StringBuilder(strMenuBegining);
+            System.Text.StringBuilder xmlMenu = new System.Text.StringBuilder(strMenuBeginning);
 
             int iCount = m_ReservationlessConferences.GetCount();
 
             //now create the confernece menu dynamic items and add them in the Conference Menu
             for (int iLoop = 0; iLoop < iCount; iLoop++)
             {
-                MeetMeAppointment MeeMeAppt = m_ReservationlessConferences.GetAt(iLoop);
+                MeetMeAppointment MeetMeAppt = m_ReservationlessConferences.GetAt(iLoop);
 
                 // Ids stay unique per index: index 1 gives "id11" and index 11 gives "id111".
                 string btnId = "id1" + iLoop;
                 string str = buttonItem.Replace("BTN_ID", btnId);
                 // In ribbon labels '&' marks an access key, so it is doubled to show a literal
                 // '&'. Quotes and '<' are escaped because the label sits inside an XML attribute.
-                string strTitle = MeeMeAppt.m_CommonConferenceDetails.m_ConferenceTitle.Replace("&", "&amp;&amp;");
+                string strTitle = MeetMeAppt.m_CommonConferenceDetails.m_ConferenceTitle.Replace("&", "&amp;&amp;");
                 strTitle = strTitle.Replace("<", "&lt;");
                 strTitle = strTitle.Replace("\"", "&quot;");
                 str = str.Replace("BTN_LABEL", strTitle);
                 // The tag carries "conferenceId:bridgeId". The click handler splits on ':' in this
                 // order, so an id containing ':' would be misread.
-                str = str.Replace("BTN_TAG", MeeMeAppt.m_CommonConferenceDetails.m_ConferenceId + ":" + MeeMeAppt.m_BridgeDetails.m_BridgeId);
+                str = str.Replace("BTN_TAG", MeetMeAppt.m_CommonConferenceDetails.m_ConferenceId + ":" + MeetMeAppt.m_BridgeDetails.m_BridgeId);
 
                 xmlMenu.Append(str);
 
                 // get the reservationless meeting details
-                bStatus = OCIHandler.GetReservationlessConferenceDetails(ref MeeMeAppt, true);
+                bStatus = OCIHandler.GetReservationlessConferenceDetails(ref MeetMeAppt, true);
 
                 if (bStatus == false)
                 {
@@ -1599,7 +1599,7 @@ namespace LorraLin
                 else
                 {
                     // read the bridge details
-                    bStatus = OCIHandler.GetBridgeDetails(ref MeeMeAppt, true);
+                    bStatus = OCIHandler.GetBridgeDetails(ref MeetMeAppt, true);
 
                     if (bStatus == false)
                     {
@@ -1972,9 +1972,9 @@ namespace LorraLin
                             idispImage = ConvertImage.Convert(im);
                         }
                     }
-                    catch (Exception excption)
+                    catch (Exception ex)
                     {
-                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", excption.Message, LogType.log_error);
+                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", ex.Message, LogType.log_error);
                     }
                     break;
 
@@ -1997,9 +1997,9 @@ namespace LorraLin
                             idispImage = ConvertImage.Convert(im);
                         }
                     }
-                    catch (Exception excption)
+                    catch (Exception ex)
                     {
-                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", excption.Message, LogType.log_error);
+                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", ex.Message, LogType.log_error);
                     }
                     break;
 
@@ -2021,9 +2021,9 @@ namespace LorraLin
                             idispImage = ConvertImage.Convert(im);
                         }
                     }
-                    catch (Exception excption)
+                    catch (Exception ex)
                     {
-                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", excption.Message, LogType.log_debug);
+                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", ex.Message, LogType.log_debug);
                     }
                     break;
 
@@ -2046,9 +2046,9 @@ namespace LorraLin
                             idispImage = ConvertImage.Convert(im);
                         }
                     }
-                    catch (Exception excption)
+                    catch (Exception ex)
                     {
-                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", excption.Message, LogType.log_debug);
+                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", ex.Message, LogType.log_debug);
                     }
                     break;
 
@@ -2072,9 +2072,9 @@ namespace LorraLin
                             idispImage = ConvertImage.Convert(im);
                         }
                     }
-                    catch (Exception excption)
+                    catch (Exception ex)
                     {
-                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", excption.Message, LogType.log_debug);
+                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", ex.Message, LogType.log_debug);
                     }
 
                     break;
@@ -2097,9 +2097,9 @@ namespace LorraLin
                             idispImage = ConvertImage.Convert(im);
                         }
                     }
-                    catch (Exception excption)
+                    catch (Exception ex)
                     {
-                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", excption.Message, LogType.log_debug);
+                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", ex.Message, LogType.log_debug);
                     }
 
                     break;
@@ -2122,9 +2122,9 @@ namespace LorraLin
                             idispImage = ConvertImage.Convert(im);
                         }
                     }
-                    catch (Exception excption)
+                    catch (Exception ex)
                     {
-                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", excption.Message, LogType.log_debug);
+                        m_Logger.LogEvent("Connect::MeetMe_GetImage", "Exception", ex.Message, LogType.log_debug);
                     }
                     break;
 
@@ -2320,7 +2320,7 @@ namespace LorraLin
                                 break;
                             }
 
-                            if (m_UserEventHandler.intialBridgeID != null && m_UserEventHandler.intialConfID != null && (string.Equals(m_UserEventHandler.intialBridgeID, masterBID) == true) && (string.Equals(m_UserEventHandler.intialConfID, masterCID) == true))
+                            if (m_UserEventHandler.initialBridgeID != null && m_UserEventHandler.initialConfID != null && (string.Equals(m_UserEventHandler.initialBridgeID, masterBID) == true) && (string.Equals(m_UserEventHandler.initialConfID, masterCID) == true))
                             {
                                 //delete all the exceptions..fist read the conf details then delete 
                                 List<ExceptionList> exceptionList = recurrenceList[startValue].ExceptionLists;
@@ -2370,15 +2370,15 @@ namespace LorraLin
                 m_Logger.LogEvent("Connect.Designer::OnAppointmentDeleted", "Deleted the series confernece associated with the meeting. " + brdgID + "; ConferenceId: " + confID, "", LogType.log_debug);
 
                 //Delete the parent conference when the first Occurence is called with Delete
-                if (m_UserEventHandler.intialBridgeID != null && m_UserEventHandler.intialConfID != null && AppointmentItem.RecurrenceState == OlRecurrenceState.olApptMaster)
+                if (m_UserEventHandler.initialBridgeID != null && m_UserEventHandler.initialConfID != null && AppointmentItem.RecurrenceState == OlRecurrenceState.olApptMaster)
                 {
-                    if (!OCIHandler.DeleteConference(m_UserEventHandler.intialBridgeID, m_UserEventHandler.intialConfID))
+                    if (!OCIHandler.DeleteConference(m_UserEventHandler.initialBridgeID, m_UserEventHandler.initialConfID))
                     {
                         String sCaption1 = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", "DalsaDex Conferencing Outlook Plugin");
                         String sMsg1 = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.ERROR_CONFERENCE_DELETE", "Conference associated with this meeting or appointment could not be deleted.");
                         m_Logger.LogEvent("Connect.Designer::OnAppointmentDeleted", "Unable to delete parent conference.", OCIHandler.GetLastError(), LogType.log_error);
                     }
-                    m_Logger.LogEvent("Connect.Designer::OnAppointmentDeleted", "Deleted the parent series confernece associated with the meeting. " + m_UserEventHandler.intialBridgeID + "; ConferenceId: " + m_UserEventHandler.intialConfID, "", LogType.log_debug);
+                    m_Logger.LogEvent("Connect.Designer::OnAppointmentDeleted", "Deleted the parent series confernece associated with the meeting. " + m_UserEventHandler.initialBridgeID + "; ConferenceId: " + m_UserEventHandler.initialConfID, "", LogType.log_debug);
                 }
                 // This flag tells the user event handler a conference deletion has just happened.
                 UserEventHandler.m_appointmentDelete = true;

@@ -15,7 +15,7 @@ namespace LorraLin
         EstimatedNumberOfParticipants
     }
 
-    public enum FearureState : int
+    public enum FeatureState : int
     {
         Enabled = 0,
         Disabled,
@@ -35,7 +35,7 @@ namespace LorraLin
         private string m_FeatureAvailability = "";
         private MD5CryptoServiceProvider md5Prov;
         private byte[] secretKey;
-        private Dictionary<string, string> m_FearureMap = new Dictionary<string,string>();
+        private Dictionary<string, string> m_FeatureMap = new Dictionary<string,string>();
 #endregion
 
 #region Static Methods
@@ -54,28 +54,28 @@ namespace LorraLin
 
 #region Public Members
 
-        public FearureState GetFearureState( Features fearture )
+        public FeatureState GetFeatureState( Features feature )
         {
-            if( m_FearureMap.ContainsKey( Convert.ToString( fearture )) == false )
+            if( m_FeatureMap.ContainsKey( Convert.ToString( feature )) == false )
             {
-                return FearureState.Unknown;
+                return FeatureState.Unknown;
             }
 
-            string val = m_FearureMap[ Convert.ToString( fearture )];
+            string val = m_FeatureMap[ Convert.ToString( feature )];
 
             switch( val )
             {
-                case "E": return FearureState.Enabled;
+                case "E": return FeatureState.Enabled;
 
-                case "D": return FearureState.Disabled;
+                case "D": return FeatureState.Disabled;
 
-                case "H": return FearureState.Hidden;
+                case "H": return FeatureState.Hidden;
 
                 default:
                     break;
             }
 
-            return FearureState.Unknown;
+            return FeatureState.Unknown;
         }
 
 #endregion
@@ -86,7 +86,7 @@ namespace LorraLin
         {
             try
             {
-                m_FearureMap.Clear();
+                m_FeatureMap.Clear();
 
                 //64 bit systems
                 RegistryKey reg = Registry.LocalMachine.OpenSubKey( "SOFTWARE\\DorlaVex\\DalsaDex Conferencing Outlook Plugin\\Application Settings", false );
@@ -155,9 +155,9 @@ namespace LorraLin
             
                     if( val != -1 )
                     {
-                        Features fearture = (Features) ind;
+                        Features feature = (Features) ind;
                         string retVal = new string((char)val, 1);
-                        m_FearureMap.Add( Convert.ToString( fearture ), retVal );
+                        m_FeatureMap.Add( Convert.ToString( feature ), retVal );
                     }
             
                     ind++;

@@ -11,10 +11,10 @@ namespace LorraLin
     {
         private CookieContainer CookieJar = new CookieContainer();
 
-        public HttpStatusCode GetModeratorLaunchUrl(string urlContext, string bridgeId, string conferneceId, string userId,string password, ref string webUrl)
+        public HttpStatusCode GetModeratorLaunchUrl(string urlContext, string bridgeId, string conferenceId, string userId,string password, ref string webUrl)
         {
             MeetMeLogger log = MeetMeLogger.GetInstance();
-            log.LogEvent("HttpRequestHelper::GetModeratorLaunchUrl", "Enter", "UrlContext = " + urlContext + "; BridgeId = " + bridgeId + "; ConferenceId = " + conferneceId + "; UserId = " + userId + "Password = XXXXXX", LogType.log_debug);
+            log.LogEvent("HttpRequestHelper::GetModeratorLaunchUrl", "Enter", "UrlContext = " + urlContext + "; BridgeId = " + bridgeId + "; ConferenceId = " + conferenceId + "; UserId = " + userId + "Password = XXXXXX", LogType.log_debug);
             string requestUrl = urlContext;
 
             if (!urlContext.EndsWith("/"))
@@ -23,7 +23,7 @@ namespace LorraLin
             }
 
             requestUrl = requestUrl + "getAuthenticationToken?bridgeId=" + bridgeId;
-            requestUrl = requestUrl + "&conferenceId=" + conferneceId;
+            requestUrl = requestUrl + "&conferenceId=" + conferenceId;
     
             Uri RequestUri = new Uri(requestUrl);
             log.LogEvent("HttpRequestHelper::GetModeratorLaunchUrl", "Created Uri from requestUrl", requestUrl, LogType.log_debug);
@@ -37,7 +37,7 @@ namespace LorraLin
             HttpStatusCode status;
             try
             {
-                status = GetWebUrl(RequestUri, userId, password, bridgeId, conferneceId, ref webUrl);
+                status = GetWebUrl(RequestUri, userId, password, bridgeId, conferenceId, ref webUrl);
             }
             catch (Exception ex)
             {
@@ -48,7 +48,7 @@ namespace LorraLin
             return status;
         }
 
-        private HttpStatusCode GetWebUrl(Uri RequestUri, string userId, string password,string bridgeId, string conferneceId, ref string webUrl)
+        private HttpStatusCode GetWebUrl(Uri RequestUri, string userId, string password,string bridgeId, string conferenceId, ref string webUrl)
         {
             MeetMeLogger log = MeetMeLogger.GetInstance();
             try
@@ -84,7 +84,7 @@ namespace LorraLin
                     redirectUri = new Uri(url);
                     log.LogEvent("HttpRequestHelper::GetWebUrl", "Created updated Uri in case of 302 ", url, LogType.log_debug);
                     httpResponse.Close();
-                    return GetWebUrl(redirectUri, userId, password,bridgeId, conferneceId, ref webUrl);
+                    return GetWebUrl(redirectUri, userId, password,bridgeId, conferenceId, ref webUrl);
                 }
 
                 if ((int)status < 200 || (int)status > 299)
@@ -100,7 +100,7 @@ namespace LorraLin
                 {
                     redirectionUrl = httpResponse.Headers["BW_REDIRECTION_URL"];
                     redirectionToken = httpResponse.Headers["BW_REDIRECTION_TOKEN"];
-                    webUrl = redirectionUrl + "/?token=" + redirectionToken + "&bridgeId=" + bridgeId + "&conferenceId=" + conferneceId;
+                    webUrl = redirectionUrl + "/?token=" + redirectionToken + "&bridgeId=" + bridgeId + "&conferenceId=" + conferenceId;
 
                     log.LogEvent("HttpRequestHelper::GetWebUrl", "Closing http response and returing","Status Code: " + status.ToString(), LogType.log_debug);
                     httpResponse.Close();

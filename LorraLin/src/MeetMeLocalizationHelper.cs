@@ -22,7 +22,7 @@ namespace LorraLin
         public const String CREATE_BUTTON = "Create...";
 
         //Conference
-        public const String ERROR_GETTTING_BRIDGE_DETAILS = "Error getting bridge details";
+        public const String ERROR_GETTING_BRIDGE_DETAILS = "Error getting bridge details";
         public const String CONFERENCE_MODIFIED = "Your conference has been modified with the changes in the appointment or the meeting";
         public const String SINGLEOCURRENCE_MODIFIED = "This is an occurrence or exception to the Series. Please Open and modify to make any changes.";
         /// <summary>

@@ -483,18 +483,18 @@ namespace LorraLin
         /// other state changes nothing. It runs from InitializeComponent and again from
         /// GetCustomParticipantsCount.
         /// </summary>
-        private bool UpdateFearureState()
+        private bool UpdateFeatureState()
         {
             bool hidden = false;
-            FearureState state = FeatureAvailabilityHelper.GetInstance().GetFearureState(Features.EstimatedNumberOfParticipants);
+            FeatureState state = FeatureAvailabilityHelper.GetInstance().GetFeatureState(Features.EstimatedNumberOfParticipants);
             switch (state)
             {
-                case FearureState.Disabled:
+                case FeatureState.Disabled:
                     {
                         this.EstimatedParticipantsTextBox.Enabled = false;
                         break;
                     }
-                case FearureState.Hidden:
+                case FeatureState.Hidden:
                     {
                         this.EstimatedParticipantsTextBox.Visible = false;
                         this.EstimateParticipantsLabelControl.Visible = false;
@@ -511,17 +511,17 @@ namespace LorraLin
         }
         public int GetCustomParticipantsCount(int defaultParticipant)
         {
-            IDictionary<string, string> addinConfigProperites = null;
+            IDictionary<string, string> addinConfigProperties = null;
 
             //load add-in config file for provisioned participant count
             string AppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             string AddinAppPath = System.IO.Path.Combine(AppDataPath, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
             string AddinConfDirPath = System.IO.Path.Combine(AddinAppPath, "conf");
             string ConfigFilePath = System.IO.Path.Combine(AddinConfDirPath, "usersettings.properties");
-            addinConfigProperites = ApplicationConfigHelper.ReadPropertiesFile(ConfigFilePath);
+            addinConfigProperties = ApplicationConfigHelper.ReadPropertiesFile(ConfigFilePath);
 
             // A Hidden feature state wins over the config file and always yields -1.
-            bool hidden = UpdateFearureState();
+            bool hidden = UpdateFeatureState();
             if(hidden)
             {
                 return -1;
@@ -530,10 +530,10 @@ namespace LorraLin
             // 50 stays 50; 0 becomes -1. With defaultParticipant 100 and a config value of 150,
             // the result is 100. A missing or unparsable value gives min(defaultParticipant, 294).
             int participantsCount = 0;            
-            if (addinConfigProperites.ContainsKey("connection.unlimited.port"))
+            if (addinConfigProperties.ContainsKey("connection.unlimited.port"))
             {            
-                bool isSuccess = Int32.TryParse(addinConfigProperites["connection.unlimited.port"], out participantsCount);
-                if (isSuccess && !String.IsNullOrEmpty(addinConfigProperites["connection.unlimited.port"]))
+                bool isSuccess = Int32.TryParse(addinConfigProperties["connection.unlimited.port"], out participantsCount);
+                if (isSuccess && !String.IsNullOrEmpty(addinConfigProperties["connection.unlimited.port"]))
                 {
 
                     participantsCount = participantsCount > UNLIMITED_PORT_COUNT ? UNLIMITED_PORT_COUNT : participantsCount;
@@ -913,7 +913,7 @@ namespace LorraLin
             this.EstimatedParticipantsTextBox.Size = new System.Drawing.Size(143, 26);
             this.EstimatedParticipantsTextBox.TabIndex = 4;
             this.EstimatedParticipantsTextBox.Validating += new System.ComponentModel.CancelEventHandler(this.EstimatedParticipantsTextBox_Validating);
-            UpdateFearureState();
+            UpdateFeatureState();
             // 
             // enableSecurityPinCheckBox
             // 

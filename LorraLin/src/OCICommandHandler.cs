@@ -627,11 +627,11 @@ namespace LorraLin
         /// Initiates a request to the server to get conferences for the logged in user. This method will be blocked until a
         /// success/error response is recieved from the server.
         /// </summary>
-        /// <param name="ReservationlessConferneces">Contains the references to the reservationless conferences. Returns null if no conferences found.</param>
+        /// <param name="reservationlessConferences">Contains the references to the reservationless conferences. Returns null if no conferences found.</param>
         /// <param name="bRefreshFromServer">Always set to true in 1.0</param>
         /// <returns>True - if the request is sucessful i.e. response was sent by the server. 
         ///     False - if there was any error</returns>
-        public bool GetReservationlessActiveConferences(out ReservationlessConferences ReservationlessConferneces, bool bRefreshFromServer)
+        public bool GetReservationlessActiveConferences(out ReservationlessConferences reservationlessConferences, bool bRefreshFromServer)
         {
             m_Logger.LogEvent("OCICommandHandler::GetReservationlessActiveConferences", "Get conferences from server", "", LogType.log_debug);
 
@@ -640,7 +640,7 @@ namespace LorraLin
                 // If user requested for refresh, get the latest list from server.
                 if (bRefreshFromServer)
                 {
-                    ReservationlessConferneces = null;
+                    reservationlessConferences = null;
 
                     //if the getconferencethread is present and is alive, abort and kill the thread
                     if( (m_GetConfThread) != null && m_GetConfThread.IsAlive )
@@ -687,12 +687,12 @@ namespace LorraLin
                 // Without a refresh, this copies the list kept from the last list response. That
                 // list is created by the response handler, so at least one refreshed call must
                 // have completed first.
-                ReservationlessConferneces = new ReservationlessConferences();
+                reservationlessConferences = new ReservationlessConferences();
 
                 // Even if we didn't refresh from server, we will still return the list that we received from UserMeetMeConferencingGetConferenceListRequest                
                 for (int i = 0; i < m_ReservationlessConferenceList.GetCount(); i++)
                 {
-                    ReservationlessConferneces.Add(m_ReservationlessConferenceList.GetAt(i));
+                    reservationlessConferences.Add(m_ReservationlessConferenceList.GetAt(i));
                 }
 
                 m_Logger.LogEvent("OCICommandHandler::GetReservationlessActiveConferences", "Return conferences found for the user", "Number of conferences: " + m_ReservationlessConferenceList.GetCount(), LogType.log_information);
@@ -1595,11 +1595,11 @@ namespace LorraLin
             } // end lock
         }
 
-        public bool IsValidConference(MeetMeAppointment meetMeAppoinment) 
+        public bool IsValidConference(MeetMeAppointment meetMeAppointment) 
         {
             bool ret = false;
             try {
-                Microsoft.Office.Interop.Outlook.AppointmentItem ApptItem = meetMeAppoinment.AppointmentItem;
+                Microsoft.Office.Interop.Outlook.AppointmentItem ApptItem = meetMeAppointment.AppointmentItem;
                 MeetMeAppointment MmAppt = AppointmentItemPropertiesHelper.GetMeetMeApptFromOLAppt(ref ApptItem);
                 // Only conferences whose type is "RECURRING WEEKLY", compared in upper case, are
                 // re-read from the server before an add. A failed read shows the server message

@@ -256,17 +256,17 @@ namespace LorraLin
                     // After the meeting's own conference is deleted, the conference recorded when
                     // the meeting was first opened is deleted too, so both are removed when the
                     // meeting was moved to a new conference before saving.
-                    if (m_EventHandler.intialConfID != null && m_EventHandler.intialBridgeID != null)
+                    if (m_EventHandler.initialConfID != null && m_EventHandler.initialBridgeID != null)
                     {
-                        if (!handler.DeleteConference(m_EventHandler.intialBridgeID, m_EventHandler.intialConfID))
+                        if (!handler.DeleteConference(m_EventHandler.initialBridgeID, m_EventHandler.initialConfID))
                         {
                             m_Logger.LogEvent("OutlookInspector::OnAppointmentItemDelete", "Unable to deleted parent conference.", handler.GetLastError(), LogType.log_error);
                         }
                         else
                         {
                             m_Logger.LogEvent("OutlookInspector::OnAppointmentItemDelete", "Deleted the parent appointment open associated with the meeting. " +
-                                m_EventHandler.intialBridgeID + "; ConferenceId: " +
-                                m_EventHandler.intialConfID, "", LogType.log_debug);
+                                m_EventHandler.initialBridgeID + "; ConferenceId: " +
+                                m_EventHandler.initialConfID, "", LogType.log_debug);
                             
                         }
                     }
@@ -332,7 +332,7 @@ namespace LorraLin
 
                     // Picks the conference to delete. It starts as the ids stored on the item. For
                     // an old-conference delete the saved old ids replace them, and the initial ids
-                    // replace those if intialConfID is set.
+                    // replace those if initialConfID is set.
                     if (deleteOldConf)
                     {
                         if (m_EventHandler.oldSavedBridgeId != "" && m_EventHandler.oldSavedConfId != "")
@@ -341,10 +341,10 @@ namespace LorraLin
                             addedConf = m_EventHandler.oldSavedConfId;
                         }
                         //for update
-                        if (m_EventHandler.intialConfID != null)
+                        if (m_EventHandler.initialConfID != null)
                         {
-                            addedBridge = m_EventHandler.intialBridgeID;
-                            addedConf = m_EventHandler.intialConfID;
+                            addedBridge = m_EventHandler.initialBridgeID;
+                            addedConf = m_EventHandler.initialConfID;
                         }
                     }
                     else

@@ -139,14 +139,14 @@ namespace LorraLin
                 m_JoinPopup.Visible = true;
 
                 m_ModPinButton = AddButton(m_JoinPopup.Controls, "Application.MODERATOR_PIN", "Moderator PIN", "moderator.pin.image", "ModeratorPin.png");
-                m_LanchModClientButton = AddButton(m_JoinPopup.Controls, "Application.LAUNCH_MOD_CLIENT", "Launch Moderator Client", "launch.moderator.image", "LaunchModerator.png");
-                m_LanchModClientButton.Click += m_LanchModClientButton_Click;
+                m_LaunchModClientButton = AddButton(m_JoinPopup.Controls, "Application.LAUNCH_MOD_CLIENT", "Launch Moderator Client", "launch.moderator.image", "LaunchModerator.png");
+                m_LaunchModClientButton.Click += m_LaunchModClientButton_Click;
             }
 
             OnChangeModeratorPin(moderatorPin);
 
             Outlook.AppointmentItem appt = AppointmentItemPropertiesHelper.GetIfAppointmentItem(m_Inspector.CurrentItem);
-            m_LanchModClientButton.Visible = AppointmentItemPropertiesHelper.GetUserPropertyValue(appt, "MMLAUNCHMODCLIENT").Length > 0;
+            m_LaunchModClientButton.Visible = AppointmentItemPropertiesHelper.GetUserPropertyValue(appt, "MMLAUNCHMODCLIENT").Length > 0;
         }
 
         // Adds a visible button with its localized caption, a tag unique over all open windows

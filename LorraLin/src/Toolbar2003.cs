@@ -33,7 +33,7 @@ namespace LorraLin
         CommandBarPopup m_ConferencesPopup;
         CommandBarPopup m_JoinPopup;
         CommandBarButton m_ModPinButton;
-        CommandBarButton m_LanchModClientButton;
+        CommandBarButton m_LaunchModClientButton;
         CommandBarButton m_CreateButton;
         CommandBarButton m_UserSettings;
         CommandBarButton m_HelpBtn;
@@ -278,7 +278,7 @@ namespace LorraLin
 
         //Handlers for popup/buttons
 
-        private void m_LanchModClientButton_Click(CommandBarButton Ctrl, ref bool CancelDefault)
+        private void m_LaunchModClientButton_Click(CommandBarButton Ctrl, ref bool CancelDefault)
         {
             Outlook.AppointmentItem appt = null;
             try
@@ -300,7 +300,7 @@ namespace LorraLin
             }
             catch (Exception ex)
             {
-                m_Logger.LogEvent("Toolbar2003::m_LanchModClientButton_Click", "Exception", ex.Message, LogType.log_error);
+                m_Logger.LogEvent("Toolbar2003::m_LaunchModClientButton_Click", "Exception", ex.Message, LogType.log_error);
             }
         }
 

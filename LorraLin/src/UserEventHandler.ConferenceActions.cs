@@ -443,7 +443,7 @@ namespace LorraLin
         /// Copies the dialog choices and the selected bridge into the conference. The dialog is
         /// closed only at the end because its properties are read until then.
         /// </summary>
-        private void InitializeConferneceDetails(ref NewConferenceForm confForm, ref MeetMeAppointment MMAppt, ref BridgeDetails SelectedBridge)
+        private void InitializeConferenceDetails(ref NewConferenceForm confForm, ref MeetMeAppointment MMAppt, ref BridgeDetails SelectedBridge)
         {
             AppointmentItem AppointmentItem = MMAppt.AppointmentItem;
             OtherConferenceDetails otherDetails = MMAppt.m_OtherConferenceDetails;

@@ -277,7 +277,7 @@ namespace LorraLin
                      "Application.CONFERENCE_MODIFIED", "Your conference has been modified with the changes in the appointment or the meeting");
 
                 MessageBox.Show(message, header, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                //in case the recurrence pattern was changed, need to update recurrenceList.xml with the updated occurences count
+                //in case the recurrence pattern was changed, need to update recurrenceList.xml with the updated occurrences count
                 if (AppointmentItem.IsRecurring && AppointmentItem.RecurrenceState == OlRecurrenceState.olApptMaster && AppointmentItemPropertiesHelper.IsRecurringApptOccurrenceCountModified(AppointmentItem) && File.Exists(path) && (new FileInfo(path).Length !=0))
                 {
                     List<SeriesList> list = Connect.ReadFromXmlFile<List<SeriesList>>(path);

@@ -31,7 +31,7 @@ namespace LorraLin
 
         private delegate void ConnectDelegate(Boolean Connected, String error);
         private delegate void DisconnectedDelegate();
-        private delegate void SettingsUIDelegage(Boolean enableSettings);
+        private delegate void SettingsUIDelegate(Boolean enableSettings);
         #endregion Delegate
 
         #region Get Invitation
@@ -262,11 +262,11 @@ namespace LorraLin
         }
        
         /// <summary>
-        /// GetFormatedConferenceTime. 
+        /// GetFormattedConferenceTime. 
         /// </summary>
-        private String GetFormatedConferenceTime(Microsoft.Office.Interop.Outlook.AppointmentItem AppointmentItem)
+        private String GetFormattedConferenceTime(Microsoft.Office.Interop.Outlook.AppointmentItem AppointmentItem)
         {
-            m_Logger.LogEvent("UserEventHandler::GetFormatedConferenceTime", "Enter", "", LogType.log_debug);
+            m_Logger.LogEvent("UserEventHandler::GetFormattedConferenceTime", "Enter", "", LogType.log_debug);
             String formatTime;
             String timezone;
             // Built from month-day and short-time patterns of the current culture, for example
@@ -276,7 +276,7 @@ namespace LorraLin
             timezone = TimeZone.CurrentTimeZone.StandardName;
             formatTime = formatTime + " (" + timezone + ")";
              
-            m_Logger.LogEvent("UserEventHandler::GetFormatedConferenceTime", "Return formatted time", formatTime, LogType.log_debug);
+            m_Logger.LogEvent("UserEventHandler::GetFormattedConferenceTime", "Return formatted time", formatTime, LogType.log_debug);
 
             return formatTime;
         }
@@ -290,15 +290,15 @@ namespace LorraLin
             int duration = AppointmentItem.Duration;
             // Duration is in minutes; 90 gives "1 hour and 30 minutes", 45 gives "45 minutes".
             int hours = duration / 60;
-            int minuts = duration % 60;
+            int minutes = duration % 60;
             String durationString = "";
             if (hours == 0)
             {
-                durationString = minuts.ToString() + " minutes";
+                durationString = minutes.ToString() + " minutes";
             }
             else
             {
-                durationString = hours.ToString() + " hour and " + minuts.ToString() + " minutes";
+                durationString = hours.ToString() + " hour and " + minutes.ToString() + " minutes";
             }
             return durationString;
         }
@@ -554,7 +554,7 @@ namespace LorraLin
                 }
                 else
                 {
-                    fileContent = sLogerConfig;
+                    fileContent = sLoggerConfig;
                 }
 
                 // The template must contain "LOG_LEVEL"; unknown levels map to INFO.
@@ -601,7 +601,7 @@ namespace LorraLin
         /// Rolling file appender keeping up to three 10 MB backups; LOG_LEVEL and LOG_FILE_LOCATION
         /// are replaced in Initialize.
         /// </summary>
-        private String sLogerConfig = "<?xml version=\"1.0\" encoding=\"utf-8\" ?><configuration> <configSections> <section name=\"log4net\" type=\"log4net.Config.Log4NetConfigurationSectionHandler,Log4net\"/></configSections>  <log4net> <root> <level value=\"LOG_LEVEL\" /> <appender-ref ref=\"LogFileAppender\" /> </root><appender name=\"LogFileAppender\" type=\"log4net.Appender.RollingFileAppender\" ><param name=\"File\" value=\"LOG_FILE_LOCATION\" /> <param name=\"AppendToFile\" value=\"true\" /> <rollingStyle value=\"Size\" /><maxSizeRollBackups value=\"3\" />  <maximumFileSize value=\"10MB\" />  <staticLogFileName value=\"true\" /> <layout type=\"log4net.Layout.PatternLayout\"><param name=\"ConversionPattern\" value=\"%-5p%d{yyyy-MM-dd hh:mm:ss} %m%n\" /> </layout> </appender> </log4net> </configuration>";
+        private String sLoggerConfig = "<?xml version=\"1.0\" encoding=\"utf-8\" ?><configuration> <configSections> <section name=\"log4net\" type=\"log4net.Config.Log4NetConfigurationSectionHandler,Log4net\"/></configSections>  <log4net> <root> <level value=\"LOG_LEVEL\" /> <appender-ref ref=\"LogFileAppender\" /> </root><appender name=\"LogFileAppender\" type=\"log4net.Appender.RollingFileAppender\" ><param name=\"File\" value=\"LOG_FILE_LOCATION\" /> <param name=\"AppendToFile\" value=\"true\" /> <rollingStyle value=\"Size\" /><maxSizeRollBackups value=\"3\" />  <maximumFileSize value=\"10MB\" />  <staticLogFileName value=\"true\" /> <layout type=\"log4net.Layout.PatternLayout\"><param name=\"ConversionPattern\" value=\"%-5p%d{yyyy-MM-dd hh:mm:ss} %m%n\" /> </layout> </appender> </log4net> </configuration>";
 
         private static MeetMeLogger m_This = null;
 

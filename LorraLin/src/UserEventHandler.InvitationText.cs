@@ -113,13 +113,13 @@ namespace LorraLin
                     oldDialInURL = GetFormattedPhoneNumber(oldBridgePhone, oldCountryCode, oldNatPrefix);
                     oldHostUrl = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMLAUNCHMODCLIENT");
                 }
-                // intialConfID is captured only once, on the first call where it is still null.
+                // initialConfID is captured only once, on the first call where it is still null.
                 // Later calls keep that first value, and it may be "" if the item had no
                 // invitation then.
-                if (intialConfID == null)
+                if (initialConfID == null)
                 {
-                    intialConfID = oldConfID;
-                    intialBridgeID = oldBridgeId;
+                    initialConfID = oldConfID;
+                    initialBridgeID = oldBridgeId;
                 }
                 // The user properties are only wiped when a body exists. An item with no body
                 // keeps its stored conference properties.
@@ -270,8 +270,8 @@ namespace LorraLin
                         // paragraph and would wipe the whole body.
                         if (!MMAppt.m_OtherConferenceDetails.m_SecurityPinRequired)
                         {
-                            Outlook.Inspector inpector = MMAppt.AppointmentItem.GetInspector;
-                            Microsoft.Office.Interop.Word.Document invitationEditor = (Microsoft.Office.Interop.Word.Document)inpector.WordEditor;
+                            Outlook.Inspector inspector = MMAppt.AppointmentItem.GetInspector;
+                            Microsoft.Office.Interop.Word.Document invitationEditor = (Microsoft.Office.Interop.Word.Document)inspector.WordEditor;
                             Microsoft.Office.Interop.Word.Paragraphs bodyParagraphs = invitationEditor.Paragraphs;
                             foreach (Microsoft.Office.Interop.Word.Paragraph itemParagraph in bodyParagraphs)
                             {
@@ -290,8 +290,8 @@ namespace LorraLin
                         // first match.
                         if (MMAppt.m_OtherConferenceDetails.m_SecurityPinRequired && oldSecurityPin == "")
                         {
-                            Outlook.Inspector inpector = MMAppt.AppointmentItem.GetInspector;
-                            Microsoft.Office.Interop.Word.Document invitationEditor = (Microsoft.Office.Interop.Word.Document)inpector.WordEditor;
+                            Outlook.Inspector inspector = MMAppt.AppointmentItem.GetInspector;
+                            Microsoft.Office.Interop.Word.Document invitationEditor = (Microsoft.Office.Interop.Word.Document)inspector.WordEditor;
                             string strSecurityPin = "\t" + m_SecurityPinTag + Environment.NewLine;
 
                             strSecurityPin = strSecurityPin.Replace("<SECURITY_PIN>", MMAppt.m_OtherConferenceDetails.m_SecurityPin);
@@ -312,8 +312,8 @@ namespace LorraLin
                         // so the next call can find this PIN.
                         if (MMAppt.m_OtherConferenceDetails.m_SecurityPinRequired && oldSecurityPin != "")
                         {
-                            Outlook.Inspector inpector = MMAppt.AppointmentItem.GetInspector;
-                            Microsoft.Office.Interop.Word.Document invitationEditor = (Microsoft.Office.Interop.Word.Document)inpector.WordEditor;
+                            Outlook.Inspector inspector = MMAppt.AppointmentItem.GetInspector;
+                            Microsoft.Office.Interop.Word.Document invitationEditor = (Microsoft.Office.Interop.Word.Document)inspector.WordEditor;
                             string strSecurityPin = "\t" + m_SecurityPinTag + Environment.NewLine;
 
                             strSecurityPin = strSecurityPin.Replace("<SECURITY_PIN>", MMAppt.m_OtherConferenceDetails.m_SecurityPin);
@@ -343,8 +343,8 @@ namespace LorraLin
                         {
                             if(isReservationless && !securityPinInserted && oldSecurityPinTag == securityPin)
                             {
-                                Outlook.Inspector inpector = MMAppt.AppointmentItem.GetInspector;
-                                Microsoft.Office.Interop.Word.Document invitationEditor = (Microsoft.Office.Interop.Word.Document)inpector.WordEditor;
+                                Outlook.Inspector inspector = MMAppt.AppointmentItem.GetInspector;
+                                Microsoft.Office.Interop.Word.Document invitationEditor = (Microsoft.Office.Interop.Word.Document)inspector.WordEditor;
                                 string strSecurityPin = "\t" + m_SecurityPinTag + Environment.NewLine;
 
                                 strSecurityPin = strSecurityPin.Replace("<SECURITY_PIN>", MMAppt.m_OtherConferenceDetails.m_SecurityPin);
@@ -414,7 +414,7 @@ namespace LorraLin
 
                             Microsoft.Office.Interop.Word.Paragraphs bodyParagraphs = invitationEditor.Paragraphs;
                             string combinedCMNString = callMeNowLinkTag + " " + oldHostUrl;
-                            string seperateCMNString = callMeNowLinkTag + oldHostUrl;
+                            string separateCMNString = callMeNowLinkTag + oldHostUrl;
                             foreach (Microsoft.Office.Interop.Word.Paragraph itemParagraph in bodyParagraphs)
                             {
                                 if (itemParagraph.Range.Text.Trim() == callMeNowOption)
@@ -431,7 +431,7 @@ namespace LorraLin
                                     object end = Missing.Value;
                                     invitationEditor.Application.Selection.Delete(ref start, ref end);
                                 }
-                                if (itemParagraph.Range.Text.Trim() == oldHostUrl || itemParagraph.Range.Text.Trim() == combinedCMNString || itemParagraph.Range.Text.Trim() == seperateCMNString)
+                                if (itemParagraph.Range.Text.Trim() == oldHostUrl || itemParagraph.Range.Text.Trim() == combinedCMNString || itemParagraph.Range.Text.Trim() == separateCMNString)
                                 {
                                     itemParagraph.Range.Select();
                                     object start = Missing.Value;
@@ -560,7 +560,7 @@ namespace LorraLin
 
                             Microsoft.Office.Interop.Word.Paragraphs bodyParagraphs = invitationEditor.Paragraphs;
                             string combinedCMNString = callMeNowLinkTag + " " + oldHostUrl;
-                            string seperateCMNString = callMeNowLinkTag + oldHostUrl;
+                            string separateCMNString = callMeNowLinkTag + oldHostUrl;
                             foreach (Microsoft.Office.Interop.Word.Paragraph itemParagraph in bodyParagraphs)
                             {
                                 if (itemParagraph.Range.Text.Trim() == callMeNowOption)
@@ -577,7 +577,7 @@ namespace LorraLin
                                     object end = Missing.Value;
                                     invitationEditor.Application.Selection.Delete(ref start, ref end);
                                 }
-                                if (itemParagraph.Range.Text.Trim() == oldHostUrl || itemParagraph.Range.Text.Trim() == combinedCMNString || itemParagraph.Range.Text.Trim() == seperateCMNString)
+                                if (itemParagraph.Range.Text.Trim() == oldHostUrl || itemParagraph.Range.Text.Trim() == combinedCMNString || itemParagraph.Range.Text.Trim() == separateCMNString)
                                 {
                                     itemParagraph.Range.Select();
                                     object start = Missing.Value;
@@ -1052,11 +1052,11 @@ namespace LorraLin
                 }
 			}
 
-			catch (System.Exception exptionOn)
+			catch (System.Exception ex)
 			{
 				// Every failure ends up here and is logged only at debug level. Any edits already
 				// made to the body or location are kept.
-				m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText Exception",exptionOn.StackTrace, exptionOn.Message, LogType.log_debug);
+				m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText Exception",ex.StackTrace, ex.Message, LogType.log_debug);
 			}
 		}
 

@@ -144,10 +144,10 @@ namespace LorraLin
 
                 // Set only on the first call (while still null), so later calls keep the ids of
                 // the first conference seen.
-                if(intialConfID == null)
+                if(initialConfID == null)
                 {
-                    intialConfID = new_conf_confid;
-                    intialBridgeID = new_conf_bridgeid;
+                    initialConfID = new_conf_confid;
+                    initialBridgeID = new_conf_bridgeid;
                 }
                 // Clears the stored conference properties once they have been read into locals;
                 // the appointment object is kept in oldApptItem.

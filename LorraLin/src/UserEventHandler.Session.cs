@@ -51,8 +51,8 @@ namespace LorraLin
         private string m_Invitation;
 
         // Conference ids remembered between the invitation, save and close of a window
-        public string intialBridgeID = null;
-        public string intialConfID = null;
+        public string initialBridgeID = null;
+        public string initialConfID = null;
         public string oldSavedBridgeId = "";
         public string oldSavedConfId = "";
         public string oldSavedConfType = "";
@@ -244,12 +244,12 @@ namespace LorraLin
             OnLoginStateChanged(false, MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.ERROR_CONN_RESET", "Connection has been reset"));
         }
 
-        // SettingsUIDelegage: the toolbars' settings button is off while a login runs.
+        // SettingsUIDelegate: the toolbars' settings button is off while a login runs.
         private void EnableSettingsUI(Boolean enableSettings)
         {
             if (m_UIControl.InvokeRequired)
             {
-                m_UIControl.BeginInvoke(new SettingsUIDelegage(EnableSettingsUI), enableSettings);
+                m_UIControl.BeginInvoke(new SettingsUIDelegate(EnableSettingsUI), enableSettings);
                 return;
             }
 

@@ -399,7 +399,7 @@ namespace LorraLin
             // here does not stop creation.
             ret = ocihandler.GetBridgeDetails(ref bridgeApp, true);
 
-            InitializeConferneceDetails(ref newConfForm, ref confApp, ref selBridgeDetails);
+            InitializeConferenceDetails(ref newConfForm, ref confApp, ref selBridgeDetails);
             m_Logger.LogEvent("UserEventHandler::OnNewConferenceClicked", "Call add conference", "", LogType.log_debug);
             string conferenceType = "One Time";
             bool isException = false;
@@ -532,17 +532,17 @@ namespace LorraLin
                     int interval = recurPattern.Interval;
                     DateTime recurEndDate = recurPattern.PatternEndDate;
                     bool noEndDate = recurPattern.NoEndDate;
-                    int occurences = 0;
+                    int occurrences = 0;
                     // A series with no end date is recorded with 999 occurrences.
                     if (noEndDate == true)
                     {
-                        occurences = 999;
+                        occurrences = 999;
                     }
                     else
                     {
-                        occurences = recurPattern.Occurrences;
+                        occurrences = recurPattern.Occurrences;
                     }
-                    m_Logger.LogEvent("UserEventHandler::OnNewConferenceClicked", "Ocuurences", occurences.ToString(), LogType.log_debug);
+                    m_Logger.LogEvent("UserEventHandler::OnNewConferenceClicked", "Ocuurences", occurrences.ToString(), LogType.log_debug);
 
                     // The list is kept at %AppData%\DorlaVex\DalsaDex Conferencing Outlook
                     // Plugin\conf\recurrencelist.xml.
@@ -563,7 +563,7 @@ namespace LorraLin
                                    {
                                        masterConferenceId=confApp.m_CommonConferenceDetails.m_ConferenceId,
                                        masterBridgeId=confApp.m_BridgeDetails.m_BridgeId,
-                                       occurrenceCount=occurences,
+                                       occurrenceCount=occurrences,
                                        ExceptionLists=null
                                    }
 
@@ -583,7 +583,7 @@ namespace LorraLin
                                    {
                                        masterConferenceId=confApp.m_CommonConferenceDetails.m_ConferenceId,
                                        masterBridgeId=confApp.m_BridgeDetails.m_BridgeId,
-                                       occurrenceCount=occurences,
+                                       occurrenceCount=occurrences,
                                        ExceptionLists=null
                                    }
                                 };
@@ -601,7 +601,7 @@ namespace LorraLin
                                         {
                                             masterConferenceId=confApp.m_CommonConferenceDetails.m_ConferenceId,
                                             masterBridgeId=confApp.m_BridgeDetails.m_BridgeId,
-                                            occurrenceCount=occurences,
+                                            occurrenceCount=occurrences,
                                             ExceptionLists=null
                                        }
 
@@ -634,7 +634,7 @@ namespace LorraLin
                                         {
                                             masterConferenceId = confApp.m_CommonConferenceDetails.m_ConferenceId,
                                             masterBridgeId = confApp.m_BridgeDetails.m_BridgeId,
-                                            occurrenceCount = occurences,
+                                            occurrenceCount = occurrences,
                                             ExceptionLists=null
                                         });
                                         UserEventHandler.WriteToXmlFile<List<SeriesList>>(filePath, list1, false);
@@ -652,7 +652,7 @@ namespace LorraLin
                                    {
                                        masterConferenceId=confApp.m_CommonConferenceDetails.m_ConferenceId,
                                        masterBridgeId=confApp.m_BridgeDetails.m_BridgeId,
-                                       occurrenceCount=occurences,
+                                       occurrenceCount=occurrences,
                                        ExceptionLists=null
                                    }
 

@@ -376,10 +376,10 @@ namespace LorraLin
 
             // Disabled lets the section be expanded but read-only. Hidden removes the link, so the
             // section can never be opened. Any other state leaves everything usable.
-            FearureState AdvancedSettingsState = FeatureAvailabilityHelper.GetInstance().GetFearureState(Features.AdvancedUserSettings);
+            FeatureState AdvancedSettingsState = FeatureAvailabilityHelper.GetInstance().GetFeatureState(Features.AdvancedUserSettings);
             switch (AdvancedSettingsState)
             {
-                case FearureState.Disabled:
+                case FeatureState.Disabled:
                     ServerGroupBox.Enabled = false;
                     HostAddrLabelControl.Enabled = false;
                     HostPortLabelControl.Enabled = false;
@@ -390,7 +390,7 @@ namespace LorraLin
                     useSecureConnectCheckBox.Enabled = false;
                     break;
 
-                case FearureState.Hidden:
+                case FeatureState.Hidden:
                     AdvancedLinkControl.Enabled = false;
                     AdvancedLinkControl.Visible = false;
                     break;
