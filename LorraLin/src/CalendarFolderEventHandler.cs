@@ -331,9 +331,9 @@ namespace LorraLin
                     // not to a recurrence pattern.
                     BWConferenceRecurrenceType bwRecurrenceType = BWConferenceRecurrenceType.recurNone;
                     int dayOfWeekMask = -1;
-                    int nMonthlyGetDate = -1;
+                    int dayOfMonth = -1;
                     int nMonthlyWeekOfMonth = -1;
-                    int nMonthlyDayOfWeekMask = -1;
+                    int monthOfYear = -1;
                     int nRecurInterval = -1;
                     DateTime dateChange = apptItem.Start; 
                     bool bNoEndDate = false;
@@ -348,7 +348,7 @@ namespace LorraLin
                     if (exceptionAlreadyExist)
                     {
                         m_Logger.LogEvent("OnPropertyChange", "Exception exist", "", LogType.log_debug);
-                        if (ociHandler.ModifyConference(ref mmItem, m_UserEventHandler.m_UserId, bwRecurrenceType, nRecurInterval, dateChange, dayOfWeekMask, nMonthlyGetDate, nMonthlyWeekOfMonth, nMonthlyDayOfWeekMask, bNoEndDate, false))
+                        if (ociHandler.ModifyConference(ref mmItem, m_UserEventHandler.m_UserId, bwRecurrenceType, nRecurInterval, dateChange, dayOfWeekMask, dayOfMonth, nMonthlyWeekOfMonth, monthOfYear, bNoEndDate, false))
                         {
                             string strCaption = MeetMeLocalizationHelper.GetLocalizedString(ref m_UserEventHandler.m_LanguageProperties, "Application.NAME", "BroadWorks Conferencing Outlook Plugin");
                             string strMessage = MeetMeLocalizationHelper.GetLocalizedString(ref m_UserEventHandler.m_LanguageProperties, "Application.CONFERENCE_MODIFIED", "Your conference has been modified with the changes in the appointment or the meeting");

@@ -558,7 +558,7 @@ namespace LorraLin
         /// </summary>
         private string GetLanguagePropertiesFile()
         {
-            MeetMeLanguage MsoLanguageID = MeetMeLanguage.not_Supported;
+            MeetMeLanguage meetMeLanguage = MeetMeLanguage.not_Supported;
 
             try
             {
@@ -577,35 +577,35 @@ namespace LorraLin
                 {
                     //US English
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDEnglishUS:
-                        MsoLanguageID = MeetMeLanguage.en_US;
+                        meetMeLanguage = MeetMeLanguage.en_US;
                         m_Country = "US";
                         m_Language = "en";
                         break;
 
                     //France French
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDFrench:
-                        MsoLanguageID = MeetMeLanguage.fr_FR;
+                        meetMeLanguage = MeetMeLanguage.fr_FR;
                         m_Country = "FR";
                         m_Language = "fr";
                         break;
 
                     //Germen
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDGerman:
-                        MsoLanguageID = MeetMeLanguage.de_DE;
+                        meetMeLanguage = MeetMeLanguage.de_DE;
                         m_Country = "DE";
                         m_Language = "de";
                         break;
 
                     //Italian
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDItalian:
-                        MsoLanguageID = MeetMeLanguage.it_IT;
+                        meetMeLanguage = MeetMeLanguage.it_IT;
                         m_Country = "IT";
                         m_Language = "it";
                         break;
 
                     //Spanish
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDSpanish:
-                        MsoLanguageID = MeetMeLanguage.es_ES;
+                        meetMeLanguage = MeetMeLanguage.es_ES;
                         m_Country = "ES";
                         m_Language = "es";
                         break;
@@ -629,7 +629,7 @@ namespace LorraLin
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDSpanishHonduras:
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDSpanishNicaragua:
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDSpanishPuertoRico:
-                        MsoLanguageID = MeetMeLanguage.es;
+                        meetMeLanguage = MeetMeLanguage.es;
                         m_Country = "";
                         m_Language = "es";
                         break;
@@ -640,7 +640,7 @@ namespace LorraLin
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDChineseHongKongSAR:
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDChineseSingapore:
                     case Microsoft.Office.Core.MsoLanguageID.msoLanguageIDChineseMacaoSAR:
-                        MsoLanguageID = MeetMeLanguage.zh_CN;
+                        meetMeLanguage = MeetMeLanguage.zh_CN;
                         m_Country = "CN";
                         m_Language = "zh";
                         break;
@@ -649,7 +649,7 @@ namespace LorraLin
                     default:
                         // Unsupported here does not end the method. It lets the startup-language
                         // switch below pick the file.
-                        MsoLanguageID = MeetMeLanguage.not_Supported;
+                        meetMeLanguage = MeetMeLanguage.not_Supported;
                         m_Country = "US";
                         m_Language = "en";
                         break;
@@ -662,14 +662,14 @@ namespace LorraLin
                 m_Logger.LogEvent("Connect::GetLanguagePropertiesFile", "Exception getting Current Outlook Language. Default will be used", e.Message, LogType.log_warning);
                 // An exception while reading the Office language leaves m_Country and m_Language
                 // at whatever they held before, which is "US"/"en" on first use.
-                MsoLanguageID = MeetMeLanguage.not_Supported;
+                meetMeLanguage = MeetMeLanguage.not_Supported;
                 m_Logger.LogEvent("Connect::GetLanguagePropertiesFile", "There is an exception", "Using Country: " + m_Country + "; Using Language: " + m_Language, LogType.log_information);
             }
 
             try
             {
-                String l1 = "language_";
-                String l2 = ".properties";
+                String languageFilePrefix = "language_";
+                String languageFileSuffix = ".properties";
 
                 //---------------------
                 //Get this startup language here.
@@ -712,14 +712,14 @@ namespace LorraLin
                     return localCustomLangFile;
                 }
 
-                if (MsoLanguageID != MeetMeLanguage.not_Supported)
+                if (meetMeLanguage != MeetMeLanguage.not_Supported)
                 {
-                    m_Logger.LogEvent("Connect::GetLanguagePropertiesFile", "Meet Me Language Id that matched to OL language Id: ", MsoLanguageID.ToString(), LogType.log_information);
+                    m_Logger.LogEvent("Connect::GetLanguagePropertiesFile", "Meet Me Language Id that matched to OL language Id: ", meetMeLanguage.ToString(), LogType.log_information);
 
                     // The file name comes from the enum member name, for example fr_FR gives
                     // "language_fr_FR.properties". Renaming an enum member changes the file looked
                     // up.
-                    String langFile = l1 + MsoLanguageID.ToString() + l2;
+                    String langFile = languageFilePrefix + meetMeLanguage.ToString() + languageFileSuffix;
 
                     string languageFilePath = Path.Combine(m_InstallFolder, "resources\\locale\\" + langFile);
 
@@ -730,50 +730,50 @@ namespace LorraLin
 
                 String lngFile = "";
 
-                //if MsoLanguageID is not supported
+                //if meetMeLanguage is not supported
 
                 switch (startupLanguage)
                 {
                     case "en_US":
                         m_Country = "US";
                         m_Language = "en";
-                        lngFile = l1 + startupLanguage + l2;
+                        lngFile = languageFilePrefix + startupLanguage + languageFileSuffix;
                         break;
 
                     case "fr_FR":
                         m_Country = "FR";
                         m_Language = "fr";
-                        lngFile = l1 + startupLanguage + l2;
+                        lngFile = languageFilePrefix + startupLanguage + languageFileSuffix;
                         break;
 
                     case "de_DE":
                         m_Country = "DE";
                         m_Language = "de";
-                        lngFile = l1 + startupLanguage + l2;
+                        lngFile = languageFilePrefix + startupLanguage + languageFileSuffix;
                         break;
 
                     case "it_IT":
                         m_Country = "IT";
                         m_Language = "it";
-                        lngFile = l1 + startupLanguage + l2;
+                        lngFile = languageFilePrefix + startupLanguage + languageFileSuffix;
                         break;
 
                     case "es_ES":
                         m_Country = "ES";
                         m_Language = "es";
-                        lngFile = l1 + startupLanguage + l2;
+                        lngFile = languageFilePrefix + startupLanguage + languageFileSuffix;
                         break;
 
                     case "es":
                         m_Country = "";
                         m_Language = "es";
-                        lngFile = l1 + startupLanguage + l2;
+                        lngFile = languageFilePrefix + startupLanguage + languageFileSuffix;
                         break;
 
                     case "zh_CN":
                         m_Country = "CN";
                         m_Language = "zh";
-                        lngFile = l1 + startupLanguage + l2;
+                        lngFile = languageFilePrefix + startupLanguage + languageFileSuffix;
                         break;
 
                     // Any unknown startup value, including an absent key (startupLanguage stays
@@ -781,7 +781,7 @@ namespace LorraLin
                     default:
                         m_Country = "US";
                         m_Language = "en";
-                        lngFile = l1 + "en_US" + l2;
+                        lngFile = languageFilePrefix + "en_US" + languageFileSuffix;
                         break;
                 }
 
@@ -1404,7 +1404,7 @@ namespace LorraLin
             // While a connection attempt is running, a wait message is shown and an empty string
             // is returned, leaving the menu empty. This branch indexes the language table directly
             // and throws if the keys are missing.
-            if (OCICommandHandler.m_check == true)
+            if (OCICommandHandler.m_ConnectInProgress == true)
             {
                 string sCaption = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", "DalsaDex Conferencing Outlook Plugin");
                 string sMsg = m_LanguageProperties["Application.WAIT"];
@@ -1455,12 +1455,12 @@ namespace LorraLin
                         if (appointment != null)
                         {
                             // now get the custom moderator pin
-                            string strMiscData = AppointmentItemPropertiesHelper.GetUserPropertyValue(appointment, "MMCONFMODKEY");
+                            string encryptedModeratorPin = AppointmentItemPropertiesHelper.GetUserPropertyValue(appointment, "MMCONFMODKEY");
                             // The moderator key is stored encrypted on the item. The PIN button
                             // and the launch button appear only when it decrypts to a non-empty
                             // value, and the launch button also needs its own user property set.
-                            string strMiscDataUnEncrypt = BWEncryptDecrypt.DecryptString(strMiscData, "ENCRYPTION_KEY_PLACEHOLDER");
-                            if ((strMiscDataUnEncrypt != null) && (strMiscDataUnEncrypt.Length > 0))
+                            string decryptedModeratorPin = BWEncryptDecrypt.DecryptString(encryptedModeratorPin, "ENCRYPTION_KEY_PLACEHOLDER");
+                            if ((decryptedModeratorPin != null) && (decryptedModeratorPin.Length > 0))
                             {
                                 string strLaunchMod = AppointmentItemPropertiesHelper.GetUserPropertyValue(appointment, "MMLAUNCHMODCLIENT");
                                 if (strLaunchMod.Length > 0)
@@ -1472,7 +1472,7 @@ namespace LorraLin
                                 if (m_LanguageProperties.ContainsKey("Application.MODERATOR_PIN"))
                                     strModeratorPin = m_LanguageProperties["Application.MODERATOR_PIN"];
 
-                                strModeratorPin = strModeratorPin + ": " + strMiscDataUnEncrypt;
+                                strModeratorPin = strModeratorPin + ": " + decryptedModeratorPin;
 
                                 // The PIN text is put into the XML attribute without escaping. A
                                 // label containing a quote or '<' would break the markup.
@@ -1622,10 +1622,10 @@ namespace LorraLin
             if (m_LanguageProperties.ContainsKey("Application.CONFERENCE_CREATE"))
                 sNewConference = m_LanguageProperties["Application.CONFERENCE_CREATE"];
 
-            String strConfigureConference = "<button tag=\"CreateConferenceButton\" id=\"CreateConferenceButton\" label=\"CREATE_BUTTON_LABEL\" onAction=\"OnNewConference_Clicked\" />";
-            strConfigureConference = strConfigureConference.Replace("CREATE_BUTTON_LABEL", sNewConference);
+            String createConferenceButton = "<button tag=\"CreateConferenceButton\" id=\"CreateConferenceButton\" label=\"CREATE_BUTTON_LABEL\" onAction=\"OnNewConference_Clicked\" />";
+            createConferenceButton = createConferenceButton.Replace("CREATE_BUTTON_LABEL", sNewConference);
 
-            xmlMenu.Append(strConfigureConference);
+            xmlMenu.Append(createConferenceButton);
 
             xmlMenu.Append("</menu>");
 

@@ -29,7 +29,7 @@ namespace LorraLin
     {
 #region Private Membesrs
 
-        private static byte[] keyBytes = new byte[8] { 0, 0, 0, 0, 0, 0, 0, 0 };
+        private static byte[] ivBytes = new byte[8] { 0, 0, 0, 0, 0, 0, 0, 0 };
 
         private static FeatureAvailabilityHelper m_Instance = null;
         private string m_FeatureAvailability = "";
@@ -138,7 +138,7 @@ namespace LorraLin
                 rc2Prov.Padding = PaddingMode.PKCS7;
                 
                 rc2Prov.Key = secretKey;
-                rc2Prov.IV = keyBytes;
+                rc2Prov.IV = ivBytes;
                 ICryptoTransform decryptor = rc2Prov.CreateDecryptor();
                 
                 byte[] encryptedBytes = System.Text.Encoding.UTF8.GetBytes(cipherText);

@@ -56,14 +56,14 @@ namespace LorraLin
         public bool m_GotErrorResponse;
 
         private static string m_msg = "";
-        private static string bridgeid = "";
-        private static string confid = "";
+        private static string m_LastDeletedBridgeId = "";
+        private static string m_LastDeletedConfId = "";
         public bool confAlreadyDeleted = false;
         // Will be set to true after the client has successfully loggedin. This is
         // used to identify if the stream is alive once the user has logged in
         private bool m_LoggedIn = false;
         public static bool responseReceived = false;
-        public static bool m_check = false;
+        public static bool m_ConnectInProgress = false;
 
         // The following are the user details that are retrieved after login
         private UserDetails m_UserDetails = new UserDetails();
@@ -235,7 +235,7 @@ namespace LorraLin
 
             lock (m_SyncObject)
             {
-                 m_check = true;
+                 m_ConnectInProgress = true;
                 m_Logger.LogEvent("OCICommandHandler::Initialize", "Initializing OCICommandHandler", "Address: " + ServerAddress + " Port: " + Port, LogType.log_information);
                 m_UserEventHandler = EventHandler;
 
@@ -289,8 +289,8 @@ namespace LorraLin
                 // The session id combines the host name with DateTime.Now.Ticks, counted in 100-ns
                 // units. Each Initialize therefore starts a distinct session id.
                 String hostName = Dns.GetHostName();
-                long millisecondsSinceEpoch = DateTime.Now.Ticks;
-                m_SessionId = "MeetMe-" + hostName + "-" + millisecondsSinceEpoch;
+                long ticks = DateTime.Now.Ticks;
+                m_SessionId = "MeetMe-" + hostName + "-" + ticks;
                 m_Logger.LogEvent("OCICommandHandler::Initialize", "calling AddDelegates", "", LogType.log_debug);
 
 				
@@ -321,8 +321,8 @@ namespace LorraLin
                     }
                     finally
                     {
-                        // m_check is cleared whether or not Connect succeeds or throws.
-                        m_check = false;
+                        // m_ConnectInProgress is cleared whether or not Connect succeeds or throws.
+                        m_ConnectInProgress = false;
                     }
                 }
             }
@@ -351,10 +351,10 @@ namespace LorraLin
 
                 m_Logger.LogEvent("OCICommandHandler::Uninitialize", "Calling connection disconnect", "", LogType.log_debug);
                 // make sure to remove web browser handles
-                if(m_UserEventHandler!= null && m_UserEventHandler.webB != null)
+                if(m_UserEventHandler!= null && m_UserEventHandler.moderatorClientWindow != null)
                 {
                     // Closes the UI's web browser window before the connection is dropped.
-                    m_UserEventHandler.webB.Close();
+                    m_UserEventHandler.moderatorClientWindow.Close();
                 }
 
                 m_Connection.Disconnect();
@@ -659,7 +659,7 @@ namespace LorraLin
                     // The request is sent from a separate thread that does not take m_SyncObject.
                     // This thread waits in DoWait, which releases the lock so the list delegate
                     // can fill m_ReservationlessConferenceList.
-                    m_GetConfThread = new Thread(sendMessage);
+                    m_GetConfThread = new Thread(SendGetConferenceListRequest);
                     m_GetConfThread.Start();
 
                     // Wait for response. Important to call DoWait so that the lock will be released 
@@ -702,7 +702,7 @@ namespace LorraLin
         }
 
         // This reponds to the UserMeetMeConferencingGetConferenceListRequest request
-        private void sendMessage()
+        private void SendGetConferenceListRequest()
         {
             OCIMessage oMessage = new OCIMessage();
             oMessage.ItemElementName = ItemChoiceType.SessionId;
@@ -1282,12 +1282,12 @@ namespace LorraLin
 
                     if (recurrenceType != BWConferenceRecurrenceType.recurNone)
                     {
-                        MeetMeConferencingConferenceScheduleScheduleRecurring oScheduleOneTime = new MeetMeConferencingConferenceScheduleScheduleRecurring();
-                        oScheduleOneTime.duration = duration;
-                        oScheduleOneTime.startTime = MMAppt.m_OtherConferenceDetails.m_ConferenceDateTime;
-                        oScheduleOneTime.recurrence = new Recurrence();
-                        SetRecurrenceItem(ref oScheduleOneTime, recurrenceType, interval, recurrenceEndDate, DayOfWeekMask, DayOfMonth, WeekInMonth, MonthOfYear, hasNoEndDate);
-                        oMeetMeRequest.conferenceSchedule.Item = oScheduleOneTime;
+                        MeetMeConferencingConferenceScheduleScheduleRecurring oScheduleRecurring = new MeetMeConferencingConferenceScheduleScheduleRecurring();
+                        oScheduleRecurring.duration = duration;
+                        oScheduleRecurring.startTime = MMAppt.m_OtherConferenceDetails.m_ConferenceDateTime;
+                        oScheduleRecurring.recurrence = new Recurrence();
+                        SetRecurrenceItem(ref oScheduleRecurring, recurrenceType, interval, recurrenceEndDate, DayOfWeekMask, DayOfMonth, WeekInMonth, MonthOfYear, hasNoEndDate);
+                        oMeetMeRequest.conferenceSchedule.Item = oScheduleRecurring;
 
                     }
                     else
@@ -1497,8 +1497,8 @@ namespace LorraLin
                   
                     MeetMeConferencingConferenceSchedule schedule = new MeetMeConferencingConferenceSchedule();
                    
-                    MeetMeConferencingConferenceScheduleScheduleRecurring oScheduleOneTime = new MeetMeConferencingConferenceScheduleScheduleRecurring();
-                    oScheduleOneTime.startTime = MMAppt.m_OtherConferenceDetails.m_ConferenceDateTime;
+                    MeetMeConferencingConferenceScheduleScheduleRecurring oScheduleRecurring = new MeetMeConferencingConferenceScheduleScheduleRecurring();
+                    oScheduleRecurring.startTime = MMAppt.m_OtherConferenceDetails.m_ConferenceDateTime;
                     MeetMeConferencingConferenceDuration duration = new MeetMeConferencingConferenceDuration();
                    
                     // The recurring path does not round the duration to 15 minutes. Only the 24 h
@@ -1521,12 +1521,12 @@ namespace LorraLin
                     duration.hours = nDurationHrs;
                     duration.minutes = nDurationMins;
 
-                    oScheduleOneTime.duration = duration;
-                    oScheduleOneTime.recurrence = new Recurrence();
+                    oScheduleRecurring.duration = duration;
+                    oScheduleRecurring.recurrence = new Recurrence();
 
-                    SetRecurrenceItem(ref oScheduleOneTime, recurrenceType, interval, recurrenceEndDate, DayOfWeekMask, DayOfMonth, WeekInMonth, MonthOfYear, hasNoEndDate);
+                    SetRecurrenceItem(ref oScheduleRecurring, recurrenceType, interval, recurrenceEndDate, DayOfWeekMask, DayOfMonth, WeekInMonth, MonthOfYear, hasNoEndDate);
 
-                    schedule.Item = oScheduleOneTime;
+                    schedule.Item = oScheduleRecurring;
                     oMeetMeRequest.conferenceSchedule = schedule;
                     oMeetMeRequest.endConferenceOnModeratorExit = MMAppt.m_OtherConferenceDetails.m_EndConferenceOnModeratorExit;
 
@@ -1783,8 +1783,8 @@ namespace LorraLin
 
                     MeetMeConferencingConferenceSchedule schedule = new MeetMeConferencingConferenceSchedule();
 
-                    MeetMeConferencingConferenceScheduleScheduleRecurring oScheduleOneTime = new MeetMeConferencingConferenceScheduleScheduleRecurring();
-                    oScheduleOneTime.startTime = MMAppt.m_OtherConferenceDetails.m_ConferenceDateTime;
+                    MeetMeConferencingConferenceScheduleScheduleRecurring oScheduleRecurring = new MeetMeConferencingConferenceScheduleScheduleRecurring();
+                    oScheduleRecurring.startTime = MMAppt.m_OtherConferenceDetails.m_ConferenceDateTime;
                     MeetMeConferencingConferenceDuration duration = new MeetMeConferencingConferenceDuration();
 
                     int nDurationHrs = MMAppt.m_OtherConferenceDetails.m_Duration / 60;
@@ -1805,12 +1805,12 @@ namespace LorraLin
                     duration.hours = nDurationHrs;
                     duration.minutes = nDurationMins;
 
-                    oScheduleOneTime.duration = duration;
-                    oScheduleOneTime.recurrence = new Recurrence();
+                    oScheduleRecurring.duration = duration;
+                    oScheduleRecurring.recurrence = new Recurrence();
 
-                    SetRecurrenceItem(ref oScheduleOneTime, recurrenceType, interval, recurrenceEndDate, DayOfWeekMask, DayOfMonth, WeekInMonth, MonthOfYear, hasNoEndDate);
+                    SetRecurrenceItem(ref oScheduleRecurring, recurrenceType, interval, recurrenceEndDate, DayOfWeekMask, DayOfMonth, WeekInMonth, MonthOfYear, hasNoEndDate);
 
-                    schedule.Item = oScheduleOneTime;
+                    schedule.Item = oScheduleRecurring;
                     oMeetMeRequest.conferenceSchedule = schedule;
                     oMeetMeRequest.endConferenceOnModeratorExit = MMAppt.m_OtherConferenceDetails.m_EndConferenceOnModeratorExit;
 
@@ -2001,7 +2001,7 @@ namespace LorraLin
             // not sent again. It returns true and sets confAlreadyDeleted for callers to check.
             // The remembered pair is static and starts as "", so it applies across all uses of the
             // handler.
-            if( String.Compare(bridgeId, OCICommandHandler.bridgeid) == 0 && String.Compare(conferenceId, OCICommandHandler.confid) == 0)
+            if( String.Compare(bridgeId, OCICommandHandler.m_LastDeletedBridgeId) == 0 && String.Compare(conferenceId, OCICommandHandler.m_LastDeletedConfId) == 0)
             {
                 m_Logger.LogEvent("OCICommandHandler::DeleteConference", "Deleting an already deleted conference", "Logged In User id: " + m_UserId, LogType.log_debug);
                 confAlreadyDeleted = true;
@@ -2059,8 +2059,8 @@ namespace LorraLin
                     m_Logger.LogEvent("OCICommandHandler::DeleteConference", "Successfully deleted conference", "", LogType.log_error);
                     // The pair is remembered only after a delete that gets no error response
                     // within the timeout.
-                    bridgeid = bridgeId;
-                    confid = conferenceId;
+                    m_LastDeletedBridgeId = bridgeId;
+                    m_LastDeletedConfId = conferenceId;
                     return true;
                 }
                 catch (Exception ex)
@@ -2299,7 +2299,7 @@ namespace LorraLin
             m_DelegateTable.SuccessResponseSubscription(new OciMessageDelegateTable.OnSuccessResponse(OnSuccessResponse));
             m_DelegateTable.AuthenticationResponseSubscription(new OciMessageDelegateTable.OnAuthenticationResponse(OnAuthenticationResponse));
             m_DelegateTable.LoginResponse14sp4Subscription(new OciMessageDelegateTable.OnLoginResponse14sp4(OnLoginResponse14sp4));
-            m_DelegateTable.UserMeetMeConferencingGetConferenceListResponseSubscription(new OciMessageDelegateTable.OnUserMeetMeConferencingGetConferenceListResponse(OnMeetMeConferencingGetListRequest));
+            m_DelegateTable.UserMeetMeConferencingGetConferenceListResponseSubscription(new OciMessageDelegateTable.OnUserMeetMeConferencingGetConferenceListResponse(OnMeetMeConferencingGetListResponse));
             m_DelegateTable.UserMeetMeConferencingGetConferenceResponseSubscription(new OciMessageDelegateTable.OnUserMeetMeConferencingGetConferenceResponse(OnMeetMeConferenceGetResponse));
             m_DelegateTable.UserMeetMeConferencingGetConferenceResponse19Subscription(new OciMessageDelegateTable.OnUserMeetMeConferencingGetConferenceResponse19(OnMeetMeConferenceGetResponse19));
             m_DelegateTable.UserMeetMeConferencingGetConferenceResponse20Subscription(new OciMessageDelegateTable.OnUserMeetMeConferencingGetConferenceResponse20(OnMeetMeConferenceGetResponse20));
@@ -2498,7 +2498,7 @@ namespace LorraLin
 
         // This is called when a UserMeetMeConferencingGetConferenceListRequest is received by the OCIManager.
         // The conferenceTable row contains the information that we need for our Conference object
-        private void OnMeetMeConferencingGetListRequest(OCICommand responseCommand)
+        private void OnMeetMeConferencingGetListResponse(OCICommand responseCommand)
         {
             lock (m_SyncObject)
             {
@@ -2518,11 +2518,11 @@ namespace LorraLin
                 UserMeetMeConferencingGetConferenceListResponse response = (UserMeetMeConferencingGetConferenceListResponse)responseCommand;
                 if (response == null || response.conferenceTable == null || response.conferenceTable.row == null)
                 {
-                    m_Logger.LogEventMT("OCICommandHandler::OnMeetMeConferencingGetListRequest", "Received no data in response", "", LogType.log_information);
+                    m_Logger.LogEventMT("OCICommandHandler::OnMeetMeConferencingGetListResponse", "Received no data in response", "", LogType.log_information);
                     System.Threading.Monitor.Pulse(m_SyncObject);
                     return;
                 }
-                m_Logger.LogEventMT("OCICommandHandler::OnMeetMeConferencingGetListRequest", "Number of conferneces received: ", response.conferenceTable.row.Length.ToString(), LogType.log_information);
+                m_Logger.LogEventMT("OCICommandHandler::OnMeetMeConferencingGetListResponse", "Number of conferneces received: ", response.conferenceTable.row.Length.ToString(), LogType.log_information);
                 foreach (OCITableRow theRow in response.conferenceTable.row)
                 {
                     MeetMeAppointment MMAppt = new MeetMeAppointment();
@@ -2583,7 +2583,7 @@ namespace LorraLin
                     }
                 }
 
-                m_Logger.LogEventMT("OCICommandHandler::OnMeetMeConferencingGetListRequest", "Number of active reservationless conferneces: ", m_ReservationlessConferenceList.GetCount().ToString(), LogType.log_information);
+                m_Logger.LogEventMT("OCICommandHandler::OnMeetMeConferencingGetListResponse", "Number of active reservationless conferneces: ", m_ReservationlessConferenceList.GetCount().ToString(), LogType.log_information);
                 System.Threading.Monitor.Pulse(m_SyncObject);
             } // end lock
         }

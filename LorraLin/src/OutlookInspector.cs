@@ -234,22 +234,22 @@ namespace LorraLin
                 }
                  string sConferenceId =   AppointmentItemPropertiesHelper.GetUserPropertyValue(appointment, "MMCONFID");
 
-                 string result = AppointmentItemPropertiesHelper.GetUserPropertyValue(appointment, "MMBRIDGEID");
+                 string sBridgeId = AppointmentItemPropertiesHelper.GetUserPropertyValue(appointment, "MMBRIDGEID");
                  m_Logger.LogEvent("OutlookInspector::deleteNewConfOnNoSave -- Delete file", "delete entire series", "", LogType.log_information);
                   // Returns only when both ids are empty; if just one is empty, DeleteConference
                   // is still called with the other.
-                  if (result == "" && sConferenceId ==  "")
+                  if (sBridgeId == "" && sConferenceId ==  "")
                  {
                      return;
                  }
-                if (!handler.DeleteConference(result, sConferenceId))
+                if (!handler.DeleteConference(sBridgeId, sConferenceId))
                 {
                     m_Logger.LogEvent("OutlookInspector::OnAppointmentItemDelete", "Unable to deleted conference.", handler.GetLastError(), LogType.log_error);
                 }
                 else
                 {
                     m_Logger.LogEvent("OutlookInspector::OnAppointmentItemDelete", "Deleted the conferenece associated with the meeting. " +
-                              result + "; ConferenceId: " +
+                              sBridgeId + "; ConferenceId: " +
                               sConferenceId, 
                               appointment.RecurrenceState.ToString() + appointment.IsConflict.ToString() +
                                                   appointment.IsRecurring, LogType.log_debug);

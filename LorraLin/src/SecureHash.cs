@@ -9,7 +9,7 @@ namespace LorraLin
         public string GetSecureHash(string sText, string sNonce, Boolean bSecure)
         {
 			// compute SHA-1 hash of the text.
-			string hashText = SecureHash.SHA256Hash(sText);
+			string hashText = SecureHash.SHA1Hash(sText);
 
 			if (bSecure)
             {
@@ -43,7 +43,7 @@ namespace LorraLin
 			return sb.ToString();
 		}
 
-		public static string SHA256Hash(string Data)
+		public static string SHA1Hash(string Data)
 		{
 
             SHA1 sha1 = new SHA1CryptoServiceProvider();

@@ -102,8 +102,8 @@ namespace LorraLin
 
         private void AddSettings(CommandBar bar)
         {
-            m_UserSettings = AddButton(bar.Controls, "Application.SETTINGS", MeetMeLocalizationHelper.SETTINGS_BUTTON, "settings.image", "Settings.png");
-            m_UserSettings.Click += UserSettingsButton_Click;
+            m_SettingsBtn = AddButton(bar.Controls, "Application.SETTINGS", MeetMeLocalizationHelper.SETTINGS_BUTTON, "settings.image", "Settings.png");
+            m_SettingsBtn.Click += UserSettingsButton_Click;
         }
 
         private void AddHelp(CommandBar bar)

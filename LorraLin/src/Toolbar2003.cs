@@ -35,7 +35,7 @@ namespace LorraLin
         CommandBarButton m_ModPinButton;
         CommandBarButton m_LaunchModClientButton;
         CommandBarButton m_CreateButton;
-        CommandBarButton m_UserSettings;
+        CommandBarButton m_SettingsBtn;
         CommandBarButton m_HelpBtn;
         CommandBarButton m_AboutBtn;       
 
@@ -56,12 +56,12 @@ namespace LorraLin
 
         public void EnableSettingsButton(bool bEnable)
         {
-            if (m_UserSettings == null)
+            if (m_SettingsBtn == null)
                 return;
 
             try
             {
-                m_UserSettings.Enabled = bEnable;
+                m_SettingsBtn.Enabled = bEnable;
             }
             catch (System.Exception)
             {
@@ -324,13 +324,13 @@ namespace LorraLin
                 return;
             }
 
-                // The tag is expected as "conferenceId:userId", e.g. "42:alice" gives id "42" and
-                // user "alice"; a tag with no colon throws IndexOutOfRangeException.
+                // The tag is "conferenceId:bridgeId:n" (see AddReservationlessConferences); a tag
+                // with no colon throws IndexOutOfRangeException.
                 string[] strTags = Ctrl.Tag.Split(':');
-                string strId = strTags[0];
-                string strUserId = strTags[1];
+                string strConferenceId = strTags[0];
+                string strBridgeId = strTags[1];
 
-                MeetMeAppointment bridgeNConference = m_ReservationlessConferences.Find(strUserId, strId);                
+                MeetMeAppointment bridgeNConference = m_ReservationlessConferences.Find(strBridgeId, strConferenceId);                
                 // The stored conference is cloned so that attaching this appointment and inserting
                 // text never change the cached entry.
                 MeetMeAppointment conferenceInfo = bridgeNConference.Clone();
@@ -435,9 +435,9 @@ namespace LorraLin
                     if ((vBridges != null) && (vBridges.Count <= 0))
                     {
                         String strCaption = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", MeetMeLocalizationHelper.APPLICATION_NAME);
-                        String strCaptionVal = "You do not have any bridges assigned. Please ask you administrator to assign conference bridges to you.";
-                        strCaptionVal = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Conference.BRIDGE_NOT_ASSIGNED", strCaptionVal);
-                        MessageBox.Show(strCaptionVal, strCaption, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        String strMessage = "You do not have any bridges assigned. Please ask you administrator to assign conference bridges to you.";
+                        strMessage = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Conference.BRIDGE_NOT_ASSIGNED", strMessage);
+                        MessageBox.Show(strMessage, strCaption, MessageBoxButtons.OK, MessageBoxIcon.Information);
                         return;
                     }
 

@@ -300,19 +300,19 @@ namespace LorraLin
 
                 // The window is created once and reused on later launches. A minimized window is
                 // restored before Show so the navigation is visible.
-                if (webB == null)
+                if (moderatorClientWindow == null)
                 {
-                    webB = new WebBrowser(this);
+                    moderatorClientWindow = new WebBrowser(this);
                 }
 
-                FormWindowState fws = webB.WindowState;
+                FormWindowState fws = moderatorClientWindow.WindowState;
                 if (fws == FormWindowState.Minimized)
                 {
-                    webB.WindowState = FormWindowState.Normal;
+                    moderatorClientWindow.WindowState = FormWindowState.Normal;
                 }
-                webB.Show();
-                webB.webBrowser1.Navigate(launchURL);
-                webB.Focus();
+                moderatorClientWindow.Show();
+                moderatorClientWindow.webBrowser1.Navigate(launchURL);
+                moderatorClientWindow.Focus();
             }
             catch (System.Exception ex)
             {

@@ -181,13 +181,13 @@ namespace LorraLin
             bool endNone = false;
             if (AppointmentItem.IsRecurring)
             {
-                RecurrencePattern recurIProperty = AppointmentItem.GetRecurrencePattern();
-                endNone = recurIProperty.NoEndDate;
-                recurInterval = recurIProperty.Interval;
-                recurEndDate = recurIProperty.PatternEndDate;
-                m_Logger.LogEvent("UserEventHandler::OnConferenceModified", recurIProperty.Occurrences.ToString(), recurIProperty.PatternEndDate.ToString(), LogType.log_debug);
+                RecurrencePattern recurPattern = AppointmentItem.GetRecurrencePattern();
+                endNone = recurPattern.NoEndDate;
+                recurInterval = recurPattern.Interval;
+                recurEndDate = recurPattern.PatternEndDate;
+                m_Logger.LogEvent("UserEventHandler::OnConferenceModified", recurPattern.Occurrences.ToString(), recurPattern.PatternEndDate.ToString(), LogType.log_debug);
 
-                recurType = GetBWRecurrenceType(recurIProperty.RecurrenceType);
+                recurType = GetBWRecurrenceType(recurPattern.RecurrenceType);
 
                 //If daily - do nothing.
                 //If weekly - set the array of bits.
@@ -195,29 +195,29 @@ namespace LorraLin
                 //If monthnth, set Nth and Day of week
                 //If yearly, set week of year. 
                 //If yearnth, set Nth and DayOfWeek
-                if (recurIProperty.RecurrenceType == OlRecurrenceType.olRecursWeekly)
+                if (recurPattern.RecurrenceType == OlRecurrenceType.olRecursWeekly)
                 {
-                    weekDays = (int)recurIProperty.DayOfWeekMask;
+                    weekDays = (int)recurPattern.DayOfWeekMask;
                 }
-                else if (recurIProperty.RecurrenceType == OlRecurrenceType.olRecursMonthly)
+                else if (recurPattern.RecurrenceType == OlRecurrenceType.olRecursMonthly)
                 {
-                    dayOfMonth = recurIProperty.DayOfMonth;
+                    dayOfMonth = recurPattern.DayOfMonth;
                 }
-                else if (recurIProperty.RecurrenceType == OlRecurrenceType.olRecursMonthNth)
+                else if (recurPattern.RecurrenceType == OlRecurrenceType.olRecursMonthNth)
                 {
-                    weekOfMonth = recurIProperty.Instance;
-                    weekDays = (int)recurIProperty.DayOfWeekMask;
+                    weekOfMonth = recurPattern.Instance;
+                    weekDays = (int)recurPattern.DayOfWeekMask;
                 }
-                else if (recurIProperty.RecurrenceType == OlRecurrenceType.olRecursYearly)
+                else if (recurPattern.RecurrenceType == OlRecurrenceType.olRecursYearly)
                 {
-                    dayOfMonth = recurIProperty.DayOfMonth;
-                    month = recurIProperty.MonthOfYear;
+                    dayOfMonth = recurPattern.DayOfMonth;
+                    month = recurPattern.MonthOfYear;
                 }
-                else if (recurIProperty.RecurrenceType == OlRecurrenceType.olRecursYearNth)
+                else if (recurPattern.RecurrenceType == OlRecurrenceType.olRecursYearNth)
                 {
-                    weekOfMonth = recurIProperty.Instance;
-                    weekDays = (int)recurIProperty.DayOfWeekMask;
-                    month = recurIProperty.MonthOfYear;
+                    weekOfMonth = recurPattern.Instance;
+                    weekDays = (int)recurPattern.DayOfWeekMask;
+                    month = recurPattern.MonthOfYear;
                 }
             }
 

@@ -10,7 +10,7 @@ namespace LorraLin
     public partial class UserEventHandler
     {
         #region Member
-        private static readonly IntPtr HWND_TOPMOST = new IntPtr(0);
+        private static readonly IntPtr HWND_TOP = new IntPtr(0);
         private static readonly int X_POS = 50;
         private static readonly int Y_POS = 50;
         private static readonly int X_SIZE = 300;

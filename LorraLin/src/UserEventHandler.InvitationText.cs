@@ -31,7 +31,7 @@ namespace LorraLin
 			try
 			{
 				bool is_already_add_inv = AppointmentItemPropertiesHelper.IsMeetMeConferenceAppointment(MMAppt.AppointmentItem);
-                Boolean one_occur_delete = false;
+                Boolean skipOldConferenceDelete = false;
                 Boolean savedProperty = false;
                 bool matchingConfIdPresent = false;
                 // The item carries "SavedProperty" as the string "true" once it has been saved.
@@ -43,7 +43,7 @@ namespace LorraLin
                     savedProperty = true;
                 }
                 // For a saved master or a non-recurring item that already has an invitation,
-                // one_occur_delete is set to true. This stops the later delete of the old
+                // skipOldConferenceDelete is set to true. This stops the later delete of the old
                 // conference, so only the matchingConfIdPresent path can delete it.
                 if (is_already_add_inv)
                 {
@@ -51,7 +51,7 @@ namespace LorraLin
                     {
                         if (MMAppt.AppointmentItem.RecurrenceState == Outlook.OlRecurrenceState.olApptMaster || MMAppt.AppointmentItem.RecurrenceState == Outlook.OlRecurrenceState.olApptNotRecurring)
                         {
-                            one_occur_delete = true;
+                            skipOldConferenceDelete = true;
                         }
                     }
                 }
@@ -193,7 +193,7 @@ namespace LorraLin
                 Boolean m_invitation_set_Flag = false;
                 Boolean m_confLocation_set_Flag = false;
 
-                string oldurl =  MMAppt.m_ConferenceUserDetails.m_CallMeNowLink;
+                string newCallMeNowLink =  MMAppt.m_ConferenceUserDetails.m_CallMeNowLink;
                 // The old dial line is rebuilt from the same m_DialTag template with the old
                 // values. It only matches the text already in the body if the template is the same
                 // one that produced that text.
@@ -376,21 +376,21 @@ namespace LorraLin
                         // The old call-me-now URL is swapped for the current one, and the first
                         // paragraph containing it is turned back into a hyperlink, because plain
                         // text replacement drops the link.
-                        if (hostUrlFound && oldurl != null && enableCMN != "true")
+                        if (hostUrlFound && newCallMeNowLink != null && enableCMN != "true")
                         {
                             Outlook.Inspector invitationInspector = MMAppt.AppointmentItem.GetInspector;
                             Microsoft.Office.Interop.Word.Document invitationEditor = (Microsoft.Office.Interop.Word.Document)invitationInspector.WordEditor;
-                            if (FindAndReplace(invitationEditor, oldHostUrl, oldurl))
+                            if (FindAndReplace(invitationEditor, oldHostUrl, newCallMeNowLink))
                             {
                                 hostUrlFound = true;
                             }
 
                             Microsoft.Office.Interop.Word.Paragraphs bodyParagraphs = invitationEditor.Paragraphs;
                             object missingValue = System.Type.Missing;
-                            object documentUrl = oldurl;
+                            object documentUrl = newCallMeNowLink;
                             foreach (Microsoft.Office.Interop.Word.Paragraph itemParagraph in bodyParagraphs)
                             {
-                                if (FindAndExecute(itemParagraph.Range, oldurl))
+                                if (FindAndExecute(itemParagraph.Range, newCallMeNowLink))
                                 {
                                     Microsoft.Office.Interop.Word.Hyperlinks hyperlinks = itemParagraph.Range.Hyperlinks;
                                     object missing1 = Missing.Value;
@@ -406,7 +406,7 @@ namespace LorraLin
                         // the URL line are removed. The URL line may be combined with the caption,
                         // with or without a space. The loop stops after the URL line, which is
                         // expected to come last.
-                        if (!hostUrlFound && oldurl != null && enableCMN == "true")
+                        if (!hostUrlFound && newCallMeNowLink != null && enableCMN == "true")
                         {
                         
                             Outlook.Inspector invitationInspector = MMAppt.AppointmentItem.GetInspector;
@@ -447,7 +447,7 @@ namespace LorraLin
                         // The call-me-now block is added after the new dial line only when no PIN
                         // line was inserted this pass. When one was, the next block anchors the
                         // call-me-now block after the PIN line instead, so it sits below the PIN.
-                        if (!hostUrlFound && oldurl != null && oldurl!= "" && enableCMN != "true" && !securityPinInserted)
+                        if (!hostUrlFound && newCallMeNowLink != null && newCallMeNowLink!= "" && enableCMN != "true" && !securityPinInserted)
                         {
                             Outlook.Inspector invitationInspector = MMAppt.AppointmentItem.GetInspector;
                             Microsoft.Office.Interop.Word.Document invitationEditor = (Microsoft.Office.Interop.Word.Document)invitationInspector.WordEditor;
@@ -455,7 +455,7 @@ namespace LorraLin
 
                             Microsoft.Office.Interop.Word.Paragraphs bodyParagraphs = invitationEditor.Paragraphs;
                             object missingValue = System.Type.Missing;
-                            object documentUrl = oldurl;
+                            object documentUrl = newCallMeNowLink;
                             foreach (Microsoft.Office.Interop.Word.Paragraph itemParagraph in bodyParagraphs)
                             {
                                 if (FindAndExecute(itemParagraph.Range, newDial))
@@ -500,7 +500,7 @@ namespace LorraLin
                             }
                         }
                         // This mirrors the block above but anchors on the PIN line just written.
-                        if (!hostUrlFound && oldurl != null && oldurl != "" && enableCMN != "true")
+                        if (!hostUrlFound && newCallMeNowLink != null && newCallMeNowLink != "" && enableCMN != "true")
                         {
                             if(securityPinInserted)
                             {
@@ -510,7 +510,7 @@ namespace LorraLin
 
                                 Microsoft.Office.Interop.Word.Paragraphs bodyParagraphs = invitationEditor.Paragraphs;
                                 object missingValue = System.Type.Missing;
-                                object documentUrl = oldurl;
+                                object documentUrl = newCallMeNowLink;
                                 foreach (Microsoft.Office.Interop.Word.Paragraph itemParagraph in bodyParagraphs)
                                 {
                                     if (FindAndExecute(itemParagraph.Range, m_SecurityPinTag.Replace("<SECURITY_PIN>", securityPin)))
@@ -553,7 +553,7 @@ namespace LorraLin
                         // The stored host URL is still in the body but there is no current
                         // call-me-now link, so the call-me-now lines are removed the same way as
                         // when the feature is disabled.
-                        if (hostUrlFound && oldurl == null )
+                        if (hostUrlFound && newCallMeNowLink == null )
                         {
                             Outlook.Inspector invitationInspector = MMAppt.AppointmentItem.GetInspector;
                             Microsoft.Office.Interop.Word.Document invitationEditor = (Microsoft.Office.Interop.Word.Document)invitationInspector.WordEditor;
@@ -615,7 +615,7 @@ namespace LorraLin
                         if (recurringState == OlRecurrenceState.olApptOccurrence || recurringState == OlRecurrenceState.olApptException)
                         {
                             m_Logger.LogEvent("UserEventHandler::OnConferenceModified", "Recurring appointment modified for single occurence - Delete conference will not be called", recurringState.ToString(), LogType.log_debug);
-                            one_occur_delete = true;
+                            skipOldConferenceDelete = true;
 
                         }
                         // The old and new ids are recorded only for a master or non-recurring
@@ -659,7 +659,7 @@ namespace LorraLin
                         // This delete uses the ids read from the item in this call, unlike the one
                         // above, which uses the saved ids. It also skips Reservationless
                         // conferences through oldSavedConfType.
-                        if (!one_occur_delete)
+                        if (!skipOldConferenceDelete)
                         {
                             if(oldSavedConfType.ToLower() != "reservationless" && !ocicmdhandler.DeleteConference(oldBridgeId, oldConfID))
                             {
@@ -809,7 +809,7 @@ namespace LorraLin
                 }
                 if (!m_invitation_set_Flag)
                 {
-                    string oldInvitationText = MMAppt.m_ConferenceUserDetails.m_Invitation;
+                    string generatedInvitationText = MMAppt.m_ConferenceUserDetails.m_Invitation;
                     Boolean isModified = false;
                     string oldbody = MMAppt.AppointmentItem.Body;
                    m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "oldbody :", oldbody, LogType.log_debug);
@@ -846,7 +846,7 @@ namespace LorraLin
                                     break;
                                 }
                             }
-                            if (MMAppt.m_ConferenceUserDetails.m_CallMeNowLink != null && oldInvitationText.Contains(MMAppt.m_ConferenceUserDetails.m_CallMeNowLink) && !oldbody.Contains(MMAppt.m_ConferenceUserDetails.m_CallMeNowLink) && oldHostUrl != oldurl && !MMAppt.AppointmentItem.Body.Contains(oldurl) && enableCMN != "true")
+                            if (MMAppt.m_ConferenceUserDetails.m_CallMeNowLink != null && generatedInvitationText.Contains(MMAppt.m_ConferenceUserDetails.m_CallMeNowLink) && !oldbody.Contains(MMAppt.m_ConferenceUserDetails.m_CallMeNowLink) && oldHostUrl != newCallMeNowLink && !MMAppt.AppointmentItem.Body.Contains(newCallMeNowLink) && enableCMN != "true")
                             {
                                 isModified = true;
                             }
@@ -867,12 +867,12 @@ namespace LorraLin
                             object missingValue = System.Type.Missing;
                             // The appended block is: a blank line, the invitation tag, a blank
                             // line, the join-options tag, then the dial line indented by a tab.
-                            string oldText = Environment.NewLine + m_InvitationTag + Environment.NewLine + Environment.NewLine + m_JoinOptionsTag + Environment.NewLine + "\t" + newDial + Environment.NewLine;
+                            string invitationBlock = Environment.NewLine + m_InvitationTag + Environment.NewLine + Environment.NewLine + m_JoinOptionsTag + Environment.NewLine + "\t" + newDial + Environment.NewLine;
 
-                            NewRange.InsertAfter(oldText);
+                            NewRange.InsertAfter(invitationBlock);
                             // Call-me-now is added only when the generated invitation has the
                             // link, the body does not, and the link is enabled.
-                            if (MMAppt.m_ConferenceUserDetails.m_CallMeNowLink != null && oldInvitationText.Contains(MMAppt.m_ConferenceUserDetails.m_CallMeNowLink) && !oldbody.Contains(MMAppt.m_ConferenceUserDetails.m_CallMeNowLink) && oldHostUrl != oldurl && !MMAppt.AppointmentItem.Body.Contains(oldurl) && enableCMN != "true")
+                            if (MMAppt.m_ConferenceUserDetails.m_CallMeNowLink != null && generatedInvitationText.Contains(MMAppt.m_ConferenceUserDetails.m_CallMeNowLink) && !oldbody.Contains(MMAppt.m_ConferenceUserDetails.m_CallMeNowLink) && oldHostUrl != newCallMeNowLink && !MMAppt.AppointmentItem.Body.Contains(newCallMeNowLink) && enableCMN != "true")
                             {
                                 isModified = true;
                             }

@@ -46,7 +46,7 @@ namespace LorraLin
                 // Read before user properties are removed further down; every later branch keys
                 // off this value, not the item's state at that time.
                 Boolean bIsMeetMeConferenceAppointment = AppointmentItemPropertiesHelper.IsMeetMeConferenceAppointment(MMAppt.AppointmentItem);
-                Boolean bOccurance = false;
+                Boolean skipOldConferenceDelete = false;
                 Boolean saveFlag = false;
                 Boolean boolSaveMeeting = false;
                 Outlook.UserProperty saveProp;
@@ -68,12 +68,11 @@ namespace LorraLin
                 {
                     if (saveFlag == true)
                     {
-                        // A saved master or non-recurring meeting is marked as an occurrence here,
-                        // which keeps the delete of the new conference further down from running
-                        // for it.
+                        // For a saved master or non-recurring meeting, this keeps the delete of the
+                        // old (stored) conference further down from running.
                         if (MMAppt.AppointmentItem.RecurrenceState == OlRecurrenceState.olApptMaster || MMAppt.AppointmentItem.RecurrenceState == OlRecurrenceState.olApptNotRecurring) 
                         {
-                            bOccurance = true;
+                            skipOldConferenceDelete = true;
                         }
                     }
                 }
@@ -106,17 +105,17 @@ namespace LorraLin
                 m_Logger.LogEvent("UserEventHandler::OnReservationlessConferenceClick", "Enter", "Conference Title: " + MMAppt.m_CommonConferenceDetails.m_ConferenceTitle, LogType.log_debug);
 
                 // Default Values
-                string new_conf_phone = "";
-                string new_conf_type = "";
-                string new_conf_bridgeid = "";
-                string new_conf_confid = "";
-                string new_country_code = "";
-                string new_national_prefix = "";
+                string old_conf_phone = "";
+                string old_conf_type = "";
+                string old_conf_bridgeid = "";
+                string old_conf_confid = "";
+                string old_country_code = "";
+                string old_national_prefix = "";
                 string conf_invitation = "";
                 string conf_location = "";
                 string conf_SecurityPin = "";
                 ////////////
-                string new_conf_extension = "";
+                string old_conf_extension = "";
                 string launch_client = "";
 
                 if (bIsMeetMeConferenceAppointment)
@@ -128,17 +127,17 @@ namespace LorraLin
                     conf_location = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "APPOINTMENTLOCATION");
                     string conf_modkey = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMCONFMODKEY");
                     string conf_modkey_encrpt = BWEncryptDecrypt.EncryptString(conf_modkey, "ENCRYPTION_KEY_PLACEHOLDER");
-                    new_conf_confid = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMCONFID");
-                    new_conf_phone = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGEPHONE");
-                    new_country_code = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGECOUNTRYCODE");
-                    new_national_prefix = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGENATIONALPREFIX");
-                    new_conf_type = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMCONFTYPE");
-                    new_conf_bridgeid = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGEID");
+                    old_conf_confid = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMCONFID");
+                    old_conf_phone = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGEPHONE");
+                    old_country_code = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGECOUNTRYCODE");
+                    old_national_prefix = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGENATIONALPREFIX");
+                    old_conf_type = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMCONFTYPE");
+                    old_conf_bridgeid = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGEID");
                     //
                     // Format the phone number as per the rules
                     //
-                    new_conf_phone = GetFormattedPhoneNumber(new_conf_phone, new_country_code, new_national_prefix);
-                    new_conf_extension = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGEEXTN");
+                    old_conf_phone = GetFormattedPhoneNumber(old_conf_phone, old_country_code, old_national_prefix);
+                    old_conf_extension = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMBRIDGEEXTN");
                     launch_client = AppointmentItemPropertiesHelper.GetUserPropertyValue(MMAppt.AppointmentItem, "MMLAUNCHMODCLIENT");
                 }
 
@@ -146,8 +145,8 @@ namespace LorraLin
                 // the first conference seen.
                 if(initialConfID == null)
                 {
-                    initialConfID = new_conf_confid;
-                    initialBridgeID = new_conf_bridgeid;
+                    initialConfID = old_conf_confid;
+                    initialBridgeID = old_conf_bridgeid;
                 }
                 // Clears the stored conference properties once they have been read into locals;
                 // the appointment object is kept in oldApptItem.
@@ -235,7 +234,7 @@ namespace LorraLin
 
                 string callMeNowOption = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Conference.CALL_ME_OPTION_TAG",CONFERENCE_CALL_ME_OPTION_TAG);
                 string callMeNowLinkTag = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Conference.CALL_ME_NOW_LINK_TAG", CONFERENCE_CALL_ME_NOW_LINK_TAG);
-                String stringDefault = MMAppt.m_ConferenceUserDetails.m_CallMeNowLink;
+                String newCallMeNowLink = MMAppt.m_ConferenceUserDetails.m_CallMeNowLink;
                 ////////////////////////
 
                 //// Added to reconstruct the dial in numbers since the widget addition authentication was changing to "MANDATORY"
@@ -243,9 +242,9 @@ namespace LorraLin
                 string modified_dial_tag = m_DialTag;
                 // The dial string as built from the stored properties (the conference the body was
                 // last written with); it is searched for in the body to find the text to replace.
-                modified_dial_tag = modified_dial_tag.Replace("<CONFERENCE_PHONE_NUMBER>", new_conf_phone);
-                modified_dial_tag = modified_dial_tag.Replace("<CONFERENCE_ID>", new_conf_confid);
-                modified_dial_tag = modified_dial_tag.Replace("<BRIDGE_EXTENSION>", new_conf_extension);
+                modified_dial_tag = modified_dial_tag.Replace("<CONFERENCE_PHONE_NUMBER>", old_conf_phone);
+                modified_dial_tag = modified_dial_tag.Replace("<CONFERENCE_ID>", old_conf_confid);
+                modified_dial_tag = modified_dial_tag.Replace("<BRIDGE_EXTENSION>", old_conf_extension);
                 //////////////////////////////////
 
                 string default_dial_tag = m_DialTag;
@@ -269,7 +268,7 @@ namespace LorraLin
                     }
 
                     Boolean oldDialFlag = false;
-                    Boolean oldCallMeNowLink = false;
+                    Boolean oldCallMeNowLinkFound = false;
                     Boolean securityPinPreset = false;
                     Boolean replaceJoinOption = false;
 
@@ -280,18 +279,18 @@ namespace LorraLin
                         oldDialFlag = MMAppt.AppointmentItem.Body.Contains(modified_dial_tag);
 
                         //To check if the callmenow has the old callme now link
-                        oldCallMeNowLink = false;
+                        oldCallMeNowLinkFound = false;
                         // A stored call-me link is looked for only when one was saved and the link
                         // is not disabled in the properties.
                         if(launch_client != "" && disable_callmenow_link_flag != "true")
                         {
 
-                        oldCallMeNowLink = MMAppt.AppointmentItem.Body.Contains(launch_client);
+                        oldCallMeNowLinkFound = MMAppt.AppointmentItem.Body.Contains(launch_client);
                         }
                         // The PIN bookkeeping below runs only for reservationless conferences,
                         // whether old or new.
                         if (MMAppt.m_CommonConferenceDetails.m_Type.CompareTo("Reservationless") == 0 ||
-                            new_conf_type.CompareTo("Reservationless") == 0
+                            old_conf_type.CompareTo("Reservationless") == 0
                             )
                         {
                             securityPinPreset = true;
@@ -446,20 +445,20 @@ namespace LorraLin
                         //Replace Call Me Now Link with new link                      
                         #region CallMeNow
                         //CASE 1: If the old tag exists in the body and  there is a new link then create a new string with the new link and the body for the new link
-                        if(oldCallMeNowLink && stringDefault != null && disable_callmenow_link_flag != "true")
+                        if(oldCallMeNowLinkFound && newCallMeNowLink != null && disable_callmenow_link_flag != "true")
                         {
                             // Replace with new null string
                             string newBody = "";
                             string oldBody = MMAppt.AppointmentItem.Body;
                             if (oldBody.Contains(CONFERENCE_CALL_ME_NOW_LINK_TAG))
                             {
-                                newBody = oldBody.Replace(launch_client, stringDefault);
+                                newBody = oldBody.Replace(launch_client, newCallMeNowLink);
                                 MMAppt.AppointmentItem.Body = newBody;
-                                oldCallMeNowLink = true;
+                                oldCallMeNowLinkFound = true;
                             }
 
                         }
-                       else if (!oldCallMeNowLink && stringDefault != null && disable_callmenow_link_flag == "true")
+                       else if (!oldCallMeNowLinkFound && newCallMeNowLink != null && disable_callmenow_link_flag == "true")
                         { 
                             String	oldBodyCheck = callMeNowLinkTag + " " + launch_client;
                             string oldBodyCheck1 = callMeNowLinkTag + launch_client;
@@ -484,7 +483,7 @@ namespace LorraLin
 				                 newBody = newBody.Replace(callMeNowOption, "");
                                  MMAppt.AppointmentItem.Body = newBody;
 							  }
-                            oldCallMeNowLink = false;
+                            oldCallMeNowLinkFound = false;
 
                         }
 
@@ -492,10 +491,10 @@ namespace LorraLin
                //CASE 2: If the old tag does not exists in the body and there is a new link then insert the new string before the dial in no. so tat it s visible
 
            
-                        if (!oldCallMeNowLink && stringDefault!=null && stringDefault != "" && disable_callmenow_link_flag != "true" && replaceJoinOption == false)
+                        if (!oldCallMeNowLinkFound && newCallMeNowLink!=null && newCallMeNowLink != "" && disable_callmenow_link_flag != "true" && replaceJoinOption == false)
                             {
                                 //Insert the new string before the dial in numbers.
-                                string newStringInsert = "\n\t" + callMeNowOption + "\n\t" + callMeNowLinkTag + " " + stringDefault + "\n";
+                                string newStringInsert = "\n\t" + callMeNowOption + "\n\t" + callMeNowLinkTag + " " + newCallMeNowLink + "\n";
                                 System.Object unused = System.Type.Missing;
                                 string newBody = "";
                                 string oldBody = MMAppt.AppointmentItem.Body;
@@ -510,12 +509,12 @@ namespace LorraLin
 
                             }
 
-                       else  if (!oldCallMeNowLink && stringDefault != null && stringDefault != "" && disable_callmenow_link_flag != "true")
+                       else  if (!oldCallMeNowLinkFound && newCallMeNowLink != null && newCallMeNowLink != "" && disable_callmenow_link_flag != "true")
                         {
                             if (replaceJoinOption == true)
                                 {
                                     //Insert the new string before the dial in numbers.
-                                    string newStringInsert = "\n\t" + callMeNowOption + "\n\t" + callMeNowLinkTag + " " + stringDefault + "\n";
+                                    string newStringInsert = "\n\t" + callMeNowOption + "\n\t" + callMeNowLinkTag + " " + newCallMeNowLink + "\n";
                                     System.Object unused = System.Type.Missing;
                                     string newBody = "";
                                     string oldBody = MMAppt.AppointmentItem.Body;
@@ -531,7 +530,7 @@ namespace LorraLin
 
                             }
                             // CAse 3: If old tag is there and the default string is null then delete the old string
-                            if (oldCallMeNowLink && stringDefault == null)
+                            if (oldCallMeNowLinkFound && newCallMeNowLink == null)
                             {
                                 // Delete the  string containing the call me now link before the dial in numbers.
                                 String oldBodyCheck = callMeNowLinkTag + " " + launch_client;
@@ -558,7 +557,7 @@ namespace LorraLin
 			                        newBody = newBody.Replace(callMeNowOption, "");
                                     MMAppt.AppointmentItem.Body = newBody;
 							   }
-                                oldCallMeNowLink = false;
+                                oldCallMeNowLinkFound = false;
 
                             }
 
@@ -592,7 +591,7 @@ namespace LorraLin
                             recurrenceState == Outlook.OlRecurrenceState.olApptException)
                         {
                             m_Logger.LogEvent("UserEventHandler::OnConferenceModified", "Recurring appointment modified for single occurence - Delete conference will not be called", recurrenceState.ToString(), LogType.log_debug);
-                            bOccurance = true;
+                            skipOldConferenceDelete = true;
                         }
 
                         // For a whole meeting or series, the stored ids become "old" and the ids
@@ -609,9 +608,9 @@ namespace LorraLin
                                 oldSavedConfId = "";
                                 oldSavedConfType = "";
                             }
-                            oldSavedBridgeId = new_conf_bridgeid;
-                            oldSavedConfId = new_conf_confid;
-                            oldSavedConfType = new_conf_type;
+                            oldSavedBridgeId = old_conf_bridgeid;
+                            oldSavedConfId = old_conf_confid;
+                            oldSavedConfType = old_conf_type;
                             newSavedConfId = MMAppt.m_CommonConferenceDetails.m_ConferenceId;
                             newSavedBridgeId = MMAppt.m_BridgeDetails.m_BridgeId;
                             newSavedConfType = MMAppt.m_CommonConferenceDetails.m_Type;
@@ -625,7 +624,7 @@ namespace LorraLin
                         {
                             if (oldSavedConfType.ToLower() != "reservationless" && !ociCommandHandler.DeleteConference(oldSavedBridgeId, oldSavedConfId))
                             {
-                                m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Unable to deleted conference for Bridge: " + new_conf_bridgeid + "; ConferenceId: " + new_conf_confid, ociCommandHandler.GetLastError(), LogType.log_error);
+                                m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Unable to deleted conference for Bridge: " + old_conf_bridgeid + "; ConferenceId: " + old_conf_confid, ociCommandHandler.GetLastError(), LogType.log_error);
 
                                 String title = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", "BroadWorks Conferencing Outlook Plugin");
                                 String warningUser = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.ERROR_CONFERENCE_DELETE", "Conference associated with this meeting or appointment could not be deleted.");
@@ -633,21 +632,21 @@ namespace LorraLin
                             }
                             else
                             {
-                                m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Deleted the confernece associated with the meeting. " + new_conf_bridgeid + "; ConferenceId: " + new_conf_confid, "", LogType.log_debug);
+                                m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Deleted the confernece associated with the meeting. " + old_conf_bridgeid + "; ConferenceId: " + old_conf_confid, "", LogType.log_debug);
                             }
                         }
                         
                         // Deletes the conference held in the stored properties. On success the old
                         // and new ids are recorded, and for a series master its stored exceptions
                         // are cleaned up.
-                        if (bOccurance == false)
+                        if (skipOldConferenceDelete == false)
                         {
                             // bIsMeetMeConferenceAppointment true indicates that a conference has already been connected with this meeting
                             // Inorder to delete a conference it needs to be connected. So we are doing the oci connection as mentioned above.
-                            if (oldSavedConfType.ToLower() != "reservationless" && !ociCommandHandler.DeleteConference(new_conf_bridgeid, new_conf_confid))
+                            if (oldSavedConfType.ToLower() != "reservationless" && !ociCommandHandler.DeleteConference(old_conf_bridgeid, old_conf_confid))
                             {
 
-                                m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Unable to deleted conference for Bridge: " + new_conf_bridgeid + "; ConferenceId: " + new_conf_confid, ociCommandHandler.GetLastError(), LogType.log_error);
+                                m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Unable to deleted conference for Bridge: " + old_conf_bridgeid + "; ConferenceId: " + old_conf_confid, ociCommandHandler.GetLastError(), LogType.log_error);
 
                                 // Both strings are built but never shown to the user.
                                 String title = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", "BroadWorks Conferencing Outlook Plugin");
@@ -656,17 +655,17 @@ namespace LorraLin
 
                             else
                             {
-                                m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Deleted the confernece associated with the meeting. " + new_conf_bridgeid + "; ConferenceId: " + new_conf_confid, "", LogType.log_debug);
+                                m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Deleted the confernece associated with the meeting. " + old_conf_bridgeid + "; ConferenceId: " + old_conf_confid, "", LogType.log_debug);
 
-                                oldSavedBridgeId = new_conf_bridgeid;
-                                oldSavedConfId = new_conf_confid;
-                                oldSavedConfType = new_conf_type;
+                                oldSavedBridgeId = old_conf_bridgeid;
+                                oldSavedConfId = old_conf_confid;
+                                oldSavedConfType = old_conf_type;
                                 newSavedConfId = MMAppt.m_CommonConferenceDetails.m_ConferenceId;
                                 newSavedBridgeId = MMAppt.m_BridgeDetails.m_BridgeId;
                                 newSavedConfType = MMAppt.m_CommonConferenceDetails.m_Type;
                                 if (recurrenceState == Outlook.OlRecurrenceState.olApptMaster)
                                 {
-                                    Boolean chkExceptionCond = checkIfExceptionExistAndDelete(new_conf_confid, new_conf_bridgeid);
+                                    Boolean chkExceptionCond = checkIfExceptionExistAndDelete(old_conf_confid, old_conf_bridgeid);
                                     if (chkExceptionCond == true)
                                     {
                                         m_Logger.LogEvent("UserEventHandler::OnConferenceModified", "Exceptions deleted - InsertConferenceInvitationText.", "", LogType.log_debug);
@@ -737,13 +736,13 @@ namespace LorraLin
 
                         try
                         {
-                            if (new_conf_confid != "")
+                            if (old_conf_confid != "")
                             {
                                 // The old tag is taken to run from tag[0] to the last match of the
                                 // conference id's last character. For example, with id "1234",
                                 // "Room A Phone: 555, Conference Id: 1234" has "Phone: 555,
                                 // Conference Id: 1234" replaced.
-                                char[] chars = new_conf_confid.ToCharArray(0, new_conf_confid.Length);
+                                char[] chars = old_conf_confid.ToCharArray(0, old_conf_confid.Length);
                                 string lastChar = chars[chars.Length - 1].ToString();
                                 // This compares the location's character count with the number of
                                 // split parts; Substring failures (such as a missing tag[0]) end
@@ -810,10 +809,10 @@ namespace LorraLin
                         m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Invitation text already has", Outlook_Body, LogType.log_debug);
                         //
                         //This line is for adding the callmenow link 
-                        string callMeNowString = "\n" + "\t" + callMeNowOption + "\n" + "\t" + callMeNowLinkTag + stringDefault + "\n";
+                        string callMeNowString = "\n" + "\t" + callMeNowOption + "\n" + "\t" + callMeNowLinkTag + newCallMeNowLink + "\n";
 
                         ////////////
-                        if ((Outlook_Body.Contains(m_JoinOptionsTag) && new_conf_phone != "" && new_conf_extension != "" && new_conf_confid != "") || (Outlook_Body.Contains(m_JoinOptionsTag) && new_conf_confid != ""))
+                        if ((Outlook_Body.Contains(m_JoinOptionsTag) && old_conf_phone != "" && old_conf_extension != "" && old_conf_confid != "") || (Outlook_Body.Contains(m_JoinOptionsTag) && old_conf_confid != ""))
                         {
                             string newBody = MMAppt.AppointmentItem.Body;
                             if (newBody.Contains(oldDial))
@@ -825,7 +824,7 @@ namespace LorraLin
                             {
                                 if (!(Outlook_Body.Contains(MMAppt.m_ConferenceUserDetails.m_CallMeNowLink)))
                                 {
-                                    if (launch_client != stringDefault && !(MMAppt.AppointmentItem.Body.Contains(stringDefault)) && (disable_callmenow_link_flag != "true"))
+                                    if (launch_client != newCallMeNowLink && !(MMAppt.AppointmentItem.Body.Contains(newCallMeNowLink)) && (disable_callmenow_link_flag != "true"))
                                     {   
                                         replace_join_choice = true;
                                     }
@@ -834,7 +833,7 @@ namespace LorraLin
                         }
                         else
                         {
-                            if (Outlook_Body == "" && new_conf_phone == "" && new_conf_extension == "" && new_conf_confid == "")
+                            if (Outlook_Body == "" && old_conf_phone == "" && old_conf_extension == "" && old_conf_confid == "")
                             {
                                 MMAppt.AppointmentItem.Body = String.Empty;
                             }
@@ -869,7 +868,7 @@ namespace LorraLin
                                 //This is added to incorproted the callmenowlink                          
                                 if (!(Outlook_Body.Contains(MMAppt.m_ConferenceUserDetails.m_CallMeNowLink)))
                                 {
-                                    if (launch_client != stringDefault && !(MMAppt.AppointmentItem.Body.Contains(stringDefault)) && (disable_callmenow_link_flag != "true"))
+                                    if (launch_client != newCallMeNowLink && !(MMAppt.AppointmentItem.Body.Contains(newCallMeNowLink)) && (disable_callmenow_link_flag != "true"))
                                     {
                                         replace_join_choice = true;
                                     }
@@ -940,7 +939,7 @@ namespace LorraLin
                             // added to its exceptions and the file is rewritten in full.
                             for (int i = 0; i < objReadNode.Count; i++)
                             {
-                                if (string.Equals(objReadNode[i].masterConferenceId, new_conf_confid) && string.Equals(new_conf_bridgeid, objReadNode[i].masterBridgeId))
+                                if (string.Equals(objReadNode[i].masterConferenceId, old_conf_confid) && string.Equals(old_conf_bridgeid, objReadNode[i].masterBridgeId))
                                 {
                                     exceptionExist = true;
                                    
@@ -985,7 +984,7 @@ namespace LorraLin
                                             String recurrenceConfID = testList[l].exceptionConfId;
                                             String recurrenceBridgeID = testList[l].exceptionBridgeId;
 
-                                            if (string.Equals(new_conf_confid, recurrenceConfID) && string.Equals(new_conf_bridgeid, recurrenceBridgeID))
+                                            if (string.Equals(old_conf_confid, recurrenceConfID) && string.Equals(old_conf_bridgeid, recurrenceBridgeID))
                                             {
                                                 objReadNode[k].ExceptionLists.Remove(testList[l]);
                                                 objReadNode[k].ExceptionLists.Add(new ExceptionList { exceptionBridgeId = MMAppt.m_BridgeDetails.m_BridgeId, exceptionConfId = default_confid, exceptionTitle = MMAppt.m_CommonConferenceDetails.m_ConferenceTitle });
@@ -1004,9 +1003,9 @@ namespace LorraLin
 
                                         // bIsMeetMeConferenceAppointment true indicates that a conference has already been connected with this meeting
                                         // Inorder to delete a conference it needs to be connected. So we are doing the oci connection as mentioned above.
-                                        if (!ociCommandHandler.DeleteConference(new_conf_bridgeid, new_conf_confid))
+                                        if (!ociCommandHandler.DeleteConference(old_conf_bridgeid, old_conf_confid))
                                         {
-                                            m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Unable to deleted conference for Bridge: " + new_conf_bridgeid + "; ConferenceId: " + new_conf_confid, ociCommandHandler.GetLastError(), LogType.log_error);
+                                            m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Unable to deleted conference for Bridge: " + old_conf_bridgeid + "; ConferenceId: " + old_conf_confid, ociCommandHandler.GetLastError(), LogType.log_error);
 
                                             String title = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", "BroadWorks Conferencing Outlook Plugin");
                                             String warningUser = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.ERROR_CONFERENCE_DELETE", "Conference associated with this meeting or appointment could not be deleted.");
@@ -1014,7 +1013,7 @@ namespace LorraLin
                                         }
                                         else
                                         {
-                                            m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Deleted the confernece associated with the meeting and create new exception " + new_conf_bridgeid + "; ConferenceId: " + new_conf_confid, "", LogType.log_debug);
+                                            m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Deleted the confernece associated with the meeting and create new exception " + old_conf_bridgeid + "; ConferenceId: " + old_conf_confid, "", LogType.log_debug);
                                         }
                                     }
                                     else

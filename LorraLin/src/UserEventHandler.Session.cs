@@ -35,7 +35,7 @@ namespace LorraLin
 
         private Office.IRibbonUI m_RibbonUI;
         private List<IBWToolbar> m_2003Toolbars = new List<IBWToolbar>();
-        public WebBrowser webB;
+        public WebBrowser moderatorClientWindow;
 
         // Invitation templates, built by LoadLocalizedInvitationTags
         private string m_InvitationTag;
@@ -284,7 +284,7 @@ namespace LorraLin
                 {
                     ocihandler.SendHeartbeat();
                 }
-                else if (m_AutoLoginActive && !OCICommandHandler.m_check)
+                else if (m_AutoLoginActive && !OCICommandHandler.m_ConnectInProgress)
                 {
                     m_Logger.LogEvent("UserEventHandler::KeepAliveTimer_Elapsed", "Logging in again", "", LogType.log_information);
                     string errorMessage = "";

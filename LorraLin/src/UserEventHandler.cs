@@ -175,7 +175,7 @@ namespace LorraLin
 
                 // While a connection attempt is in progress, the dialog is not opened. The user
                 // gets a wait message, and the method returns without touching settings.
-                if (OCICommandHandler.m_check == true)
+                if (OCICommandHandler.m_ConnectInProgress == true)
                 {
                     appName = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", "DalsaDex Conferencing Outlook Plugin");
                     message = m_LanguageProperties["Application.WAIT"];
@@ -289,8 +289,8 @@ namespace LorraLin
                 {
                     if (InitializeErrMsg != null && InitializeErrMsg.Length > 0)
                     {
-                        string Message = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", "DalsaDex Conferencing Outlook Plugin");
-                        System.Windows.Forms.MessageBox.Show(InitializeErrMsg, Message,
+                        string applicationName = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", "DalsaDex Conferencing Outlook Plugin");
+                        System.Windows.Forms.MessageBox.Show(InitializeErrMsg, applicationName,
                                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                         if (m_RibbonUI != null)
                         {

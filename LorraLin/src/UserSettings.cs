@@ -300,12 +300,12 @@ namespace LorraLin
                 this.ServerGroupBox.Visible = false;
 
                 int nActualHeight = GetHeightWithResolution(ControlsLocationRespective.CredentialsGrpBox, BaseAddedHeightforOK);
-                Point newLocationAdvConfigHeight = new Point(advConfigCtrlXPos, nActualHeight);
-                AdvancedLinkControl.Location = newLocationAdvConfigHeight;
-                newLocationAdvConfigHeight = new Point(okBtnXPos, nActualHeight);
-                OkButton.Location = newLocationAdvConfigHeight;
-                newLocationAdvConfigHeight = new Point(CancelBtnXPos, nActualHeight);
-                CancelBtn.Location = newLocationAdvConfigHeight;
+                Point newLocation = new Point(advConfigCtrlXPos, nActualHeight);
+                AdvancedLinkControl.Location = newLocation;
+                newLocation = new Point(okBtnXPos, nActualHeight);
+                OkButton.Location = newLocation;
+                newLocation = new Point(CancelBtnXPos, nActualHeight);
+                CancelBtn.Location = newLocation;
                 // Must come after the OkButton move, since the height is measured from OkButton's
                 // new location.
                 this.Height = GetHeightWithResolution(ControlsLocationRespective.OkBtn, BaseAddedHeight);
@@ -317,12 +317,12 @@ namespace LorraLin
                 this.ServerGroupBox.Visible = true;
 
                 int nActualServerGrpHeight = GetHeightWithResolution(ControlsLocationRespective.ServerGrpBox, BaseAddedHeightforOK);
-                Point newLocationAdvConfigHeight = new Point(advConfigCtrlXPos, nActualServerGrpHeight);
-                AdvancedLinkControl.Location = newLocationAdvConfigHeight;
-                newLocationAdvConfigHeight = new Point(okBtnXPos, nActualServerGrpHeight);
-                OkButton.Location = newLocationAdvConfigHeight;
-                newLocationAdvConfigHeight = new Point(CancelBtnXPos, nActualServerGrpHeight);
-                CancelBtn.Location = newLocationAdvConfigHeight;
+                Point newLocation = new Point(advConfigCtrlXPos, nActualServerGrpHeight);
+                AdvancedLinkControl.Location = newLocation;
+                newLocation = new Point(okBtnXPos, nActualServerGrpHeight);
+                OkButton.Location = newLocation;
+                newLocation = new Point(CancelBtnXPos, nActualServerGrpHeight);
+                CancelBtn.Location = newLocation;
                 this.Height = GetHeightWithResolution(ControlsLocationRespective.OkBtn, BaseAddedHeight);
 
                 AdvancedLinkControl.Text = AdvancedHideLabel;
@@ -345,14 +345,14 @@ namespace LorraLin
 
             //based on resolution adjust the height
             int okBtnYPos = GetHeightWithResolution(ControlsLocationRespective.CredentialsGrpBox, BaseAddedHeightforOK);
-            Point newCredentialGrpHeightbasedOnResoluiton = new Point(advConfigCtrlXPos, okBtnYPos);
-            AdvancedLinkControl.Location = newCredentialGrpHeightbasedOnResoluiton;
+            Point newLocation = new Point(advConfigCtrlXPos, okBtnYPos);
+            AdvancedLinkControl.Location = newLocation;
 
-            newCredentialGrpHeightbasedOnResoluiton = new Point(okBtnXPos, okBtnYPos);
-            OkButton.Location = newCredentialGrpHeightbasedOnResoluiton;
+            newLocation = new Point(okBtnXPos, okBtnYPos);
+            OkButton.Location = newLocation;
 
-            newCredentialGrpHeightbasedOnResoluiton = new Point(CancelBtnXPos, okBtnYPos);
-            CancelBtn.Location = newCredentialGrpHeightbasedOnResoluiton;
+            newLocation = new Point(CancelBtnXPos, okBtnYPos);
+            CancelBtn.Location = newLocation;
 
             this.Height = GetHeightWithResolution(ControlsLocationRespective.OkBtn, BaseAddedHeight);
 
@@ -408,14 +408,14 @@ namespace LorraLin
             // usersettings.properties under the roaming application data folder.
             string hostPort = "";
             string hostSecurePort = "";
-            string strManifestFileFullPath = "";
+            string userSettingsFilePath = "";
             IDictionary<string, string> m_ConfigurationProperties = null;
 
-            strManifestFileFullPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-			strManifestFileFullPath = Path.Combine(strManifestFileFullPath, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
-            strManifestFileFullPath = Path.Combine(strManifestFileFullPath, "conf");
-            strManifestFileFullPath = Path.Combine(strManifestFileFullPath, "usersettings.properties");
-            m_ConfigurationProperties = ApplicationConfigHelper.ReadPropertiesFile(strManifestFileFullPath);
+            userSettingsFilePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+			userSettingsFilePath = Path.Combine(userSettingsFilePath, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");
+            userSettingsFilePath = Path.Combine(userSettingsFilePath, "conf");
+            userSettingsFilePath = Path.Combine(userSettingsFilePath, "usersettings.properties");
+            m_ConfigurationProperties = ApplicationConfigHelper.ReadPropertiesFile(userSettingsFilePath);
 
             // ReadPropertiesFile returns null on any read failure. The ports then stay empty and
             // the fallbacks below apply.

@@ -5,8 +5,8 @@ namespace LorraLin
 {
     /// <summary>
     /// The add-in's own window for the moderator client: a resizable form whose only control is
-    /// a browser filling it. UserEventHandler keeps one in webB and reuses it; when the window
-    /// closes it clears webB so the next launch makes a new window.
+    /// a browser filling it. UserEventHandler keeps one in moderatorClientWindow and reuses it; when the window
+    /// closes it clears moderatorClientWindow so the next launch makes a new window.
     /// </summary>
     public class WebBrowser : Form
     {
@@ -22,9 +22,9 @@ namespace LorraLin
 
         private void WebBrowser_FormClosed(object sender, FormClosedEventArgs e)
         {
-            if (m_Owner.webB == this)
+            if (m_Owner.moderatorClientWindow == this)
             {
-                m_Owner.webB = null;
+                m_Owner.moderatorClientWindow = null;
             }
         }
 
