@@ -554,10 +554,10 @@ namespace LorraLin
                 return true;
             }
 
-            string temp = GetUserPropertyValue(AppointmentItem, APPT_IS_RECURRING);
+            string storedIsRecurring = GetUserPropertyValue(AppointmentItem, APPT_IS_RECURRING);
             // This catches a switch between single and recurring that the earlier checks let
             // through, for example when the stored flag is missing.
-            if (AppointmentItem.IsRecurring && (temp.CompareTo("yes") != 0) || !AppointmentItem.IsRecurring && (temp.CompareTo("no") != 0))
+            if (AppointmentItem.IsRecurring && (storedIsRecurring.CompareTo("yes") != 0) || !AppointmentItem.IsRecurring && (storedIsRecurring.CompareTo("no") != 0))
             {
                 Logger.LogEventMT("AppointmentItemPropertiesHelper::IsAppointmentRecurringConferenceModified", "Appointment was not recurring and modifications have not chaged recurring pattern. So there is no modification. return false", "", LogType.log_debug);
                 return true;
@@ -637,15 +637,15 @@ namespace LorraLin
                 return ApptSnapShot;
 
             
-            string temp = GetUserPropertyValue(AppointmentItem, CONF_TIMESTAMP_KEY);
-            if (temp.Length > 0)
+            string storedValue = GetUserPropertyValue(AppointmentItem, CONF_TIMESTAMP_KEY);
+            if (storedValue.Length > 0)
             {
-                ApptSnapShot.m_OtherConferenceDetails.m_ConferenceDateTime = Convert.ToDateTime(temp);
+                ApptSnapShot.m_OtherConferenceDetails.m_ConferenceDateTime = Convert.ToDateTime(storedValue);
             }
-            temp = GetUserPropertyValue(AppointmentItem, CONF_DURATION_KEY);
-            if (temp.Length > 0)
+            storedValue = GetUserPropertyValue(AppointmentItem, CONF_DURATION_KEY);
+            if (storedValue.Length > 0)
             {
-                int totalDuration = Convert.ToInt32(temp);
+                int totalDuration = Convert.ToInt32(storedValue);
                 // The stored duration is rounded up to a multiple of 15 in the same way the
                 // modification checks round Duration, so 50 reads back as 60. Convert.ToInt32
                 // throws on non-numeric text, and nothing in this method catches it.
@@ -654,36 +654,36 @@ namespace LorraLin
                 {
                     totalDuration = totalDuration + (15 - remainder);
                 }
-                temp = totalDuration.ToString();
-                ApptSnapShot.m_OtherConferenceDetails.m_Duration = Convert.ToInt32(temp);
+                storedValue = totalDuration.ToString();
+                ApptSnapShot.m_OtherConferenceDetails.m_Duration = Convert.ToInt32(storedValue);
             }
            
 
 
-            temp = GetUserPropertyValue(AppointmentItem, CONF_END_CONF_ON_MOD_EXIT_KEY);
-            if (temp.Length > 0)
+            storedValue = GetUserPropertyValue(AppointmentItem, CONF_END_CONF_ON_MOD_EXIT_KEY);
+            if (storedValue.Length > 0)
             {
-                ApptSnapShot.m_OtherConferenceDetails.m_EndConferenceOnModeratorExit = Convert.ToBoolean(temp);
+                ApptSnapShot.m_OtherConferenceDetails.m_EndConferenceOnModeratorExit = Convert.ToBoolean(storedValue);
             }
-            temp = GetUserPropertyValue(AppointmentItem, CONF_ESTIMATED_PARTICIPANTS_KEY);
-            if (temp.Length > 0)
+            storedValue = GetUserPropertyValue(AppointmentItem, CONF_ESTIMATED_PARTICIPANTS_KEY);
+            if (storedValue.Length > 0)
             {
-                ApptSnapShot.m_OtherConferenceDetails.m_EstimatedParticipants = Convert.ToInt32(temp);
+                ApptSnapShot.m_OtherConferenceDetails.m_EstimatedParticipants = Convert.ToInt32(storedValue);
             }
-            temp = GetUserPropertyValue(AppointmentItem, CONF_SECURITY_PIN_REQUIRED);
-            if (temp.Length > 0)
+            storedValue = GetUserPropertyValue(AppointmentItem, CONF_SECURITY_PIN_REQUIRED);
+            if (storedValue.Length > 0)
             {
-                ApptSnapShot.m_OtherConferenceDetails.m_SecurityPinRequired = Convert.ToBoolean(temp);
+                ApptSnapShot.m_OtherConferenceDetails.m_SecurityPinRequired = Convert.ToBoolean(storedValue);
             }
-            temp = GetUserPropertyValue(AppointmentItem, CONF_SECURITY_PIN);
-            if (temp.Length > 0)
+            storedValue = GetUserPropertyValue(AppointmentItem, CONF_SECURITY_PIN);
+            if (storedValue.Length > 0)
             {
-                ApptSnapShot.m_OtherConferenceDetails.m_SecurityPin = temp;
+                ApptSnapShot.m_OtherConferenceDetails.m_SecurityPin = storedValue;
             }
-            temp = GetUserPropertyValue(AppointmentItem, CONF_MODREQUIRED_KEY);
-            if (temp.Length > 0)
+            storedValue = GetUserPropertyValue(AppointmentItem, CONF_MODREQUIRED_KEY);
+            if (storedValue.Length > 0)
             {
-                ApptSnapShot.m_OtherConferenceDetails.m_ModRequired = Convert.ToBoolean(temp);
+                ApptSnapShot.m_OtherConferenceDetails.m_ModRequired = Convert.ToBoolean(storedValue);
             }
 
             ApptSnapShot.m_MeetingLocation = GetUserPropertyValue(AppointmentItem, APPT_LOCATION);
@@ -892,12 +892,12 @@ namespace LorraLin
              MeetMeLogger Logger = MeetMeLogger.GetInstance();
 
              string txt = "";
-             string test = AppointmentItem.Start.ToUniversalTime().ToString();
+             string startUtcText = AppointmentItem.Start.ToUniversalTime().ToString();
 
              // ToString never returns null, so this branch is never taken.
-             if (test == null)
+             if (startUtcText == null)
                  txt = "";
-             if (test.CompareTo(GetUserPropertyValue(AppointmentItem, CONF_TIMESTAMP_KEY)) != 0)
+             if (startUtcText.CompareTo(GetUserPropertyValue(AppointmentItem, CONF_TIMESTAMP_KEY)) != 0)
              {
                  Logger.LogEventMT("AppointmentItemPropertiesHelper::IsAppointmentRecurringConferenceModified", "Appointment Timestamp has been modified. return true", "", LogType.log_debug);
                  return true;

@@ -714,8 +714,8 @@ namespace LorraLin
             // The conference id is the text starting two characters after the last ':' in
             // Location. For example, "Conf: 1234" gives "1234". With no ':', LastIndexOf returns
             // -1 and Substring(1) drops only the first character.
-            int m = location.LastIndexOf(':');
-            string occ_conferenceId = location.Substring(m + 2);
+            int colonIndex = location.LastIndexOf(':');
+            string occ_conferenceId = location.Substring(colonIndex + 2);
 
             string apptDateTime;
             DateTime dateTime = OutlookInspector.m_DeletedNonSeriesAppointment.Start;
@@ -767,12 +767,12 @@ namespace LorraLin
                 // master conference id.
                 AppointmentItem recAppt = (AppointmentItem)OutlookInspector.m_DeletedNonSeriesAppointment.Parent;
                 string location = recAppt.Location;
-                int m = location.LastIndexOf(':');
-                string masterConfId = location.Substring(m + 2);
+                int colonIndex = location.LastIndexOf(':');
+                string masterConfId = location.Substring(colonIndex + 2);
 
                 location = OutlookInspector.m_DeletedNonSeriesAppointment.Location;
-                m = location.LastIndexOf(':');
-                string occConfId = location.Substring(m + 2);
+                colonIndex = location.LastIndexOf(':');
+                string occConfId = location.Substring(colonIndex + 2);
                 m_Logger.LogEvent("deleteOnConfirm", "occConfId" + occConfId + "masterConfId", masterConfId, LogType.log_debug);
 
                 string file = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
@@ -801,10 +801,10 @@ namespace LorraLin
                                 MasterDetailsLists[i].occurrenceCount = MasterDetailsLists[i].occurrenceCount - 1;
                                 var exList = MasterDetailsLists[i].ExceptionLists;
 
-                                // Count is read once into index. That holds only because the loop
+                                // Count is read once into exceptionCount. That holds only because the loop
                                 // breaks right after the one Remove, so it never reads past the
                                 // shortened list.
-                                for (int j = 0, index = exList.Count; j < index; j++)
+                                for (int j = 0, exceptionCount = exList.Count; j < exceptionCount; j++)
                                 {
                                     string exceptionConfId = exList[j].exceptionConfId;
                                     if (string.Equals(occConfId, exceptionConfId))
@@ -844,12 +844,12 @@ namespace LorraLin
                 deleteAppointmentItem(ref OutlookInspector.m_DeletedNonSeriesAppointment);
                 AppointmentItem recAppt = (AppointmentItem)OutlookInspector.m_DeletedNonSeriesAppointment.Parent;
                 string location = recAppt.Location;
-                int m = location.LastIndexOf(':');
-                string masterConfId = location.Substring(m + 2);
+                int colonIndex = location.LastIndexOf(':');
+                string masterConfId = location.Substring(colonIndex + 2);
 
                 location = OutlookInspector.m_DeletedNonSeriesAppointment.Location;
-                m = location.LastIndexOf(':');
-                string occConfId = location.Substring(m + 2);
+                colonIndex = location.LastIndexOf(':');
+                string occConfId = location.Substring(colonIndex + 2);
                 m_Logger.LogEvent("appointments_ItemRemove", "occConfId"+ occConfId + "masterConfId", masterConfId, LogType.log_debug);
 
                 string file = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
@@ -876,9 +876,9 @@ namespace LorraLin
                                 MasterDetailsLists[i].occurrenceCount = MasterDetailsLists[i].occurrenceCount - 1;
                                 var exList = MasterDetailsLists[i].ExceptionLists;
 
-                                // Count is read once into index. That holds only because the loop
+                                // Count is read once into exceptionCount. That holds only because the loop
                                 // breaks right after the one Remove.
-                                for (int j = 0, index = exList.Count; j < index; j++)
+                                for (int j = 0, exceptionCount = exList.Count; j < exceptionCount; j++)
                                 {
                                     string exceptionConfId = exList[j].exceptionConfId;
                                     if (string.Equals(occConfId, exceptionConfId))

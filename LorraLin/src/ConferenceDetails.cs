@@ -32,19 +32,19 @@ namespace LorraLin
             {
                // Find throws if either id is null, so a conference must have both ids set before
                // it is added.
-               MeetMeAppointment conferenceTmp = Find(Conference.m_BridgeDetails.m_BridgeId,
+               MeetMeAppointment existingConference = Find(Conference.m_BridgeDetails.m_BridgeId,
                     Conference.m_CommonConferenceDetails.m_ConferenceId);
 
-              if(conferenceTmp == null)
+              if(existingConference == null)
               {
                  this.m_ReservationlessConferences.Add(Conference);
                  return;
               }
-              else if(conferenceTmp != null)
+              else if(existingConference != null)
               {
                  // A duplicate replaces the old entry: the old one is removed and the new one goes
                  // to the end of the list, so it can change position.
-                 this.m_ReservationlessConferences.Remove(conferenceTmp);
+                 this.m_ReservationlessConferences.Remove(existingConference);
               }
               this.m_ReservationlessConferences.Add(Conference);
 

@@ -328,16 +328,16 @@ namespace LorraLin
                     // Convert.ToInt32 throws on a non-numeric part such as "3.x". That exception
                     // escapes to the caller's catch in CopyUserConfig, which then skips the rest
                     // of its setup.
-                    string[] sp = installedVersion.Split('.');
+                    string[] versionParts = installedVersion.Split('.');
 
-                    if ((sp.Length > 0) && (sp[0] != null) && (sp[0].Length > 0))
-                        installedMajorVersion = Convert.ToInt32(sp[0]);
+                    if ((versionParts.Length > 0) && (versionParts[0] != null) && (versionParts[0].Length > 0))
+                        installedMajorVersion = Convert.ToInt32(versionParts[0]);
 
-                    if ((sp.Length > 1) && (sp[1] != null) && (sp[1].Length > 0))
-                        installedMinorVersion = Convert.ToInt32(sp[1]);
+                    if ((versionParts.Length > 1) && (versionParts[1] != null) && (versionParts[1].Length > 0))
+                        installedMinorVersion = Convert.ToInt32(versionParts[1]);
 
-                    if ((sp.Length > 2) && (sp[2] != null) && (sp[2].Length > 0))
-                        installedTrainVersion = Convert.ToInt32(sp[2]);
+                    if ((versionParts.Length > 2) && (versionParts[2] != null) && (versionParts[2].Length > 0))
+                        installedTrainVersion = Convert.ToInt32(versionParts[2]);
                 }
                 else
                 {
@@ -374,16 +374,16 @@ namespace LorraLin
                 {
                     m_Logger.LogEvent("Connect::IsInstalledVersionNew", "Existing Meet Me version is " + existingVersion, "", LogType.log_information);
 
-                    string[] sp = existingVersion.Split('.');
+                    string[] versionParts = existingVersion.Split('.');
 
-                    if ((sp.Length > 0) && (sp[0] != null) && (sp[0].Length > 0))
-                        existingMajorVersion = Convert.ToInt32(sp[0]);
+                    if ((versionParts.Length > 0) && (versionParts[0] != null) && (versionParts[0].Length > 0))
+                        existingMajorVersion = Convert.ToInt32(versionParts[0]);
 
-                    if ((sp.Length > 1) && (sp[1] != null) && (sp[1].Length > 0))
-                        existingMinorVersion = Convert.ToInt32(sp[1]);
+                    if ((versionParts.Length > 1) && (versionParts[1] != null) && (versionParts[1].Length > 0))
+                        existingMinorVersion = Convert.ToInt32(versionParts[1]);
 
-                    if ((sp.Length > 2) && (sp[2] != null) && (sp[2].Length > 0))
-                        existingTrainVersion = Convert.ToInt32(sp[2]);
+                    if ((versionParts.Length > 2) && (versionParts[2] != null) && (versionParts[2].Length > 0))
+                        existingTrainVersion = Convert.ToInt32(versionParts[2]);
                 }
                 else
                 {
@@ -1570,18 +1570,18 @@ namespace LorraLin
 
                 // Ids stay unique per index: index 1 gives "id11" and index 11 gives "id111".
                 string btnId = "id1" + iLoop;
-                string str = buttonItem.Replace("BTN_ID", btnId);
+                string buttonXml = buttonItem.Replace("BTN_ID", btnId);
                 // In ribbon labels '&' marks an access key, so it is doubled to show a literal
                 // '&'. Quotes and '<' are escaped because the label sits inside an XML attribute.
                 string strTitle = MeetMeAppt.m_CommonConferenceDetails.m_ConferenceTitle.Replace("&", "&amp;&amp;");
                 strTitle = strTitle.Replace("<", "&lt;");
                 strTitle = strTitle.Replace("\"", "&quot;");
-                str = str.Replace("BTN_LABEL", strTitle);
+                buttonXml = buttonXml.Replace("BTN_LABEL", strTitle);
                 // The tag carries "conferenceId:bridgeId". The click handler splits on ':' in this
                 // order, so an id containing ':' would be misread.
-                str = str.Replace("BTN_TAG", MeetMeAppt.m_CommonConferenceDetails.m_ConferenceId + ":" + MeetMeAppt.m_BridgeDetails.m_BridgeId);
+                buttonXml = buttonXml.Replace("BTN_TAG", MeetMeAppt.m_CommonConferenceDetails.m_ConferenceId + ":" + MeetMeAppt.m_BridgeDetails.m_BridgeId);
 
-                xmlMenu.Append(str);
+                xmlMenu.Append(buttonXml);
 
                 // get the reservationless meeting details
                 bStatus = OCIHandler.GetReservationlessConferenceDetails(ref MeetMeAppt, true);
@@ -2155,10 +2155,10 @@ namespace LorraLin
                 this.Instance = addInInst as Microsoft.Office.Core.COMAddIn;
 
                 //string version number inputs
-                string substrv = m_Version.Substring(0, 3);//Outlook 2003 Version is 11.xx
-                substrv = substrv.Replace(".", "");
+                string majorVersion = m_Version.Substring(0, 3);//Outlook 2003 Version is 11.xx
+                majorVersion = majorVersion.Replace(".", "");
 
-                int iVersion = Convert.ToInt32(substrv);
+                int iVersion = Convert.ToInt32(majorVersion);
 
                 InitializeAddin(iVersion);
             }
@@ -2285,10 +2285,10 @@ namespace LorraLin
                         int loopCount = recurrenceList.Count;
 
                        
-                        for (int startValue = 0; startValue < loopCount; startValue++)
+                        for (int seriesIndex = 0; seriesIndex < loopCount; seriesIndex++)
                         {
-                            string masterBID = recurrenceList[startValue].masterBridgeId;
-                            string masterCID = recurrenceList[startValue].masterConferenceId;
+                            string masterBID = recurrenceList[seriesIndex].masterBridgeId;
+                            string masterCID = recurrenceList[seriesIndex].masterConferenceId;
 
                             // A series is matched either by the item's own ids or by the ids
                             // recorded when its first occurrence was set up. Each match deletes
@@ -2296,13 +2296,13 @@ namespace LorraLin
                             if ((string.Equals(brdgID, masterBID) == true) && (string.Equals(confID, masterCID) == true))
                             {
                                 //delete all the exceptions..fist read the conf details then delete 
-                                List<ExceptionList> exceptionList = recurrenceList[startValue].ExceptionLists;
+                                List<ExceptionList> exceptionList = recurrenceList[seriesIndex].ExceptionLists;
                                 int exceptionCount = exceptionList.Count;
 
-                                for (int count = 0; count < exceptionCount; count++)
+                                for (int exceptionIndex = 0; exceptionIndex < exceptionCount; exceptionIndex++)
                                 {
-                                    string exceptionCID = exceptionList[count].exceptionConfId;
-                                    string exceptionBID = exceptionList[count].exceptionBridgeId;
+                                    string exceptionCID = exceptionList[exceptionIndex].exceptionConfId;
+                                    string exceptionBID = exceptionList[exceptionIndex].exceptionBridgeId;
                                     m_Logger.LogEvent("Connect.Designer::OnAppointmentDeleted", "before delete.", "delete occurrence?", LogType.log_error);
                                     if (!OCIHandler.DeleteConference(exceptionBID, exceptionCID))
                                     {
@@ -2315,7 +2315,7 @@ namespace LorraLin
                                 }
 
                                 //after deleting all the occurence conferencees, delete the recurrence conference trio bridgeID confID exceptionList from the Recurrence List
-                                recurrenceList.Remove(recurrenceList[startValue]);
+                                recurrenceList.Remove(recurrenceList[seriesIndex]);
                                 UserEventHandler.WriteToXmlFile(recurrencePath, recurrenceList, false);
                                 break;
                             }
@@ -2323,13 +2323,13 @@ namespace LorraLin
                             if (m_UserEventHandler.initialBridgeID != null && m_UserEventHandler.initialConfID != null && (string.Equals(m_UserEventHandler.initialBridgeID, masterBID) == true) && (string.Equals(m_UserEventHandler.initialConfID, masterCID) == true))
                             {
                                 //delete all the exceptions..fist read the conf details then delete 
-                                List<ExceptionList> exceptionList = recurrenceList[startValue].ExceptionLists;
+                                List<ExceptionList> exceptionList = recurrenceList[seriesIndex].ExceptionLists;
                                 int exceptionCount = exceptionList.Count;
 
-                                for (int count = 0; count < exceptionCount; count++)
+                                for (int exceptionIndex = 0; exceptionIndex < exceptionCount; exceptionIndex++)
                                 {
-                                    string exceptionCID = exceptionList[count].exceptionConfId;
-                                    string exceptionBID = exceptionList[count].exceptionBridgeId;
+                                    string exceptionCID = exceptionList[exceptionIndex].exceptionConfId;
+                                    string exceptionBID = exceptionList[exceptionIndex].exceptionBridgeId;
                                     m_Logger.LogEvent("Connect.Designer::OnAppointmentDeleted", "before delete.", "delete occurrence?", LogType.log_error);
                                     if (!OCIHandler.DeleteConference(exceptionBID, exceptionCID))
                                     {
@@ -2340,7 +2340,7 @@ namespace LorraLin
                                         m_Logger.LogEvent("Connect.Designer::OnAppointmentDeleted", "Deleted the occurrence confernece associated with the meeting. " + exceptionBID + "; ConferenceId: " + exceptionCID, "", LogType.log_debug);
                                     }
                                 }
-                                recurrenceList.Remove(recurrenceList[startValue]);
+                                recurrenceList.Remove(recurrenceList[seriesIndex]);
                                 UserEventHandler.WriteToXmlFile(recurrencePath, recurrenceList, false);
                                 break;
                             }

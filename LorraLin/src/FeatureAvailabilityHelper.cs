@@ -147,7 +147,7 @@ namespace LorraLin
                 CryptoStream encStream = new CryptoStream(memStream, decryptor, CryptoStreamMode.Read);
 
                 int val = 0;
-                int ind = 0;
+                int featureIndex = 0;
 
                 do
                 {
@@ -155,12 +155,12 @@ namespace LorraLin
             
                     if( val != -1 )
                     {
-                        Features feature = (Features) ind;
-                        string retVal = new string((char)val, 1);
-                        m_FeatureMap.Add( Convert.ToString( feature ), retVal );
+                        Features feature = (Features) featureIndex;
+                        string featureState = new string((char)val, 1);
+                        m_FeatureMap.Add( Convert.ToString( feature ), featureState );
                     }
             
-                    ind++;
+                    featureIndex++;
 
                 } while( val != -1 );
             }

@@ -72,23 +72,23 @@ namespace LorraLin
                         // keys other than the end date have no setter here and are skipped.
                         // Convert.ToDateTime throws on unparsable text, and Convert.ToInt16 throws
                         // for durations above 32767 minutes.
-                        IDictionary<string, string> a = AppointmentItemPropertiesHelper.returnProperty();
+                        IDictionary<string, string> savedProperties = AppointmentItemPropertiesHelper.returnProperty();
 
-                        foreach (string key in a.Keys)
+                        foreach (string key in savedProperties.Keys)
                         {
                             switch (key)
                             {
                                 case "APPOINTMENTSUBJECT":
-                                    appt.Subject = a[key];
+                                    appt.Subject = savedProperties[key];
                                     break;
                                 case "APPOINTMENTLOCATION":
-                                    appt.Location = a[key];
+                                    appt.Location = savedProperties[key];
                                     break;
                                 case "MMCONFTIMESTAMP":
-                                    appt.Start = Convert.ToDateTime(a[key]).ToLocalTime();
+                                    appt.Start = Convert.ToDateTime(savedProperties[key]).ToLocalTime();
                                     break;
                                 case "MMDURATION":
-                                    appt.Duration = Convert.ToInt16(a[key]);
+                                    appt.Duration = Convert.ToInt16(savedProperties[key]);
                                     break;
                                 case "RECURPATTERNTYPE":
                                     break;
@@ -97,7 +97,7 @@ namespace LorraLin
                                 case "RECURPATTERNENDDATE":
                                     // The stored value is the series' end date, so it goes back to
                                     // the recurrence pattern.
-                                    appt.GetRecurrencePattern().PatternEndDate = Convert.ToDateTime(a[key]);
+                                    appt.GetRecurrencePattern().PatternEndDate = Convert.ToDateTime(savedProperties[key]);
                                     break;
                                 case "RECURPATTERNDOWMASK":
                                     break;
@@ -190,30 +190,30 @@ namespace LorraLin
                         // shown to the user.
                         if (!appt.AllDayEvent)
                         {
-                            IDictionary<string, string> a = AppointmentItemPropertiesHelper.returnProperty();
+                            IDictionary<string, string> savedProperties = AppointmentItemPropertiesHelper.returnProperty();
 
-                            foreach (string key in a.Keys)
+                            foreach (string key in savedProperties.Keys)
                             {
                                 switch (key)
                                 {
                                     case "APPOINTMENTSUBJECT":
-                                        appt.Subject = a[key];
+                                        appt.Subject = savedProperties[key];
                                         break;
                                     case "APPOINTMENTLOCATION":
-                                        appt.Location = a[key];
+                                        appt.Location = savedProperties[key];
                                         break;
                                     case "MMCONFTIMESTAMP":
-                                        appt.Start = Convert.ToDateTime(a[key]).ToLocalTime();
+                                        appt.Start = Convert.ToDateTime(savedProperties[key]).ToLocalTime();
                                         break;
                                     case "MMDURATION":
-                                        appt.Duration = Convert.ToInt16(a[key]);
+                                        appt.Duration = Convert.ToInt16(savedProperties[key]);
                                         break;
                                     case "RECURPATTERNTYPE":
                                         break;
                                     case "RECURPATTERNINTERVAL":
                                         break;
                                     case "RECURPATTERNENDDATE":
-                                        appt.GetRecurrencePattern().PatternEndDate = Convert.ToDateTime(a[key]);
+                                        appt.GetRecurrencePattern().PatternEndDate = Convert.ToDateTime(savedProperties[key]);
                                         break;
                                     case "RECURPATTERNDOWMASK":
                                         break;

@@ -319,8 +319,8 @@ namespace LorraLin
                 errorConference = true;
                 //If conference has been removed then return
                 // [Error 8715] Conference does not exist.
-                UserProperty prp = AppointmentItem.UserProperties.Find("ConferenceRemoved");
-                if (prp != null)
+                UserProperty conferenceRemovedProperty = AppointmentItem.UserProperties.Find("ConferenceRemoved");
+                if (conferenceRemovedProperty != null)
                 {
                     m_Logger.LogEvent("UserEventHandler::OnConferenceModified", "Conference does not exist", "", LogType.log_debug);
                     return;
@@ -436,8 +436,8 @@ namespace LorraLin
                             {
                                 list = null;
                                 //whenever a recur pattern is changed in an app, the confid is set to null in the appointment item, a new one is created, applied and is populated in the user props of this appt item
-                                List<SeriesList> list1 = new List<SeriesList>() { new SeriesList { masterConferenceId = mmItem.m_CommonConferenceDetails.m_ConferenceId, masterBridgeId = mmItem.m_BridgeDetails.m_BridgeId, occurrenceCount = occur, ExceptionLists = null } };
-                                WriteToXmlFile<List<SeriesList>>(path, list1, false);
+                                List<SeriesList> newSeriesLists = new List<SeriesList>() { new SeriesList { masterConferenceId = mmItem.m_CommonConferenceDetails.m_ConferenceId, masterBridgeId = mmItem.m_BridgeDetails.m_BridgeId, occurrenceCount = occur, ExceptionLists = null } };
+                                WriteToXmlFile<List<SeriesList>>(path, newSeriesLists, false);
                             }
                             else
                             {

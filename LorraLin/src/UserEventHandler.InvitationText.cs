@@ -174,8 +174,8 @@ namespace LorraLin
                     // is blanked below.
                     if (strExtens == null)
                     {
-                        OCICommandHandler ocicmdhandler1 = OCICommandHandler.GetInstance();
-                        strExtens = ocicmdhandler1.getMeetMeAppt().m_BridgeDetails.m_BridgeExtension;
+                        OCICommandHandler ocicmdhandler = OCICommandHandler.GetInstance();
+                        strExtens = ocicmdhandler.getMeetMeAppt().m_BridgeDetails.m_BridgeExtension;
                     }
                     m_LocationTag = m_LocationTag.Replace("<CONFERENCE_PHONE_NUMBER>", strPhoneNumber);
                     m_LocationTag = m_LocationTag.Replace("<CONFERENCE_ID>", strConferenceId);
@@ -985,7 +985,7 @@ namespace LorraLin
                             if (SeriesLists.Count == 0)
                             {
                                 SeriesLists = null;
-                                List<SeriesList> SeriesLists1 = new List<SeriesList>
+                                List<SeriesList> newSeriesLists = new List<SeriesList>
                                 {   
                                     new SeriesList {   
                                         masterConferenceId = MMAppt.m_CommonConferenceDetails.m_ConferenceId, 
@@ -994,7 +994,7 @@ namespace LorraLin
                                         ExceptionLists = null    
                                     }
                                 };
-                                WriteToXmlFile(listFilePath, SeriesLists1, false);
+                                WriteToXmlFile(listFilePath, newSeriesLists, false);
                             }
                             else
                             {
@@ -1024,11 +1024,11 @@ namespace LorraLin
                                 }
                                 if (matchfound) //exception,delete
                                 {
-                                    OCICommandHandler ocicmdhandler1 = OCICommandHandler.GetInstance();
+                                    OCICommandHandler ocicmdhandler = OCICommandHandler.GetInstance();
 
-                                    if (!ocicmdhandler1.DeleteConference(oldBridgeId, oldConfID))
+                                    if (!ocicmdhandler.DeleteConference(oldBridgeId, oldConfID))
                                     {
-                                        m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Unable to deleted conference for Bridge: " + oldBridgeId + "; ConferenceId: " + oldConfID, ocicmdhandler1.GetLastError(), LogType.log_error);
+                                        m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "Unable to deleted conference for Bridge: " + oldBridgeId + "; ConferenceId: " + oldConfID, ocicmdhandler.GetLastError(), LogType.log_error);
 
                                         System.String strCaption = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", "BroadWorks Conferencing Outlook Plugin");
                                         System.String strError = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.ERROR_CONFERENCE_DELETE", "Conference associated with this meeting or appointment could not be deleted.");

@@ -682,18 +682,18 @@ namespace LorraLin
                     // an exception from one toolbar is logged and the loop goes on.
                     if (m_2003Toolbars != null)
                     {
-                        foreach (IBWToolbar bwtb in m_2003Toolbars)
+                        foreach (IBWToolbar toolbar in m_2003Toolbars)
                         {
-                            if (bwtb != null)
+                            if (toolbar != null)
                             {
-                                MeetMeAppointment mmAppt = bwtb.GetMeetMeAppointment();
+                                MeetMeAppointment mmAppt = toolbar.GetMeetMeAppointment();
 
                                 if (AppointmentItemPropertiesHelper.IsMeetMeConferenceAppointment(mmAppt.AppointmentItem) &&
                                     mmAppt.AppointmentItem.Equals(MMAppt.AppointmentItem))
                                 {
                                     try
                                     {
-                                        bwtb.OnChangeModeratorPin(MMAppt.m_CommonConferenceDetails.m_ModeratorPin);
+                                        toolbar.OnChangeModeratorPin(MMAppt.m_CommonConferenceDetails.m_ModeratorPin);
                                     }
                                     catch (System.Exception)
                                     {
@@ -932,20 +932,20 @@ namespace LorraLin
                         exceptionsXMLFile = System.IO.Path.Combine(exceptionsXMLFile, "recurrencelist.xml");
                         if (System.IO.File.Exists(exceptionsXMLFile) && (new System.IO.FileInfo(exceptionsXMLFile).Length != 0))
                         {
-                            List<SeriesList> objReadNode;
-                            objReadNode = Connect.ReadFromXmlFile<List<SeriesList>>(exceptionsXMLFile);
+                            List<SeriesList> seriesLists;
+                            seriesLists = Connect.ReadFromXmlFile<List<SeriesList>>(exceptionsXMLFile);
 
                             // If the series master matches the stored ids, this occurrence is
                             // added to its exceptions and the file is rewritten in full.
-                            for (int i = 0; i < objReadNode.Count; i++)
+                            for (int i = 0; i < seriesLists.Count; i++)
                             {
-                                if (string.Equals(objReadNode[i].masterConferenceId, old_conf_confid) && string.Equals(old_conf_bridgeid, objReadNode[i].masterBridgeId))
+                                if (string.Equals(seriesLists[i].masterConferenceId, old_conf_confid) && string.Equals(old_conf_bridgeid, seriesLists[i].masterBridgeId))
                                 {
                                     exceptionExist = true;
                                    
-                                    objReadNode[i].ExceptionLists.Add(new ExceptionList { exceptionBridgeId = MMAppt.m_BridgeDetails.m_BridgeId, exceptionConfId = default_confid, exceptionTitle = MMAppt.m_CommonConferenceDetails.m_ConferenceTitle});
+                                    seriesLists[i].ExceptionLists.Add(new ExceptionList { exceptionBridgeId = MMAppt.m_BridgeDetails.m_BridgeId, exceptionConfId = default_confid, exceptionTitle = MMAppt.m_CommonConferenceDetails.m_ConferenceTitle});
 
-                                    WriteToXmlFile(exceptionsXMLFile, objReadNode, append: false);
+                                    WriteToXmlFile(exceptionsXMLFile, seriesLists, append: false);
                                     break;
                                 }
                             }
@@ -953,22 +953,22 @@ namespace LorraLin
                             if (!exceptionExist)
                             {
                                 m_Logger.LogEvent("UserEventHandler::InsertConferenceInvitationText", "match not found", "add newly", LogType.log_debug);
-                                int occurrenceTemp = MMAppt.AppointmentItem.GetRecurrencePattern().Occurrences;
+                                int conferenceOccurrenceCount = MMAppt.AppointmentItem.GetRecurrencePattern().Occurrences;
 
                                 // With an empty list, a new list holding only this series (with no
                                 // exceptions yet) is written.
-                                if (objReadNode.Count == 0)
+                                if (seriesLists.Count == 0)
                                 {
-                                    objReadNode = null;
+                                    seriesLists = null;
 
-                                    List<SeriesList> noExceptionObj = new List<SeriesList>
+                                    List<SeriesList> newSeriesLists = new List<SeriesList>
                                 { 
                                     new SeriesList
                                     { 
-                                      masterConferenceId = MMAppt.m_CommonConferenceDetails.m_ConferenceId, masterBridgeId = MMAppt.m_BridgeDetails.m_BridgeId, occurrenceCount = occurrenceTemp, ExceptionLists = null
+                                      masterConferenceId = MMAppt.m_CommonConferenceDetails.m_ConferenceId, masterBridgeId = MMAppt.m_BridgeDetails.m_BridgeId, occurrenceCount = conferenceOccurrenceCount, ExceptionLists = null
                                      } 
                                 };
-                                    WriteToXmlFile(exceptionsXMLFile, noExceptionObj, append: false);
+                                    WriteToXmlFile(exceptionsXMLFile, newSeriesLists, append: false);
                                 }
                                 else
                                 {
@@ -976,20 +976,20 @@ namespace LorraLin
                                     // entry is replaced by the new conference. This loop reads
                                     // Count on ExceptionLists, which is set to null for series
                                     // written without exceptions.
-                                    for (int k = 0; k < objReadNode.Count; k++)
+                                    for (int k = 0; k < seriesLists.Count; k++)
                                     {
-                                        List<ExceptionList> testList = objReadNode[k].ExceptionLists;
-                                        for (int l = 0; l < testList.Count; l++)
+                                        List<ExceptionList> listOfExceptions = seriesLists[k].ExceptionLists;
+                                        for (int l = 0; l < listOfExceptions.Count; l++)
                                         {
-                                            String recurrenceConfID = testList[l].exceptionConfId;
-                                            String recurrenceBridgeID = testList[l].exceptionBridgeId;
+                                            String recurrenceConfID = listOfExceptions[l].exceptionConfId;
+                                            String recurrenceBridgeID = listOfExceptions[l].exceptionBridgeId;
 
                                             if (string.Equals(old_conf_confid, recurrenceConfID) && string.Equals(old_conf_bridgeid, recurrenceBridgeID))
                                             {
-                                                objReadNode[k].ExceptionLists.Remove(testList[l]);
-                                                objReadNode[k].ExceptionLists.Add(new ExceptionList { exceptionBridgeId = MMAppt.m_BridgeDetails.m_BridgeId, exceptionConfId = default_confid, exceptionTitle = MMAppt.m_CommonConferenceDetails.m_ConferenceTitle });
+                                                seriesLists[k].ExceptionLists.Remove(listOfExceptions[l]);
+                                                seriesLists[k].ExceptionLists.Add(new ExceptionList { exceptionBridgeId = MMAppt.m_BridgeDetails.m_BridgeId, exceptionConfId = default_confid, exceptionTitle = MMAppt.m_CommonConferenceDetails.m_ConferenceTitle });
                                                 exceptionExist = true;
-                                                WriteToXmlFile(exceptionsXMLFile, objReadNode, append: false);
+                                                WriteToXmlFile(exceptionsXMLFile, seriesLists, append: false);
                                                 break;
                                             }
                                         }
@@ -1020,14 +1020,14 @@ namespace LorraLin
                                     {
                                         // With no match anywhere, this meeting is added as a new
                                         // series with its occurrence count.
-                                        objReadNode.Add(new SeriesList
+                                        seriesLists.Add(new SeriesList
                                         {
                                             masterConferenceId = MMAppt.m_CommonConferenceDetails.m_ConferenceId,
                                             masterBridgeId = MMAppt.m_BridgeDetails.m_BridgeId,
-                                            occurrenceCount = occurrenceTemp,
+                                            occurrenceCount = conferenceOccurrenceCount,
                                             ExceptionLists = null
                                         });
-                                        WriteToXmlFile(exceptionsXMLFile, objReadNode, append: false);
+                                        WriteToXmlFile(exceptionsXMLFile, seriesLists, append: false);
                                     }
                                 }
                             }

@@ -383,11 +383,11 @@ namespace LorraLin
             BridgeDetails selBridgeDetails = null;
             // A bridge is chosen by an exact, case-sensitive name match. If none matches,
             // selBridgeDetails stays null.
-            foreach (BridgeDetails bridgeDetails1 in bridgeList)
+            foreach (BridgeDetails bridgeDetails in bridgeList)
             {
-                if (bridgeDetails1.m_BridgeName.CompareTo(SelectedBridgeName) == 0)
+                if (bridgeDetails.m_BridgeName.CompareTo(SelectedBridgeName) == 0)
                 {
-                    selBridgeDetails = bridgeDetails1;
+                    selBridgeDetails = bridgeDetails;
                     break;
                 }
             }
@@ -557,7 +557,7 @@ namespace LorraLin
                         // single-entry list.
                         if (fileInfo.Length == 0)
                         {
-                            var newBBList = new List<SeriesList>
+                            var newSeriesLists = new List<SeriesList>
                                 {
                                    new SeriesList
                                    {
@@ -568,14 +568,14 @@ namespace LorraLin
                                    }
 
                                 };
-                            UserEventHandler.WriteToXmlFile<List<SeriesList>>(filePath, newBBList, false);
+                            UserEventHandler.WriteToXmlFile<List<SeriesList>>(filePath, newSeriesLists, false);
                         }
                         else
                         {
-                            System.Collections.Generic.List<SeriesList> list1 = Connect.ReadFromXmlFile<List<SeriesList>>(filePath);
+                            System.Collections.Generic.List<SeriesList> seriesLists = Connect.ReadFromXmlFile<List<SeriesList>>(filePath);
                             // When the file cannot be read into a list, it is replaced by a list
                             // containing only this series, and any earlier entries are lost.
-                            if (list1 == null)
+                            if (seriesLists == null)
                             {
                                 List<SeriesList> result = new List<SeriesList>()
                                 {
@@ -589,13 +589,13 @@ namespace LorraLin
                                 };
                                 UserEventHandler.WriteToXmlFile<List<SeriesList>>(filePath, result, false);
                             }
-                            if (list1 != null)
+                            if (seriesLists != null)
                             {
-                                int count = list1.Count();
+                                int count = seriesLists.Count();
                                 if (count == 0)
                                 {
-                                    list1 = null;
-                                    var newBBList = new List<SeriesList>
+                                    seriesLists = null;
+                                    var newSeriesLists = new List<SeriesList>
                                      {
                                         new SeriesList
                                         {
@@ -606,7 +606,7 @@ namespace LorraLin
                                        }
 
                                 };
-                                    UserEventHandler.WriteToXmlFile<List<SeriesList>>(filePath, newBBList, false);
+                                    UserEventHandler.WriteToXmlFile<List<SeriesList>>(filePath, newSeriesLists, false);
                                 }
                                 else
                                 {
@@ -615,10 +615,10 @@ namespace LorraLin
                                     // again nor rewritten, so its stored occurrence count is not
                                     // updated.
                                     bool alreadyExist = false;
-                                    for (int i = 0; i < list1.Count(); i++)
+                                    for (int i = 0; i < seriesLists.Count(); i++)
                                     {
-                                        string bridgeId = list1[i].masterBridgeId;
-                                        string conferenceId = list1[i].masterConferenceId;
+                                        string bridgeId = seriesLists[i].masterBridgeId;
+                                        string conferenceId = seriesLists[i].masterConferenceId;
                                         if (confApp.m_BridgeDetails.m_BridgeId.CompareTo(bridgeId) == 0 && confApp.m_CommonConferenceDetails.m_ConferenceId.CompareTo(conferenceId) == 0)
                                         {
                                             alreadyExist = true;
@@ -630,14 +630,14 @@ namespace LorraLin
                                     {
                                         // New series are appended, and the whole list is rewritten
                                         // rather than appended to the file.
-                                        list1.Add(new SeriesList
+                                        seriesLists.Add(new SeriesList
                                         {
                                             masterConferenceId = confApp.m_CommonConferenceDetails.m_ConferenceId,
                                             masterBridgeId = confApp.m_BridgeDetails.m_BridgeId,
                                             occurrenceCount = occurrences,
                                             ExceptionLists=null
                                         });
-                                        UserEventHandler.WriteToXmlFile<List<SeriesList>>(filePath, list1, false);
+                                        UserEventHandler.WriteToXmlFile<List<SeriesList>>(filePath, seriesLists, false);
                                     }
                                 }
                             }
@@ -646,7 +646,7 @@ namespace LorraLin
                     }
                     else
                     {
-                        var newBBList = new List<SeriesList>
+                        var newSeriesLists = new List<SeriesList>
                                 {
                                    new SeriesList
                                    {
@@ -657,7 +657,7 @@ namespace LorraLin
                                    }
 
                                 };
-                        UserEventHandler.WriteToXmlFile<List<SeriesList>>(filePath, newBBList, false);
+                        UserEventHandler.WriteToXmlFile<List<SeriesList>>(filePath, newSeriesLists, false);
                     }
 
                 }
