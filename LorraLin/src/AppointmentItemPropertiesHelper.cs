@@ -97,7 +97,7 @@ namespace LorraLin
 
                 // Every path in this method yields a string and never null. A missing item,
                 // missing collection, missing property, null value or COM error all give "". The
-                // cast on line 101 assumes the property holds text.
+                // casts below assume the property holds text.
                 if (Property.Value == null)
                 {
                     Logger.LogEventMT("AppointmentItemPropertiesHelper::GetUserPropertyValue", "Property name was found, but the property value is empty string.", "", LogType.log_debug);
@@ -335,8 +335,8 @@ namespace LorraLin
             MeetMeLogger Logger = MeetMeLogger.GetInstance();
          
 
-            //The below 9 lines of code are introduced to handle case where the recurring appointment pattern is modified (Example - change from daily to weekly)
-            //from Recurring Appointment,Part-II
+            // A changed pattern type of a recurring master (for example, daily to weekly) counts
+            // as a modification.
             if (AppointmentItem.IsRecurring && (AppointmentItem.RecurrenceState == Microsoft.Office.Interop.Outlook.OlRecurrenceState.olApptMaster))
             {
                 Microsoft.Office.Interop.Outlook.RecurrencePattern Pattern = AppointmentItem.GetRecurrencePattern();
@@ -412,8 +412,7 @@ namespace LorraLin
 
                     if (masterAppointment != null)
                     {
-                        DateTime originalStartTime = masterAppointment.Start;
-                        txt = originalStartTime.ToString();
+                        txt = masterAppointment.Start.ToString();
                         // count was incremented on entry, so count > 0 always holds here. The
                         // branch is taken when the series master's local start, formatted with
                         // ToString, equals the stored timestamp and this item is an occurrence or
@@ -522,7 +521,7 @@ namespace LorraLin
             }
 
             PropertyValue = GetUserPropertyValue(AppointmentItem, APPT_RECUR_PATTERN_DOM_MASK);
-            txt = ((int)pattern.DayOfMonth).ToString();
+            txt = pattern.DayOfMonth.ToString();
             if (txt == null)
                 txt = "";
             if (PropertyValue.CompareTo(txt) != 0)
@@ -533,7 +532,7 @@ namespace LorraLin
             }
 
             PropertyValue = GetUserPropertyValue(AppointmentItem, APPT_RECUR_PATTERN_WIM_MASK);
-            txt = ((int)pattern.Instance).ToString();
+            txt = pattern.Instance.ToString();
             if (txt == null)
                 txt = "";
             if (PropertyValue.CompareTo(txt) != 0)
@@ -544,7 +543,7 @@ namespace LorraLin
             }
 
             PropertyValue = GetUserPropertyValue(AppointmentItem, APPT_RECUR_PATTERN_MOY_MASK);
-            txt = ((int)pattern.MonthOfYear).ToString();
+            txt = pattern.MonthOfYear.ToString();
             if (txt == null)
                 txt = "";
             if (PropertyValue.CompareTo(txt) != 0)
@@ -625,8 +624,7 @@ namespace LorraLin
             string modPin = GetUserPropertyValue(AppointmentItem, CONF_MODERATOR_PIN_KEY);
             // The moderator PIN is stored encrypted. Decryption must use the same key string that
             // AddAllUserProperties passes to EncryptString.
-            string finalModPin = BWEncryptDecrypt.DecryptString(modPin, "ENCRYPTION_KEY_PLACEHOLDER");
-            ApptSnapShot.m_CommonConferenceDetails.m_ModeratorPin = finalModPin;
+            ApptSnapShot.m_CommonConferenceDetails.m_ModeratorPin = BWEncryptDecrypt.DecryptString(modPin, "ENCRYPTION_KEY_PLACEHOLDER");
             ApptSnapShot.m_CommonConferenceDetails.m_Status         = CommonConferenceDetails.GetStatus(GetUserPropertyValue(AppointmentItem, CONF_STATUS_KEY));
             ApptSnapShot.m_CommonConferenceDetails.m_Type           = GetUserPropertyValue(AppointmentItem, CONF_TYPE);
 
@@ -654,8 +652,7 @@ namespace LorraLin
                 {
                     totalDuration = totalDuration + (15 - remainder);
                 }
-                storedValue = totalDuration.ToString();
-                ApptSnapShot.m_OtherConferenceDetails.m_Duration = Convert.ToInt32(storedValue);
+                ApptSnapShot.m_OtherConferenceDetails.m_Duration = totalDuration;
             }
            
 
@@ -750,10 +747,9 @@ namespace LorraLin
             AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, CONF_ACCT_CODE_KEY, MMAppt.m_CommonConferenceDetails.m_AccountCode, true, false);
             AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, CONF_ID_KEY, MMAppt.m_CommonConferenceDetails.m_ConferenceId, true, false);
             AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, CONF_NAME_KEY, MMAppt.m_CommonConferenceDetails.m_ConferenceTitle, true, false);
-            string ModPin = MMAppt.m_CommonConferenceDetails.m_ModeratorPin;
             // The PIN is encrypted before it is written. GetMeetMeApptFromOLAppt decrypts it with
             // the same key string.
-            string encryptedModPin = BWEncryptDecrypt.EncryptString(ModPin, "ENCRYPTION_KEY_PLACEHOLDER");
+            string encryptedModPin = BWEncryptDecrypt.EncryptString(MMAppt.m_CommonConferenceDetails.m_ModeratorPin, "ENCRYPTION_KEY_PLACEHOLDER");
             AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, CONF_MODERATOR_PIN_KEY, encryptedModPin, true, false);
             AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, CONF_STATUS_KEY, MMAppt.m_CommonConferenceDetails.m_Status.ToString(), true, false);
             AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, CONF_TYPE, MMAppt.m_CommonConferenceDetails.m_Type, true, false);
@@ -779,8 +775,8 @@ namespace LorraLin
                 AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, APPT_RECUR_PATTERN_END_DATE, Pattern.PatternEndDate.Date.ToString(), true, false);
                 AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, APPT_RECUR_PATTERN_DOW_MASK, ((int)Pattern.DayOfWeekMask).ToString(), true, false);
                 AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, APPT_RECUR_PATTERN_DOM_MASK, (Pattern.DayOfMonth).ToString(), true, false);
-                AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, APPT_RECUR_PATTERN_WIM_MASK, ((int)Pattern.Instance).ToString(), true, false);
-                AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, APPT_RECUR_PATTERN_MOY_MASK, ((int)Pattern.MonthOfYear).ToString(), true, false);
+                AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, APPT_RECUR_PATTERN_WIM_MASK, Pattern.Instance.ToString(), true, false);
+                AppointmentItemPropertiesHelper.AddUserProperty(AppointmentItem, APPT_RECUR_PATTERN_MOY_MASK, Pattern.MonthOfYear.ToString(), true, false);
                 // A series with no end date is recorded as 999 occurrences.
                 // IsRecurringApptOccurrenceCountModified treats no end date as modified regardless
                 // of this value.
@@ -932,8 +928,8 @@ namespace LorraLin
                  return false;
              }
 
-             // After line 813, this can be true only when the item is recurring and the stored
-             // flag is not "yes".
+             // After the check above, this is true for a recurring item whose stored flag is not
+             // "yes", and for a single item whose stored flag is "yes".
              if (AppointmentItem.IsRecurring && (attr.CompareTo("yes") != 0) || !AppointmentItem.IsRecurring && (attr.CompareTo("no") != 0))
              {
                  Logger.LogEventMT("AppointmentItemPropertiesHelper::IsAppointmentRecurringConferenceModified", "Appointment was not recurring and modifications have not chaged recurring pattern. So there is no modification. return false", "", LogType.log_debug);
@@ -981,7 +977,7 @@ namespace LorraLin
              }
 
              attr = GetUserPropertyValue(AppointmentItem, APPT_RECUR_PATTERN_DOM_MASK);
-             txt = ((int)pattern.DayOfMonth).ToString();
+             txt = pattern.DayOfMonth.ToString();
              if (txt == null)
                  txt = "";
              if (attr.CompareTo(txt) != 0)
@@ -991,7 +987,7 @@ namespace LorraLin
              }
 
              attr = GetUserPropertyValue(AppointmentItem, APPT_RECUR_PATTERN_WIM_MASK);
-             txt = ((int)pattern.Instance).ToString();
+             txt = pattern.Instance.ToString();
              if (txt == null)
                  txt = "";
              if (attr.CompareTo(txt) != 0)
@@ -1001,7 +997,7 @@ namespace LorraLin
              }
 
              attr = GetUserPropertyValue(AppointmentItem, APPT_RECUR_PATTERN_MOY_MASK);
-             txt = ((int)pattern.MonthOfYear).ToString();
+             txt = pattern.MonthOfYear.ToString();
              if (txt == null)
                  txt = "";
              if (attr.CompareTo(txt) != 0)

@@ -337,8 +337,6 @@ namespace LorraLin
                     int nRecurInterval = -1;
                     DateTime dateChange = apptItem.Start; 
                     bool bNoEndDate = false;
-                    DateTime createDateTime = mmItem.m_OtherConferenceDetails.m_ConferenceDateTime;
-                    mmItem.m_OtherConferenceDetails.m_ConferenceDateTime = createDateTime;
                     dateChange = dateChange.Date;
                     bwRecurrenceType = BWConferenceRecurrenceType.recurNone;
 
@@ -378,8 +376,7 @@ namespace LorraLin
                             string strMessage = MeetMeLocalizationHelper.GetLocalizedString(ref m_UserEventHandler.m_LanguageProperties, "Application.CONFERENCE_CREATED_MESSAGE", "The requested conference has been created.");
 
                             strMessage = strMessage + System.Environment.NewLine;
-                            string strTemp = m_UserEventHandler.m_LanguageProperties["Application.MODERATOR_PIN"] + " ";
-                            strMessage = strMessage + strTemp + mmItem.m_CommonConferenceDetails.m_ModeratorPin;
+                            strMessage = strMessage + m_UserEventHandler.m_LanguageProperties["Application.MODERATOR_PIN"] + " " + mmItem.m_CommonConferenceDetails.m_ModeratorPin;
 
                             string strHostUrl = "";
                             if (m_UserEventHandler.m_Properties.ContainsKey("moderator.client.url"))
@@ -655,8 +652,6 @@ namespace LorraLin
                     mmItem.m_CommonConferenceDetails.m_ConferenceTitle = appointmentItem.Subject;
                     mmItem.m_OtherConferenceDetails.m_ConferenceDateTime = appointmentItem.Start;
                     mmItem.m_OtherConferenceDetails.m_Duration = appointmentItem.Duration;
-                    DateTime createDateTime = mmItem.m_OtherConferenceDetails.m_ConferenceDateTime;
-                    mmItem.m_OtherConferenceDetails.m_ConferenceDateTime = createDateTime;
                     // An exception deletes its conference only if it was recorded in the
                     // recurrence file.
                     bool exist = checkIfExceptionExist(ref mmItem);
@@ -717,13 +712,11 @@ namespace LorraLin
             int colonIndex = location.LastIndexOf(':');
             string occ_conferenceId = location.Substring(colonIndex + 2);
 
-            string apptDateTime;
-            DateTime dateTime = OutlookInspector.m_DeletedNonSeriesAppointment.Start;
-            apptDateTime = dateTime.ToString();
+            string apptDateTime = OutlookInspector.m_DeletedNonSeriesAppointment.Start.ToString();
             bool toDelete;
             try
             {
-                m_Logger.LogEvent("confirmToDelete | apptDateTime:", apptDateTime.ToString() + "", "", LogType.log_debug);
+                m_Logger.LogEvent("confirmToDelete | apptDateTime:", apptDateTime, "", LogType.log_debug);
                 RecurrencePattern rPattern = OutlookInspector.m_DeletedNonSeriesAppointment.GetRecurrencePattern();
                 // The result is not used. GetOccurrence throwing is the signal that the occurrence
                 // was removed from the series.

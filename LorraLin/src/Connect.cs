@@ -130,7 +130,7 @@ namespace LorraLin
             return Connect.m_CurrentProfileEmail;
         }
 
-        //This function copies the user configuration file to local program files
+        //This function copies the installed user configuration file to the user's application data folder
         //the local copy will be used to set/change the user preferences
         //this function also checks to see if the user preferenece file is valid
         //and if the installed version is newer, merges its properties into the local copy
@@ -187,7 +187,7 @@ namespace LorraLin
                 }
                 else
                 {
-                    //local file exists .. IF the installed versio is newer, copy it to local drive
+                    //local file exists .. IF the installed version is newer, merge it into the local file
                     //Read installed config file first.
                     IDictionary<string, string> installProps = ApplicationConfigHelper.ReadPropertiesFile(m_UserConfigFile);
                     //Read local file.
@@ -795,9 +795,7 @@ namespace LorraLin
             {
                 // On exception the fallback path is built directly under the install folder, not
                 // under resources\locale.
-                String strLocFile = ("language_en_US.properties");
-
-                string locFile = Path.Combine(m_InstallFolder, strLocFile);
+                string locFile = Path.Combine(m_InstallFolder, "language_en_US.properties");
                 m_Logger.LogEvent("Connect::LoadLanguageProperties", "There was an exception. so returing the default path. Exception ", e.Message, LogType.log_error);
                 m_Logger.LogEvent("Connect::GetLanguagePropertiesFile", "There is exception - Language path: " + locFile, "Using Country: " + m_Country + "; Using Language: " + m_Language, LogType.log_information);
 
@@ -813,7 +811,7 @@ namespace LorraLin
 
             foreach (OutlookInspector w in m_Windows)
             {
-                if ((object)w.Window == window)
+                if (w.Window == window)
                 {
                     m_Logger.LogEvent("Connect::FindOutlookInspector", "Inspector found and returing", "", LogType.log_debug);
                     return w;
@@ -883,8 +881,7 @@ namespace LorraLin
         private object GetOrganizer(AppointmentItem appointment)
         {
             PropertyAccessor opa = appointment.PropertyAccessor;
-            object organizer = opa.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x0042001F");
-            return organizer;
+            return opa.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x0042001F");
         }
        
         //this function reads the registry and gets the system unicode language
@@ -897,9 +894,7 @@ namespace LorraLin
             // default language value as a substring. The result is null when none match. A null
             // registry key or value makes this method throw.
             CultureInfo[] cultureInfoArray = CultureInfo.GetCultures(CultureTypes.SpecificCultures);
-            CultureInfo cultureInfo = cultureInfoArray.FirstOrDefault(item => item.LCID.ToString("X4").Contains(keyvalue.ToString()));
-
-            return cultureInfo;
+            return cultureInfoArray.FirstOrDefault(item => item.LCID.ToString("X4").Contains(keyvalue.ToString()));
         }
 
         //this method gets the meeting organizer of the given Outlook appointment item
@@ -943,8 +938,7 @@ namespace LorraLin
         }
 
         //this function is fired when a new inspector window is open in office
-        //this function hooks the inspector with the meetme toobar button and
-        // notifies the user to login and intialize bridge client based on the properties file
+        //this function hooks the inspector with the meetme toobar button
         private void Inspectors_NewInspector(Microsoft.Office.Interop.Outlook.Inspector Inspector)
         {
             try
@@ -1124,9 +1118,6 @@ namespace LorraLin
                     MeetMeAppt.m_CommonConferenceDetails.m_ConferenceTitle = AppItem.Subject;
                     MeetMeAppt.m_OtherConferenceDetails.m_ConferenceDateTime = AppItem.Start;
                     MeetMeAppt.m_OtherConferenceDetails.m_Duration = AppItem.Duration;
-
-                    DateTime appointmentStart = MeetMeAppt.m_OtherConferenceDetails.m_ConferenceDateTime;
-                    MeetMeAppt.m_OtherConferenceDetails.m_ConferenceDateTime = appointmentStart;
 
                     bool exceptionFlag = CalendarFolderEventHandler.checkIfExceptionExist(ref MeetMeAppt);
 
@@ -1332,13 +1323,10 @@ namespace LorraLin
         {
             m_Logger.LogEvent("Connect::GetMeetMeScreenTip", "Switch on control id", control.Id, LogType.log_debug);
 
-            string supertip = "";
-
             switch (control.Id)
             {
                 case "MeetMeMainMenu":
-                    supertip = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.SETTINGS_HELP_TIP", "Add a Meet-Me Conference to your meeting");
-                    return supertip;
+                    return MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.SETTINGS_HELP_TIP", "Add a Meet-Me Conference to your meeting");
                 default:
                     break;
             }
@@ -1518,16 +1506,12 @@ namespace LorraLin
             // if the user is not connected, return a disabled menu
             if (OCIHandler.IsConnected() == false)
             {
-                string strConferencesMenu1 = "<menu enabled=\"false\" xmlns=\"http://schemas.microsoft.com/office/2006/01/customui\" />";
-
-                return strConferencesMenu1;
+                return "<menu enabled=\"false\" xmlns=\"http://schemas.microsoft.com/office/2006/01/customui\" />";
             }
 
             if (OCIHandler.IsLoggedIn() == false)
             {
-                string strConferencesMenu = "<menu enabled=\"false\" xmlns=\"http://schemas.microsoft.com/office/2006/01/customui\" />";
-
-                return strConferencesMenu;
+                return "<menu enabled=\"false\" xmlns=\"http://schemas.microsoft.com/office/2006/01/customui\" />";
             }
 
             string strMenuBeginning = "<menu xmlns=\"http://schemas.microsoft.com/office/2006/01/customui\">";
@@ -1614,8 +1598,7 @@ namespace LorraLin
             }
 
             // add the horizontal seperator
-            String strConfigureButton = "<menuSeparator id=\"separator3\" />";
-            xmlMenu.Append(strConfigureButton);
+            xmlMenu.Append("<menuSeparator id=\"separator3\" />");
 
             //create conference item and add it to the "Create Conference..." menu item
             string sNewConference = "Create...";
@@ -1629,9 +1612,7 @@ namespace LorraLin
 
             xmlMenu.Append("</menu>");
 
-            String strMenu = xmlMenu.ToString();
-
-            return strMenu;
+            return xmlMenu.ToString();
         }
 
         //gets the localized version of error string that is meaningful to user
@@ -2427,9 +2408,7 @@ namespace LorraLin
 
                     // A null list is written back. The resulting content depends on
                     // WriteToXmlFile, but it replaces the unparsable document.
-                    var listItems = (List<SeriesList>)null;
-                      
-                    UserEventHandler.WriteToXmlFile(filePath, listItems,false);
+                    UserEventHandler.WriteToXmlFile<List<SeriesList>>(filePath, null, false);
                 }
                 return new T();
             }

@@ -143,7 +143,7 @@ namespace LorraLin
         {
             if (userId.Length > 1)
             {
-                NetworkCredential myNetworkCredential = new NetworkCredential(userId.ToString(), password);
+                NetworkCredential myNetworkCredential = new NetworkCredential(userId, password);
                 CredentialCache myCredentialCache = new CredentialCache();
                 myCredentialCache.Add(URL, "Basic", myNetworkCredential);
                 webRequest.Credentials = myCredentialCache;

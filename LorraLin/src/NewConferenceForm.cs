@@ -154,8 +154,7 @@ namespace LorraLin
 
                 try
                 {
-                    int retVal = System.Convert.ToInt32(this.EstimatedParticipantsTextBox.Text);
-                    return retVal;
+                    return System.Convert.ToInt32(this.EstimatedParticipantsTextBox.Text);
                 }
                 catch (Exception)
                 {
@@ -186,7 +185,7 @@ namespace LorraLin
         {
             get
             {
-                return ((this.MuteAttendeesCheckBox.Checked) ? true : false);
+                return this.MuteAttendeesCheckBox.Checked;
             }
             set
             {
@@ -581,8 +580,7 @@ namespace LorraLin
                     try
                     {
                         int numPorts = Convert.ToInt32(s.m_NumPorts);
-                        int retVal = ((numPorts <= UNLIMITED_PORT_COUNT) ? numPorts : UNLIMITED_PORT_COUNT);
-                        return retVal;
+                        return ((numPorts <= UNLIMITED_PORT_COUNT) ? numPorts : UNLIMITED_PORT_COUNT);
                     }
                     catch (Exception)
                     {

@@ -4,6 +4,7 @@ using System.Threading;
 using System.Collections.Generic;
 using BWNet;
 using BWOci;
+using Outlook = Microsoft.Office.Interop.Outlook;
 using System.Windows.Forms;
 
 namespace LorraLin
@@ -512,7 +513,7 @@ namespace LorraLin
                         return false;
                     }
 
-                    // If the login response didn't populate the user domain, then populate it from the user id
+                    // The user id is completed with the domain from the login response
                     UserDomain = m_UserDetails.userDomainField;
                     // Example: user id "user" with login domain "d" becomes "user@d". An id that
                     // already contains "@" is kept as it is.
@@ -2088,8 +2089,7 @@ namespace LorraLin
                     interval = 1;
                 }
             }
-            BWConferenceRecurrenceType BwRecurringType = recurrenceType;
-            switch (BwRecurringType)
+            switch (recurrenceType)
             {
                 case BWConferenceRecurrenceType.recurNone:
                     {
@@ -2154,13 +2154,13 @@ namespace LorraLin
                         recurItem.recurrence.Item = new RecurrenceRecurWeekly();
                         ((RecurrenceRecurWeekly)recurItem.recurrence.Item).recurIntervalSpecified = true;
                         ((RecurrenceRecurWeekly)recurItem.recurrence.Item).recurInterval = interval;
-                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).sunday = (((DayOfWeekMask & 1) == 1) ? 1 : 0) != 0;
-                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).monday = (((DayOfWeekMask & 2) == 2) ? 1 : 0) != 0;
-                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).tuesday = (((DayOfWeekMask & 4) == 4) ? 1 : 0) != 0;
-                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).wednesday = (((DayOfWeekMask & 8) == 8) ? 1 : 0) != 0;
-                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).thursday = (((DayOfWeekMask & 16) == 16) ? 1 : 0) != 0;
-                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).friday = (((DayOfWeekMask & 32) == 32) ? 1 : 0) != 0;
-                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).saturday = (((DayOfWeekMask & 64) == 64) ? 1 : 0) != 0;
+                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).sunday = (DayOfWeekMask & (int)Outlook.OlDaysOfWeek.olSunday) != 0;
+                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).monday = (DayOfWeekMask & (int)Outlook.OlDaysOfWeek.olMonday) != 0;
+                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).tuesday = (DayOfWeekMask & (int)Outlook.OlDaysOfWeek.olTuesday) != 0;
+                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).wednesday = (DayOfWeekMask & (int)Outlook.OlDaysOfWeek.olWednesday) != 0;
+                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).thursday = (DayOfWeekMask & (int)Outlook.OlDaysOfWeek.olThursday) != 0;
+                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).friday = (DayOfWeekMask & (int)Outlook.OlDaysOfWeek.olFriday) != 0;
+                        ((RecurrenceRecurWeekly)recurItem.recurrence.Item).saturday = (DayOfWeekMask & (int)Outlook.OlDaysOfWeek.olSaturday) != 0;
                         if (hasNoEndDate)
                         {
                             recurItem.recurrence.Item1 = true;
@@ -2216,19 +2216,19 @@ namespace LorraLin
             // Sunday. For example, 2 gives Monday, while 6 (Monday + Tuesday) gives Sunday.
             switch (DayOfWeekMask)
             {
-                case 1:
+                case (int)Outlook.OlDaysOfWeek.olSunday:
                     return DayOfWeek.sunday;
-                case 2:
+                case (int)Outlook.OlDaysOfWeek.olMonday:
                     return DayOfWeek.monday;
-                case 4:
+                case (int)Outlook.OlDaysOfWeek.olTuesday:
                     return DayOfWeek.tuesday;
-                case 8:
+                case (int)Outlook.OlDaysOfWeek.olWednesday:
                     return DayOfWeek.wednesday;
-                case 16:
+                case (int)Outlook.OlDaysOfWeek.olThursday:
                     return DayOfWeek.thursday;
-                case 32:
+                case (int)Outlook.OlDaysOfWeek.olFriday:
                     return DayOfWeek.friday;
-                case 64:
+                case (int)Outlook.OlDaysOfWeek.olSaturday:
                     return DayOfWeek.saturday;
                 default:
                     return DayOfWeek.sunday;
@@ -2240,8 +2240,7 @@ namespace LorraLin
         {
             // Any notification type not listed below is sent as NoNotification.
             MeetMeConferencingConferenceAttendeeNotification ret = MeetMeConferencingConferenceAttendeeNotification.NoNotification;
-            AttendeeNotificationType meetMeType = type;
-            switch (meetMeType)
+            switch (type)
             {
                 case AttendeeNotificationType.NoNotification:
                     ret = MeetMeConferencingConferenceAttendeeNotification.NoNotification;
@@ -2265,8 +2264,7 @@ namespace LorraLin
         {
             try
             {
-                bool ret = System.Threading.Monitor.Wait(m_SyncObject, MilliSeconds);
-                return ret;
+                return System.Threading.Monitor.Wait(m_SyncObject, MilliSeconds);
             }
             catch (ArgumentNullException)
             {
@@ -2490,8 +2488,7 @@ namespace LorraLin
                 m_UserDetails.passwordExpiresDaysFieldSpecified = response.passwordExpiresDaysSpecified;
                 // Login appends this domain to a user id that has no "@".
                 m_UserDetails.userDomainField = response.userDomain;
-                string userdetails = "GroupId: " + m_UserDetails.groupIdField + "; Domain: " + m_UserDetails.userDomainField;
-                m_Logger.LogEventMT("OCICommandHandler::OnLoginResponse14sp4", "Some of the user details received - ", userdetails, LogType.log_information);
+                m_Logger.LogEventMT("OCICommandHandler::OnLoginResponse14sp4", "Some of the user details received - ", "GroupId: " + m_UserDetails.groupIdField + "; Domain: " + m_UserDetails.userDomainField, LogType.log_information);
                 System.Threading.Monitor.Pulse(m_SyncObject);
             } // end lock
         }
@@ -2575,8 +2572,8 @@ namespace LorraLin
                         }
                         i += 1;
                     }
-                    // Only add the conference if it contained a reservationless conference. The above method only returns an active reservationless conference so
-                    // below check is not really necessary.
+                    // Only add the conference if it is an active reservationless conference; the loop
+                    // above clears bShowConference for any other.
                     if (bShowConference)
                     {
                         m_ReservationlessConferenceList.Add(MMAppt);
@@ -2895,8 +2892,7 @@ namespace LorraLin
                         return;
                     }
 
-                    int numDataReceived = response.conferenceBridgeTable.row.Length;
-                    m_Logger.LogEventMT("OCICommandHandler::OnMeetMeGetBridgeListResponse", "Number of bridges received: " + numDataReceived, "", LogType.log_information);
+                    m_Logger.LogEventMT("OCICommandHandler::OnMeetMeGetBridgeListResponse", "Number of bridges received: " + response.conferenceBridgeTable.row.Length, "", LogType.log_information);
                     foreach (OCITableRow theRow in response.conferenceBridgeTable.row)
                     {
                         BridgeDetails bridge = new BridgeDetails();

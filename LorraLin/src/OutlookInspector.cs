@@ -35,7 +35,7 @@ namespace LorraLin
         /// Set by OnAppointmentDelete only when a single occurrence or exception of a series is
         /// deleted, and reset to null at the start of every conference write.
         /// </summary>
-        public static Outlook.AppointmentItem m_DeletedNonSeriesAppointment;    // deleted single apptmt or series appt item.
+        public static Outlook.AppointmentItem m_DeletedNonSeriesAppointment;    // deleted occurrence or exception of a series.
         public static Outlook.AppointmentItem deletedAppointmentItem;    // deleted appt item.
         public static bool appointmentSaved = false;
 
@@ -128,7 +128,7 @@ namespace LorraLin
            // cancels or interrupts Outlook's save.
            try
             {
-               //* Track the delete appointment if it's a single/series.
+               //* Forget the occurrence deleted before this write.
                 m_DeletedNonSeriesAppointment = null;
 
                 //* Get the outlook appointment object.

@@ -21,9 +21,7 @@ namespace LorraLin
                 string saltedSecretHash = sNonce + ":" + hashText;
 
                 // compute MD5 hash of the salted secret hash value.
-                string saltedHashOfSecret = SecureHash.MD5Hash(saltedSecretHash);
-
-                return saltedHashOfSecret;
+                return SecureHash.MD5Hash(saltedSecretHash);
             }
             else //For non-secured mode return only SHA-1 Hash String.
             {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Text;
 using stdole;
 using Outlook = Microsoft.Office.Interop.Outlook;
-using MsoCommandBarControlStyle = Microsoft.Office.Core.MsoButtonStyle;
 using Microsoft.Office.Core;
 using System.IO;
 
@@ -137,8 +136,7 @@ namespace LorraLin
             if (m_LanguageProperties.ContainsKey("Application.NAME"))
             {
                 m_Logger.LogEvent("Toolbar2003::AddToolbarButtons", "Application.Title key found", "", LogType.log_debug);
-                string strNewTitle = m_LanguageProperties["Application.NAME"];
-                m_AudioButton.Caption = strNewTitle;
+                m_AudioButton.Caption = m_LanguageProperties["Application.NAME"];
             }
             else
             {
@@ -149,8 +147,7 @@ namespace LorraLin
             if (m_LanguageProperties.ContainsKey("Application.NAME"))
             {
                 m_Logger.LogEvent("Toolbar2003::AddToolbarButtons", "Application.NAME key found", "", LogType.log_debug);
-                string strDesc = m_LanguageProperties["Application.NAME"];
-                m_AudioButton.DescriptionText = strDesc;
+                m_AudioButton.DescriptionText = m_LanguageProperties["Application.NAME"];
             }
             else
             {

@@ -134,8 +134,7 @@ namespace LorraLin
                         string msgBoxName = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", "DalsaDex Conferencing Outlook Plugin");
                         string confCreated = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.CONFERENCE_CREATED_MESSAGE", "The requested conference has been created.");
                         confCreated += Environment.NewLine;
-                        string moderatorPin = m_LanguageProperties["Application.MODERATOR_PIN"] + " ";
-                        confCreated += moderatorPin;
+                        confCreated += m_LanguageProperties["Application.MODERATOR_PIN"] + " ";
                         confCreated += ExistingConference.m_CommonConferenceDetails.m_ModeratorPin;
 
                         string moderatorUrl = "";
@@ -305,8 +304,7 @@ namespace LorraLin
                     moderatorClientWindow = new WebBrowser(this);
                 }
 
-                FormWindowState fws = moderatorClientWindow.WindowState;
-                if (fws == FormWindowState.Minimized)
+                if (moderatorClientWindow.WindowState == FormWindowState.Minimized)
                 {
                     moderatorClientWindow.WindowState = FormWindowState.Normal;
                 }
@@ -388,9 +386,9 @@ namespace LorraLin
                 NewConferenceForm newconfForm = new NewConferenceForm();
                 // A positive custom participant count overrides the form's default. Zero or less
                 // leaves the default in place.
-                if (bridgeList[0].m_NumPorts != null && bridgeList[0].m_NumPorts.ToString().ToLower() == "unlimited")
+                if (bridgeList[0].m_NumPorts != null && bridgeList[0].m_NumPorts.ToLower() == "unlimited")
                 {
-                    int customEstimatedUnlimitedParticipantsValue = newconfForm.GetCustomParticipantsCount(294);
+                    int customEstimatedUnlimitedParticipantsValue = newconfForm.GetCustomParticipantsCount(NewConferenceForm.UNLIMITED_PORT_COUNT);
 
                     // means that there is a customized Estimated Participant value
                     if (customEstimatedUnlimitedParticipantsValue > 0)
@@ -413,8 +411,8 @@ namespace LorraLin
             }
 
 
-            // Retry re-shows the dialog for the advanced screen. A Cancel, on the first showing or
-            // after a Retry, returns false.
+            // Retry, given when a field fails its check, re-shows the dialog. A Cancel, on the
+            // first showing or after a Retry, returns false.
             DialogResult result = confForm.ShowDialog();
             //the user clicked on the cancel button
             if (result == DialogResult.Cancel)
@@ -422,7 +420,7 @@ namespace LorraLin
                 m_Logger.LogEvent("UserEventHandler::CreateNewConferenceForm", "User cancelled", "", LogType.log_information);
                 return false;
             }
-            //the user is set to the advanced screen
+            //a field failed its check: the dialog is shown again
             while (result == DialogResult.Retry)
             {
                 result = confForm.ShowDialog();
@@ -446,11 +444,10 @@ namespace LorraLin
         private void InitializeConferenceDetails(ref NewConferenceForm confForm, ref MeetMeAppointment MMAppt, ref BridgeDetails SelectedBridge)
         {
             AppointmentItem AppointmentItem = MMAppt.AppointmentItem;
-            OtherConferenceDetails otherDetails = MMAppt.m_OtherConferenceDetails;
 
             // The conference start is stored in UTC, and the duration is in minutes as taken from
             // the appointment.
-            otherDetails.m_ConferenceDateTime = AppointmentItem.Start.ToUniversalTime();
+            MMAppt.m_OtherConferenceDetails.m_ConferenceDateTime = AppointmentItem.Start.ToUniversalTime();
             MMAppt.m_OtherConferenceDetails.m_Duration = AppointmentItem.Duration;
             DateTime now = DateTime.Now;
             now.ToUniversalTime();
@@ -515,10 +512,9 @@ namespace LorraLin
                 return true;
             }
 
-            DateTime ApptStartTime = AppointmentItem.Start;
             // The start times must match exactly. Any offset between the two values counts as a
             // change.
-            if (ApptStartTime.CompareTo(MeetMeConf.StartTime) != 0)
+            if (AppointmentItem.Start.CompareTo(MeetMeConf.StartTime) != 0)
             {
                 return true;
             }
@@ -691,11 +687,10 @@ namespace LorraLin
                             // it will remove whole end and add new range
                             linkRange.InsertBefore(endOfLine);
                             // get range of text
-                            object missing2 = System.Reflection.Missing.Value;
-                            linkRange = linkRange.Previous(ref missing2, ref missing2);
+                            linkRange = linkRange.Previous(ref missing, ref missing);
                             // add hyperlink to the range
                             linkRange.Hyperlinks.Add(linkRange, ref address,
-                                ref missing2, ref missing2, ref missing2, ref missing2);
+                                ref missing, ref missing, ref missing, ref missing);
                             break;
                         }
                     }

@@ -32,9 +32,8 @@ namespace LorraLin
         private bool FindAndExecute(Microsoft.Office.Interop.Word.Range range, object findText)
         {
             object missing = Missing.Value;
-            bool found = range.Find.Execute(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
+            return range.Find.Execute(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
                 ref missing, ref missing, ref missing, ref missing, ref missing, ref missing);
-            return found;
         }
 
         /// <summary>
@@ -45,9 +44,8 @@ namespace LorraLin
         {
             object missing = Missing.Value;
             object replaceAll = WdReplace.wdReplaceAll;
-            bool found = range.Find.Execute(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
+            return range.Find.Execute(ref findText, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing, ref missing,
                 ref replaceWithText, ref replaceAll, ref missing, ref missing, ref missing, ref missing);
-            return found;
         }
 
         /// <summary>
@@ -60,8 +58,7 @@ namespace LorraLin
             try
             {
                 string encryptedPin = AppointmentItemPropertiesHelper.GetUserPropertyValue(AppointmentItem, "MMCONFMODKEY");
-                string pin = BWEncryptDecrypt.DecryptString(encryptedPin, "ENCRYPTION_KEY_PLACEHOLDER");
-                return pin;
+                return BWEncryptDecrypt.DecryptString(encryptedPin, "ENCRYPTION_KEY_PLACEHOLDER");
             }
             catch (System.ArgumentNullException)
             {
@@ -161,10 +158,9 @@ namespace LorraLin
                
             // Conference has been modified 
             mmItem.m_CommonConferenceDetails.m_ConferenceTitle = AppointmentItem.Subject; //subject is inserted as title
-            OtherConferenceDetails other = mmItem.m_OtherConferenceDetails;
             // The server receives the start time in UTC. The rollback below converts the stored
             // value back with ToLocalTime.
-            other.m_ConferenceDateTime = AppointmentItem.Start.ToUniversalTime();
+            mmItem.m_OtherConferenceDetails.m_ConferenceDateTime = AppointmentItem.Start.ToUniversalTime();
             mmItem.m_OtherConferenceDetails.m_Duration = AppointmentItem.Duration;
 
             BWConferenceRecurrenceType recurType = BWConferenceRecurrenceType.recurNone;
@@ -221,9 +217,6 @@ namespace LorraLin
                 }
             }
 
-            //Send date-time as the start time, since that is the only value possibly changed
-            DateTime confDate = mmItem.m_OtherConferenceDetails.m_ConferenceDateTime;
-            mmItem.m_OtherConferenceDetails.m_ConferenceDateTime = confDate;
             // Only the calendar date of the pattern end is sent, so any time of day is dropped.
             recurEndDate = recurEndDate.Date;
             m_Logger.LogEvent("UserEventHandler::OnConferenceModified", "Will see if recurring one or not", "", LogType.log_debug); 
@@ -334,8 +327,7 @@ namespace LorraLin
                 // After a failed modify, the server's details are fetched again. If that succeeds,
                 // the appointment is put back to the values saved in its properties so it stays in
                 // step with the server.
-                bool ret = Com.GetReservationlessConferenceDetails(ref mmItem, true);
-                if (ret)
+                if (Com.GetReservationlessConferenceDetails(ref mmItem, true))
                 {
                     // For an all-day appointment, the rollback only clears the all-day flag and
                     // restores no other field.
@@ -720,7 +712,6 @@ namespace LorraLin
         /// </summary>
         public bool checkIfExceptionExist(ref MeetMeAppointment mmItem)
         {
-            //for the passed conf and bridge id pair, check if there are any entries in the exceptionList, if there are 0 exceptions, return false else return true
             bool retVal = false;
             string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             path = System.IO.Path.Combine(path, "DorlaVex\\DalsaDex Conferencing Outlook Plugin");

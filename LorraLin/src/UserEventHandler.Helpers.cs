@@ -207,8 +207,7 @@ namespace LorraLin
             // ASCII encoding turns any non-ASCII character into "?" before encoding, so such ids
             // do not round-trip.
             byte[] toEncodeAsBytes = System.Text.Encoding.ASCII.GetBytes(toEncode);
-            String returnValue = System.Convert.ToBase64String(toEncodeAsBytes);
-            return returnValue;
+            return System.Convert.ToBase64String(toEncodeAsBytes);
         }
 
         /// <summary>
@@ -268,13 +267,11 @@ namespace LorraLin
         {
             m_Logger.LogEvent("UserEventHandler::GetFormattedConferenceTime", "Enter", "", LogType.log_debug);
             String formatTime;
-            String timezone;
             // Built from month-day and short-time patterns of the current culture, for example
             // "March 5, 2024 at 3:00 PM".
             formatTime = AppointmentItem.Start.ToString("M") + ", " + AppointmentItem.Start.Year + " at " + AppointmentItem.Start.ToString("t");
             // Always the standard-time name, also while daylight saving time is in effect.
-            timezone = TimeZone.CurrentTimeZone.StandardName;
-            formatTime = formatTime + " (" + timezone + ")";
+            formatTime = formatTime + " (" + TimeZone.CurrentTimeZone.StandardName + ")";
              
             m_Logger.LogEvent("UserEventHandler::GetFormattedConferenceTime", "Return formatted time", formatTime, LogType.log_debug);
 

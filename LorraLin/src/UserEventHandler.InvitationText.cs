@@ -485,8 +485,7 @@ namespace LorraLin
                                         break;
                                     }
                                 
-                                    string strTrim = "\n";
-                                    range.InsertBefore(strTrim);
+                                    range.InsertBefore("\n");
                                     range = range.Previous();
                                     Microsoft.Office.Interop.Word.Hyperlinks hyperlinks = range.Hyperlinks;
                                     object missing1 = Missing.Value;
@@ -535,8 +534,7 @@ namespace LorraLin
                                             rangeHyperlinks.Add(range, ref documentUrl, ref subAddress, ref screenTip, ref textToDisplay, ref target);
                                             break;
                                         }
-                                        string strTrim = "\n";
-                                        range.InsertBefore(strTrim);
+                                        range.InsertBefore("\n");
                                         range = range.Previous();
                                         Microsoft.Office.Interop.Word.Hyperlinks hyperlinks = range.Hyperlinks;
                                         object missing1 = Missing.Value;
@@ -681,8 +679,7 @@ namespace LorraLin
                                 // conferences recorded for it are removed as well.
                                 if (recurringState == OlRecurrenceState.olApptMaster)
                                 {
-                                    Boolean exc_del = checkIfExceptionExistAndDelete(oldConfID, oldBridgeId);
-                                    if (exc_del)
+                                    if (checkIfExceptionExistAndDelete(oldConfID, oldBridgeId))
                                     {
                                         m_Logger.LogEvent("UserEventHandler::OnConferenceModified", "Exceptions deleted - InsertConferenceInvitationText.", "", LogType.log_debug);
                                     }
@@ -906,8 +903,7 @@ namespace LorraLin
                                             rangeHyperlinks.Add(range, ref documentUrl, ref subAddress, ref screenTip, ref textToDisplay, ref target);
                                             break;
                                         }
-                                        string strTrim = "\n";
-                                        range.InsertBefore(strTrim);
+                                        range.InsertBefore("\n");
                                         range = range.Previous();
                                         Microsoft.Office.Interop.Word.Hyperlinks hyperlinks = range.Hyperlinks;
                                         object missing1 = Missing.Value;

@@ -361,8 +361,7 @@ namespace LorraLin
                                     // so it is added after the dial string
                                     String new_security_check1 = "\t" + m_SecurityPinTag;
                                     new_security_check1 = new_security_check1.Replace("<SECURITY_PIN>", MMAppt.m_OtherConferenceDetails.m_SecurityPin);
-                                    string replaceStr = modified_dial_tag + "\n" + new_security_check1;
-                                    newBody = oldBody.Replace(modified_dial_tag, replaceStr);
+                                    newBody = oldBody.Replace(modified_dial_tag, modified_dial_tag + "\n" + new_security_check1);
                                     MMAppt.AppointmentItem.Body = newBody;
                                     replaceJoinOption = true;
                                 }
@@ -665,8 +664,7 @@ namespace LorraLin
                                 newSavedConfType = MMAppt.m_CommonConferenceDetails.m_Type;
                                 if (recurrenceState == Outlook.OlRecurrenceState.olApptMaster)
                                 {
-                                    Boolean chkExceptionCond = checkIfExceptionExistAndDelete(old_conf_confid, old_conf_bridgeid);
-                                    if (chkExceptionCond == true)
+                                    if (checkIfExceptionExistAndDelete(old_conf_confid, old_conf_bridgeid))
                                     {
                                         m_Logger.LogEvent("UserEventHandler::OnConferenceModified", "Exceptions deleted - InsertConferenceInvitationText.", "", LogType.log_debug);
 
@@ -789,7 +787,7 @@ namespace LorraLin
                 // any user text is dropped.
                 if (callFromCalendar == true)
                 {
-                    ((Microsoft.Office.Interop.Outlook._AppointmentItem)MMAppt.AppointmentItem).Body = MMAppt.m_ConferenceUserDetails.m_Invitation;
+                    MMAppt.AppointmentItem.Body = MMAppt.m_ConferenceUserDetails.m_Invitation;
                 }
                 if (!bDial)
                 {

@@ -434,26 +434,26 @@ namespace LorraLin
                 }
                 else if (recurPattern.RecurrenceType == Outlook.OlRecurrenceType.olRecursMonthly)
                 {
-                    dayOfMonth = (int)recurPattern.DayOfMonth;
+                    dayOfMonth = recurPattern.DayOfMonth;
                     conferenceType = "Recurring Monthly";
                 }
                 else if (recurPattern.RecurrenceType == Outlook.OlRecurrenceType.olRecursMonthNth)
                 {
-                    weekOfMonth = (int)recurPattern.Instance;
+                    weekOfMonth = recurPattern.Instance;
                     dayOfWeek = (int)recurPattern.DayOfWeekMask;
                     conferenceType = "Recurring Monthly";
                 }
                 else if (recurPattern.RecurrenceType == Outlook.OlRecurrenceType.olRecursYearly)
                 {
-                    dayOfMonth = (int)recurPattern.DayOfMonth;
-                    monthOfYear = (int)recurPattern.MonthOfYear;
+                    dayOfMonth = recurPattern.DayOfMonth;
+                    monthOfYear = recurPattern.MonthOfYear;
                     conferenceType = "Recurring Yearly";
                 }
                 else if (recurPattern.RecurrenceType == Outlook.OlRecurrenceType.olRecursYearNth)
                 {
-                    weekOfMonth = (int)recurPattern.Instance;
+                    weekOfMonth = recurPattern.Instance;
                     dayOfWeek = (int)recurPattern.DayOfWeekMask;
-                    monthOfYear = (int)recurPattern.MonthOfYear;
+                    monthOfYear = recurPattern.MonthOfYear;
                     conferenceType = "Recurring Yearly";
                 }
                 confApp.m_CommonConferenceDetails.m_Type = conferenceType;
@@ -480,8 +480,7 @@ namespace LorraLin
                 string ApplicationName = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.NAME", "DalsaDex Conferencing Outlook Plugin");
                 string message = MeetMeLocalizationHelper.GetLocalizedString(ref m_LanguageProperties, "Application.CONFERENCE_CREATED_MESSAGE", "The requested conference has been created.");
                 message += Environment.NewLine;
-                string ModeratorPin = m_LanguageProperties["Application.MODERATOR_PIN"] + " ";
-                message = message + ModeratorPin + confApp.m_CommonConferenceDetails.m_ModeratorPin;
+                message = message + m_LanguageProperties["Application.MODERATOR_PIN"] + " " + confApp.m_CommonConferenceDetails.m_ModeratorPin;
                 System.Windows.Forms.MessageBox.Show(message, ApplicationName,
                     MessageBoxButtons.OK, MessageBoxIcon.Information);
                 string ModClientURL = "";
@@ -591,8 +590,7 @@ namespace LorraLin
                             }
                             if (seriesLists != null)
                             {
-                                int count = seriesLists.Count();
-                                if (count == 0)
+                                if (seriesLists.Count() == 0)
                                 {
                                     seriesLists = null;
                                     var newSeriesLists = new List<SeriesList>
