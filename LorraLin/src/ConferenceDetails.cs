@@ -83,7 +83,7 @@ namespace LorraLin
         }
 
         /// <summary>
-        /// Remove all the bridge objects.
+        /// Remove all the conference objects.
         /// </summary>
         public void Clear()
         {
@@ -115,10 +115,10 @@ namespace LorraLin
 
 
         /// <summary>
-        /// Get the bridges at a particular index in the list.
+        /// Get the conference at a particular index in the list.
         /// </summary>
-        /// <param name="index">The index to get the bridge from</param>
-        /// <returns>A valid bridge object or null incase of invalid index</returns>
+        /// <param name="index">The index to get the conference from</param>
+        /// <returns>A valid conference object or null incase of invalid index</returns>
         public MeetMeAppointment GetAt(int index)
         {
             // An index out of range gives null instead of an exception.

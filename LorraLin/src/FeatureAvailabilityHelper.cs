@@ -27,7 +27,7 @@ namespace LorraLin
 
     public class FeatureAvailabilityHelper
     {
-#region Private Membesrs
+#region Private Members
 
         private static byte[] ivBytes = new byte[8] { 0, 0, 0, 0, 0, 0, 0, 0 };
 

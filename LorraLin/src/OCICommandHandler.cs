@@ -1047,7 +1047,7 @@ namespace LorraLin
                     return false;
                 }
 
-                // set the time from config.ini. Default is 10 seconds
+                // set the time out. Default is 10 seconds
                 String strRqTimeOut = "10000";
                 // The timeout comes from the "request.time.out" property, in milliseconds, with a
                 // default of 10000. Int32.Parse throws when the value is not a whole number.
@@ -2256,8 +2256,8 @@ namespace LorraLin
             return ret;
         }
 
-        // Used when we are awaiting a response from the server in a synchronous way. Other requests to OCIManager
-        // will block until the DoWait is returned.
+        // Used when we are awaiting a response from the server in a synchronous way. Monitor.Wait releases the
+        // lock while it waits, so other requests to OCICommandHandler go on.
         // We are not using .NET's AutoResetEvent as we did not want to own the synchronization object. We wanted
         // to use the object that locked on this object as our sync object 
         private bool DoWait(int MilliSeconds)
@@ -2435,8 +2435,8 @@ namespace LorraLin
             } // end lock
         }
 
-        // This is called when the AuthenticationResponse is received by the OCIManager. This must be preceded by the
-        // AuthenticationRequest. The nonce is stored and OCIManager must create the password hash using the nonce
+        // This is called when the AuthenticationResponse is received by the OCICommandHandler. This must be preceded by the
+        // AuthenticationRequest. The nonce is stored and OCICommandHandler must create the password hash using the nonce
         private void OnAuthenticationResponse(OCICommand responseCommand)
         {
             lock (m_SyncObject)
@@ -2457,7 +2457,7 @@ namespace LorraLin
             } // end lock
         }
 
-        // This contains the users domain, so OCIManager doesnt have to
+        // This contains the users domain, so OCICommandHandler doesnt have to
         // split the userid to retrieve the domain. This is called when a LoginResponse14sp4 event
         // is fired
         private void OnLoginResponse14sp4(OCICommand responseCommand)
@@ -2493,7 +2493,7 @@ namespace LorraLin
             } // end lock
         }
 
-        // This is called when a UserMeetMeConferencingGetConferenceListRequest is received by the OCIManager.
+        // This is called when a UserMeetMeConferencingGetConferenceListResponse is received by the OCICommandHandler.
         // The conferenceTable row contains the information that we need for our Conference object
         private void OnMeetMeConferencingGetListResponse(OCICommand responseCommand)
         {

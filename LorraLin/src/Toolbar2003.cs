@@ -345,15 +345,15 @@ namespace LorraLin
                 {
                     conferenceInfo.AppointmentItem = appt;
 
-                    string bUseWord = "";                    
+                    string useWordSetting = "";                    
                     if (m_UserEventHandler.m_Properties.ContainsKey("using.msoffice.word"))
                     {
-                        bUseWord = m_UserEventHandler.m_Properties["using.msoffice.word"];
+                        useWordSetting = m_UserEventHandler.m_Properties["using.msoffice.word"];
                     }
                     // The Word path is taken only when "using.msoffice.word" is exactly "true";
                     // any other value, or a missing key, uses the text path that does not need
                     // Word.
-                    if (bUseWord == "true")
+                    if (useWordSetting == "true")
                     {
 
                         Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Office\Word");

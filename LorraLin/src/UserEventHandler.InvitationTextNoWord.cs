@@ -359,9 +359,9 @@ namespace LorraLin
                                 {
                                     // A security PIN is now required but the body has none yet,
                                     // so it is added after the dial string
-                                    String new_security_check1 = "\t" + m_SecurityPinTag;
-                                    new_security_check1 = new_security_check1.Replace("<SECURITY_PIN>", MMAppt.m_OtherConferenceDetails.m_SecurityPin);
-                                    newBody = oldBody.Replace(modified_dial_tag, modified_dial_tag + "\n" + new_security_check1);
+                                    String new_security_pin_line = "\t" + m_SecurityPinTag;
+                                    new_security_pin_line = new_security_pin_line.Replace("<SECURITY_PIN>", MMAppt.m_OtherConferenceDetails.m_SecurityPin);
+                                    newBody = oldBody.Replace(modified_dial_tag, modified_dial_tag + "\n" + new_security_pin_line);
                                     MMAppt.AppointmentItem.Body = newBody;
                                     replaceJoinOption = true;
                                 }
@@ -460,7 +460,7 @@ namespace LorraLin
                        else if (!oldCallMeNowLinkFound && newCallMeNowLink != null && disable_callmenow_link_flag == "true")
                         { 
                             String	oldBodyCheck = callMeNowLinkTag + " " + launch_client;
-                            string oldBodyCheck1 = callMeNowLinkTag + launch_client;
+                            string oldBodyCheckNoSpace = callMeNowLinkTag + launch_client;
                             
                             string newBody = "";
                             string oldBody = MMAppt.AppointmentItem.Body;
@@ -475,10 +475,10 @@ namespace LorraLin
 
                             }
                                
-                             if (oldBody.Contains(oldBodyCheck1))
+                             if (oldBody.Contains(oldBodyCheckNoSpace))
                               {
                                   
-                                 newBody = oldBody.Replace(oldBodyCheck1, "");
+                                 newBody = oldBody.Replace(oldBodyCheckNoSpace, "");
 				                 newBody = newBody.Replace(callMeNowOption, "");
                                  MMAppt.AppointmentItem.Body = newBody;
 							  }
@@ -533,7 +533,7 @@ namespace LorraLin
                             {
                                 // Delete the  string containing the call me now link before the dial in numbers.
                                 String oldBodyCheck = callMeNowLinkTag + " " + launch_client;
-                                String oldBodyCheck1 = callMeNowLinkTag + launch_client;
+                                String oldBodyCheckNoSpace = callMeNowLinkTag + launch_client;
                           
 
                                 string newBody = "";
@@ -549,10 +549,10 @@ namespace LorraLin
 
                                 }
                                
-                             if (oldBody.Contains(oldBodyCheck1))
+                             if (oldBody.Contains(oldBodyCheckNoSpace))
                                 {
                                    
-                                    newBody = oldBody.Replace(oldBodyCheck1, "");
+                                    newBody = oldBody.Replace(oldBodyCheckNoSpace, "");
 			                        newBody = newBody.Replace(callMeNowOption, "");
                                     MMAppt.AppointmentItem.Body = newBody;
 							   }

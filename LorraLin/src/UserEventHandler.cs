@@ -20,7 +20,7 @@ namespace LorraLin
         /// Shows the settings dialog seeded from m_Properties, writes each changed value to
         /// UserConfigFile, then reloads the properties and re-initializes the OCI handler.
         /// ReloginCode stays -1 on cancel, no change, a null m_Properties or an exception, and
-        /// becomes 0 only when re-initialization fails. Every exit path closes the form.
+        /// becomes 0 only when re-initialization fails. Every exit path after the form is shown closes it.
         /// </summary>
         public void OnUserSettingsClicked(string UserConfigFile, ref int ReloginCode)
         {
