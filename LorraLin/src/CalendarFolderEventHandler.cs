@@ -794,9 +794,9 @@ namespace LorraLin
                                 MasterDetailsLists[i].occurrenceCount = MasterDetailsLists[i].occurrenceCount - 1;
                                 var exList = MasterDetailsLists[i].ExceptionLists;
 
-                                // Count is read once into exceptionCount. That holds only because the loop
-                                // breaks right after the one Remove, so it never reads past the
-                                // shortened list.
+                                // Count is read once into exceptionCount. That holds only because
+                                // the loop breaks right after the one Remove, so it never reads
+                                // past the shortened list.
                                 for (int j = 0, exceptionCount = exList.Count; j < exceptionCount; j++)
                                 {
                                     string exceptionConfId = exList[j].exceptionConfId;
@@ -869,8 +869,8 @@ namespace LorraLin
                                 MasterDetailsLists[i].occurrenceCount = MasterDetailsLists[i].occurrenceCount - 1;
                                 var exList = MasterDetailsLists[i].ExceptionLists;
 
-                                // Count is read once into exceptionCount. That holds only because the loop
-                                // breaks right after the one Remove.
+                                // Count is read once into exceptionCount. That holds only because
+                                // the loop breaks right after the one Remove.
                                 for (int j = 0, exceptionCount = exList.Count; j < exceptionCount; j++)
                                 {
                                     string exceptionConfId = exList[j].exceptionConfId;

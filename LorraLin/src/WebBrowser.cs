@@ -5,8 +5,9 @@ namespace LorraLin
 {
     /// <summary>
     /// The add-in's own window for the moderator client: a resizable form whose only control is
-    /// a browser filling it. UserEventHandler keeps one in moderatorClientWindow and reuses it; when the window
-    /// closes it clears moderatorClientWindow so the next launch makes a new window.
+    /// a browser filling it. UserEventHandler keeps one in moderatorClientWindow and reuses it;
+    /// when the window closes it clears moderatorClientWindow so the next launch makes a new
+    /// window.
     /// </summary>
     public class WebBrowser : Form
     {
